@@ -1,0 +1,12 @@
+namespace Intel.Alrovel.Common.Core
+{
+    /// <summary>
+    /// Hash algorithm choices. Sha256 is the default value 0.
+    /// </summary>
+    public enum AlrovelHashAlgorithm
+    {
+        Sha256,
+        Sha384,
+        Sha512
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Intel.Alrovel.Common.Display
+{
+    /// <summary>
+    /// Returns image bytes for the view with the given id.
+    /// </summary>
+    public delegate byte[] GetScreenShot(Guid viewId);
+}

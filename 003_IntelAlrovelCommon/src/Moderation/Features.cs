@@ -1,0 +1,27 @@
+using System;
+
+namespace Intel.Alrovel.Common.Moderation
+{
+    /// <summary>
+    /// Power-of-two values let one role hold any combination of features as a single bitmask.
+    /// </summary>
+    [Flags]
+    public enum Features
+    {
+        /// <summary>
+        /// There is no zero member, so an empty combination has no name.
+        /// </summary>
+        RemoteView = 1,
+        Present = 2,
+        AnnotateRemotely = 4,
+        AnnotateLocally = 8,
+        SendFiles = 16,
+        ReceiveFiles = 32,
+        DisconnectOtherUsers = 64,
+        UpdateAvatar = 128,
+        UpdateUsername = 256,
+        TakeOver = 512,
+        LockSession = 1024,
+
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+
+namespace Intel.Alrovel.Server.Model
+{
+    /// <summary>
+    /// Module listing model with its install and usage state.
+    /// </summary>
+    public class ModulesModel
+    {
+        public string ModuleId { get; set; }
+
+        public string AlrovelModuleId { get; set; }
+
+        public string Version { get; set; }
+
+        public string ModuleName { get; set; }
+
+        public string ModuleDescription { get; set; }
+
+        public bool IsCore { get; set; }
+
+        public bool IsClientModule { get; set; }
+
+        /// <summary>
+        /// Minimum device version, in the same layout as Module.
+        /// </summary>
+        public int MinVersionMajor { get; set; }
+
+        public int MinVersionMinor { get; set; }
+
+        public int MinVersionBuild { get; set; }
+
+        public int MinVersionRevision { get; set; }
+
+        /// <summary>
+        /// Recipe major Revision
+        /// <value>Recipe major Revision in minimum device version</value>
+        /// </summary>
+        public int MinVersionMajRevision { get; set; }
+
+        /// <summary>
+        /// Recipe minor Revision
+        /// <value>Recipe minor Revision in minimum device version</value>
+        /// </summary>
+        public int MinVersionMinRevision { get; set; }
+
+        /// <summary>
+        /// The module's own version, in the same layout.
+        /// </summary>
+        public int ModuleVersionMajor { get; set; }
+
+        public int ModuleVersionMinor { get; set; }
+
+        public int ModuleVersionBuild { get; set; }
+
+        public int ModuleVersionRevision { get; set; }
+
+        /// <summary>
+        /// Recipe major Revision
+        /// </summary>
+        public int ModuleVersionMajRevision { get; set; }
+
+        /// <summary>
+        /// Recipe minor Revision
+        /// </summary>
+        public int ModuleVersionMinRevision { get; set; }
+
+        public string ManifestUrl { get; set; }
+
+        public string EntryPoint { get; set; }
+        public string Hash { get; set; }
+        public string Type { get; set; }
+
+        /// <summary>
+        /// Approved is never written to JSON.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool Approved { get; set; }
+
+        public bool AlreadyInstalled { get; set; }
+
+        public bool InUse { get; set; }
+
+        public bool IsDefaultModule { get;set; }
+
+        public List<PropertiesModel> Properties { get; set; }
+    }
+}

@@ -1,0 +1,37 @@
+using Microsoft.Win32;
+
+namespace Intel.Alrovel.Utilities.Helper
+{
+    /// <summary>
+    /// Selects which registry hive an operation targets.
+    /// </summary>
+    public enum RegistryKeyType
+    {
+        CurrentUser = 0,
+        LocalMachine = 1
+    }
+
+    /// <summary>
+    /// Registry access by hive; the precedence methods report through the out parameter which hive
+    /// supplied the value.
+    /// </summary>
+    public interface IRegistryKeyHelper
+    {        
+        void DeleteSubKey( string keyName,  string subKey,  RegistryKeyType type);
+        object GetRegistryValue( string key,  string registryName,  RegistryKeyType type);
+
+        bool SubKeyExists( string subKey,  RegistryKeyType type);
+
+        void DeleteValue( string keyName,  string valueName, RegistryKeyType type);
+        void SaveRegistry( string keyName,  string valueName,  object value,  RegistryKeyType type, RegistryValueKind kind);
+
+        object GetRegistryWithLocalMachinePrecedenceWithOrg( string keyName,  string valueName, out RegistryKeyType registryKeyType);
+        object GetRegistryWithLocalMachinePrecedence( string keyName,  string valueName, out RegistryKeyType registryKeyType);
+
+        object GetRegistry( string keyName,  string valueName,  RegistryKeyType type);
+
+        string[] GetLocalMachineSubKey(string keyName);
+
+        string[] GetSubKey(string keyName);
+    }
+}

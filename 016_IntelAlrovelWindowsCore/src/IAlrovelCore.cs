@@ -1,0 +1,15 @@
+using Intel.Alrovel.Common.Manifest;
+
+namespace Intel.Alrovel.Windows.Core
+{
+    /// <summary>
+    /// Core module/appdomain interface.
+    /// </summary>
+    public interface IAlrovelCore
+    {
+        /// <summary>
+        /// Core manifest
+        /// </summary>
+        AlrovelCoreManifest CoreManifest { get; }
+    }
+}
