@@ -926,6 +926,182 @@ namespace Intel.Alrovel.Server.Model
         /// <summary>
         /// Free Trial Subscription could not be created.
         /// </summary>
-        FreeTrialSubscriptionNotCreated = 0x713 //1811
+        FreeTrialSubscriptionNotCreated = 0x713, //1811
+
+        /// <summary>
+        /// Some items of a bulk request failed
+        /// </summary>
+        PartialFailure = 0x7D0, //2000
+
+        /// <summary>
+        /// Device activated
+        /// </summary>
+        DeviceActivateOK = 0x7D1, //2001
+
+        /// <summary>
+        /// Device paired
+        /// </summary>
+        DevicePairingSuccessful = 0x7D2, //2002
+
+        /// <summary>
+        /// Device not assigned to a node
+        /// </summary>
+        DeviceNotAssigned = 0x7D3, //2003
+
+        /// <summary>
+        /// Device has no configuration
+        /// </summary>
+        DeviceNotConfigured = 0x7D4, //2004
+
+        /// <summary>
+        /// Device organizational units not updated
+        /// </summary>
+        DeviceOusUpdateFailure = 0x7D5, //2005
+
+        /// <summary>
+        /// HTML frame of an e-mail message
+        /// </summary>
+        EmailHtmlMessage = 0x7D6, //2006
+
+        /// <summary>
+        /// CSV file is empty
+        /// </summary>
+        EmptyCsvFile = 0x7D7, //2007
+
+        /// <summary>
+        /// Configuration has a bad is-hub value
+        /// </summary>
+        FullConfigurationBadIsHubValue = 0x7D8, //2008
+
+        /// <summary>
+        /// Role change without permissions
+        /// </summary>
+        InsufficientPermissionsForRolechange = 0x7D9, //2009
+
+        /// <summary>
+        /// Role cannot be deleted
+        /// </summary>
+        RoleCanNotDeleted = 0x7DA, //2010
+
+        /// <summary>
+        /// Meeting could not be registered
+        /// </summary>
+        SchedulerRegisterMeetingGeneralError = 0x7DB, //2011
+
+        /// <summary>
+        /// Server property not found
+        /// </summary>
+        ServerPropertyNotFound = 0x7DC, //2012
+
+        /// <summary>
+        /// User is not an administrator
+        /// </summary>
+        UserIsNotAnAdmin = 0x7DD, //2013
+
+        /// <summary>
+        /// Active Directory configuration invalid
+        /// </summary>
+        AdConfigInvalid = 0x7DE, //2014
+
+        /// <summary>
+        /// Required header missing or invalid
+        /// </summary>
+        BadHeader = 0x7DF, //2015
+
+        /// <summary>
+        /// No Active Directory domains found
+        /// </summary>
+        ADP_NO_DOMAINS = 0x7E0, //2016
+
+        /// <summary>
+        /// LDAP query failed
+        /// </summary>
+        ADP_LDAP_QUERY_FAILURE = 0x7E1, //2017
+
+        /// <summary>
+        /// Invalid single sign-on session
+        /// </summary>
+        InvalidSsoSession = 0x7E2, //2018
+
+        // Other spellings that callers use for the meanings above.
+        OK = Success,
+        OkRequest = Success,
+        RequestSuccessful = Success,
+        RequestProcessed = Success,
+        InternalServerError = InternalError,
+        INTERNAL_SERVER_ERROR = InternalError,
+        Internal_Server_Error = InternalError,
+        Internal = InternalError,
+        ServerError = InternalError,
+        SystemError = InternalError,
+        ApplicationError = InternalError,
+        ApiGeneralFailure = InternalError,
+        NotAuthorized = Unauthorized,
+        AccessRejected = Forbidden,
+        MissingMandatoryParameter = MissingParameter,
+        MissingParameters = MissingParameter,
+        RequiredParamMissing = MissingParameter,
+        ParameterIsNullOrEmpty = MissingParameter,
+        NullOrEmptyFields = MissingParameter,
+        CheckModeratorInputIsNullOrEmpty = MissingParameter,
+        InvalidInput = InvalidValue,
+        InvalidParameter = InvalidValue,
+        ParameterValueIsNotValid = InvalidValue,
+        InvalidInputFormat = InvalidValue,
+        BadRequest = InvalidValue,
+        Invalid_query = InvalidValue,
+        InvalidOrgID = InvalidOrgId,
+        WrongOrgId = InvalidOrgId,
+        InvalidOrganizationIDFormat = InvalidOrgId,
+        OrgIdMismatch = InvalidOrgId,
+        No_such_org = OrgDoesNotExists,
+        ORG_NOT_FOUND = OrgDoesNotExists,
+        OrgNotFound = OrgDoesNotExists,
+        OrganizationNotFound = OrgDoesNotExists,
+        UNKNOWN_ORG_ERROR = OrgDoesNotExists,
+        ORG_UPDATE_FAILED = OrgNotUpdated,
+        No_such_device = DeviceIdDoesNotExist,
+        DeviceNotFound = DeviceIdDoesNotExist,
+        NotFound = NoRecordsFound,
+        TargetNotFound = NoRecordsFound,
+        Invalid_Pin = InvalidPin,
+        UserDoesNotExist = UserDoesNotExists,
+        UserUpdateFailed = UserUpdateFail,
+        UserDeleteFailed = UserDeleteFail,
+        UserLogOutFailed = UserLogOutFail,
+        CanNotDeleteSelf = UserCantDeleteItself,
+        UserVerificationFailed = UserVerifyEmailFail,
+        UnableUpdateUserToRole = UserAddRoleFailure,
+        UserPasswordChangeConflict = UserPasswordUpdateFail,
+        InvalidCredentials = UserIncorrectUserOrPassword,
+        DuplicateRoleFound = RoleDuplicated,
+        RoleCouldNotBeUpdated = RoleNotUpdated,
+        ActiveDirectoryGroupNameAlreadyExists = RoleActiveDirectoryGroupNameAlreadyExists,
+        FullConfigurationINUse = ConfigurationInUse,
+        ConfigurationUnableDelete = ConfigurationNotDeleted,
+        Invalid_CSV_Format = InvalidCsvFileInformation,
+        CSV_File_Invalid_Content = InvalidCsvFileInformation,
+        InvalidContentFile = InvalidCsvFileInformation,
+        EmailConfigurationError = InvalidSmtpConfig,
+        DatabaseProviderNotSupported = InvalidConnectionProvider,
+        DatabaseConfigurationFailed = InvalidConnectionString,
+        DevicePairingTokenInvalid = InvalidShortPairingToken,
+        PairingTokenRedeemedFailure = ClientPairingFailed,
+        MaximumModerationRequestsSendReached = ModeratorMaxRequestReached,
+        ErrorAssignVersionNode = NodeVersionAssignFail,
+        ErrorCreatingGroupNode = NodeNotCreated,
+        ErrorGettingGroupNode = NodeIdDoesNotExist,
+        DeleteFailedAll = BulkRequestFailed,
+        UserBulkUpdateAllFailed = BulkRequestFailed,
+        Failure = BulkRequestFailed,
+        UnprocessedInput = BulkRequestFailed,
+        PartialContent = PartialFailure,
+        MultipleStatus = PartialFailure,
+        SomeUnprocessedInput = PartialFailure,
+        DeleteFailedSome = PartialFailure,
+        NotAllDataHasBeenUpdated = PartialFailure,
+        UserBulkUpdateSomeFailed = PartialFailure,
+        Bulk_Upload_Rejected = PartialFailure,
+        AddAllUsersFailure = PartialFailure
     }
 }

@@ -23,6 +23,80 @@ namespace Intel.Alrovel.Server.Model
         /// <summary>
         /// CloudApp
         /// </summary>
-        CloudApp = 0x03
+        CloudApp = 0x03,
+
+        /// <summary>
+        /// No authentication
+        /// </summary>
+        None = 0x04,
+
+        /// <summary>
+        /// Organization
+        /// </summary>
+        Org = 0x05,
+
+        /// <summary>
+        /// Organization administrator
+        /// </summary>
+        Admin = 0x06,
+
+        /// <summary>
+        /// System administrator
+        /// </summary>
+        SystemAdmin = 0x07,
+
+        /// <summary>
+        /// API key
+        /// </summary>
+        APIKey = 0x08,
+
+        /// <summary>
+        /// Partner
+        /// </summary>
+        Partner = 0x09,
+
+        /// <summary>
+        /// Mobile token
+        /// </summary>
+        MobileToken = 0x0A,
+
+        /// <summary>
+        /// Composite
+        /// </summary>
+        Composite = 0x0B,
+
+        /// <summary>
+        /// Component token
+        /// </summary>
+        ComponentToken = 0x0C,
+
+        /// <summary>
+        /// Directory and direct
+        /// </summary>
+        DirectoryAndDirect = 0x0D,
+
+        /// <summary>
+        /// Client or moderator
+        /// </summary>
+        ClientOrMod = 0x0E,
+
+        /// <summary>
+        /// Module list
+        /// </summary>
+        ModuleList = 0x0F,
+
+        // Other spellings that callers use for the levels above.
+        UserToken = User,
+        DeviceToken = Device,
+        App = CloudApp,
+        Cloud = CloudApp,
+        NoAuth = None,
+        Anonymous = None,
+        OrgLevel = Org,
+        Organization = Org,
+        OrganizationToken = Org,
+        OrganizationAdmin = Admin,
+        UserAdmin = Admin,
+        ServiceLevel = APIKey
     }
 }

@@ -18,6 +18,21 @@ namespace Intel.Alrovel.Server.Model
         /// <summary>
         /// Write
         /// </summary>
-        Write = 0x02
+        Write = 0x02,
+
+        // Other spellings that callers use for the levels above.
+        View = Read,
+        ViewLevel = Read,
+        ReadOnly = Read,
+        AccessPerm = Read,
+        User = Read,
+        Edit = Write,
+        EditPerm = Write,
+        ModifyLevel = Write,
+        ReadAndModify = Write,
+        ReadWrite = Write,
+        Create = Write,
+        Admin = Write,
+        Full = Write
     }
 }
