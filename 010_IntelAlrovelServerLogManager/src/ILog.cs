@@ -19,7 +19,7 @@ namespace Intel.Alrovel.Server.LogManager
         /// <param name="entityId">The entity identifier.</param>
         /// <param name="consumer">The consumer.</param>
         /// <returns></returns>
-        LogEntry SetEntry(string transId, string orgid, string entityId, AuthLevel consumer);
+        LogEntry SetEntry(string transId, string orgid, string entityId, AuthLevel consumer = default);
         /// <summary>
         /// Logs the transaction.
         /// </summary>
@@ -28,7 +28,7 @@ namespace Intel.Alrovel.Server.LogManager
         /// <param name="context">The context.</param>
         /// <param name="payload">The payload.</param>
         /// <returns></returns>
-        bool LogTrans(LogEntry entry, HttpRequestMessage request, HttpRequestContext context, object payload);
+        bool LogTrans(LogEntry entry, HttpRequestMessage request, HttpRequestContext context, object payload = null);
         /// <summary>
         /// Logs the specified response.
         /// </summary>

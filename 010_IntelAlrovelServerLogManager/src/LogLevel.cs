@@ -12,6 +12,11 @@ namespace Intel.Alrovel.Server.LogManager
         Warning,
         Info,
         Debug,
-        Trace
+        Trace,
+
+        // Other spellings that callers use.
+        ERROR = Error,
+        EXCEPTION = Error,
+        DEBUG = Debug
     }
 }

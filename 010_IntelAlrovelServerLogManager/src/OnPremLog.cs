@@ -157,7 +157,7 @@ namespace Intel.Alrovel.Server.LogManager
         /// <param name="entityId">The entity identifier.</param>
         /// <param name="consumer">The consumer.</param>
         /// <returns></returns>
-        public LogEntry SetEntry(string transId, string orgid, string entityId, AuthLevel consumer)
+        public LogEntry SetEntry(string transId, string orgid, string entityId, AuthLevel consumer = default)
         {
             // Start timer to measure response time
             var sp = new Stopwatch();
@@ -187,7 +187,7 @@ namespace Intel.Alrovel.Server.LogManager
         /// <param name="context">The context.</param>
         /// <param name="payload">The payload.</param>
         /// <returns></returns>
-        public bool LogTrans(LogEntry entry, HttpRequestMessage request, HttpRequestContext context, object payload)
+        public bool LogTrans(LogEntry entry, HttpRequestMessage request, HttpRequestContext context, object payload = null)
         {
             var responseTime = GetTime(entry.stopwatch);
             // Column order is id, epoch ms, path, HTTP method, payload, consumer, entity, response
