@@ -30,6 +30,11 @@ namespace Intel.Alrovel.Common.Command
         }
 
         /// <summary>
+        /// The hub core module's id, as the server names it in configuration items.
+        /// </summary>
+        public const string HubId = "16273cb9-27c4-4db1-9ceb-dd981323b6a2";
+
+        /// <summary>
         /// A new Guid is built on every access. Compare it by value, never by reference.
         /// </summary>
         public static Guid CoreId

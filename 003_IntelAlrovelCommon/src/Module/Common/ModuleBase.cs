@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Intel.Alrovel.Common.Context;
 using Intel.Alrovel.Common.Display;
-using Intel.Alrovel.Common.Manifest;
+using Intel.Alrovel.Server.Manifest;
 
 namespace Intel.Alrovel.Common.Module.Common
 {

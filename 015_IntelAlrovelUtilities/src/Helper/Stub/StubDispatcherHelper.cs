@@ -49,5 +49,9 @@ namespace Intel.Alrovel.Utilities.Helper.Stub {
             }
          }
       }
+
+      public void BeginInvokeShutdown( System.Windows.Threading.DispatcherPriority priority ) {
+         // no dispatcher to shut down: actions run inline
+      }
    }
 }

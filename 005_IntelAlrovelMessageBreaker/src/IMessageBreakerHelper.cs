@@ -1,0 +1,6 @@
+namespace Intel.Alrovel.MessageBreaker
+{
+    public interface IMessageBreakerHelper : IMessageBreakerSender, IMessageBreakerListener
+    {
+    }
+}
