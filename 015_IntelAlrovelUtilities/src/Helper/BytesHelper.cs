@@ -172,3 +172,18 @@ namespace Intel.Alrovel.Utilities.Helper
         }
     }
 }
+
+namespace Intel.Alrovel.Common.Utils
+{
+    /// <summary>
+    /// The static and extension form of Intel.Alrovel.Utilities.Helper.BytesHelper that the UI controls call.
+    /// </summary>
+    public static class BytesHelper
+    {
+        private static readonly Intel.Alrovel.Utilities.Helper.BytesHelper Helper = new Intel.Alrovel.Utilities.Helper.BytesHelper();
+
+        public static System.Windows.Media.ImageSource BytesToAvatar(this byte[] data, string initials) => Helper.BytesToAvatar(data, initials);
+
+        public static byte[] FileToImageBytesScaled(this string filename) => Helper.FileToImageBytesScaled(filename);
+    }
+}
