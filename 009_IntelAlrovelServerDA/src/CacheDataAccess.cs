@@ -8,6 +8,7 @@ using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Server.Model;
 using Newtonsoft.Json;
 using StackExchange.Redis;
+using Role = Intel.Alrovel.Server.Model.Role;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Security.Claims;

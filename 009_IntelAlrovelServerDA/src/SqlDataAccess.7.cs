@@ -4,8 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Intel.Alrovel.Server.Model;
-using Logger = Intel.Alrovel.Server.LogManager.Logger;
-using LogScope = Intel.Alrovel.Server.LogManager.LogScope;
 
 namespace Intel.Alrovel.Server.DA
 {
