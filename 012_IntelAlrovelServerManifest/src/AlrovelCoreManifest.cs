@@ -34,5 +34,10 @@ namespace Intel.Alrovel.Server.Manifest
         public Collection<ConfigurationSetting> Settings { get; set; }
         public string EntryPoint { get; set; }
 
+        /// <summary>
+        /// The modules that ship with the core; null when none.
+        /// </summary>
+        public Collection<ModuleManifest> ModuleManifests { get; set; }
+
     }
 }

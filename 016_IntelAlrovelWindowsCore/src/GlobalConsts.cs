@@ -65,6 +65,12 @@ namespace Intel.Alrovel.Windows.Core
         public const string WebSiteAssemblyVersion = "4.2.15038.31";
 
         /// <summary>
+        /// Ids of the feature modules whose incoming messages are handled on the receiving thread
+        /// instead of a new one; none by default.
+        /// </summary>
+        public static readonly string[] ModulesRunInSameThread = { };
+
+        /// <summary>
         /// Each entry gives arguments for a manifest tool: -m is the built binary and -o is the cab
         /// to write. The version embedded in each cab name has to be kept in step with the version
         /// constants above when they change.

@@ -1,4 +1,4 @@
-using Intel.Alrovel.Common.Manifest;
+using Intel.Alrovel.Server.Manifest;
 
 namespace Intel.Alrovel.Windows.Core
 {

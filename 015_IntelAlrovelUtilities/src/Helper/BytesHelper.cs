@@ -185,5 +185,17 @@ namespace Intel.Alrovel.Common.Utils
         public static System.Windows.Media.ImageSource BytesToAvatar(this byte[] data, string initials) => Helper.BytesToAvatar(data, initials);
 
         public static byte[] FileToImageBytesScaled(this string filename) => Helper.FileToImageBytesScaled(filename);
+
+        public static System.Drawing.Icon BytesToIcon(this byte[] bytes) => Helper.BytesToIcon(bytes);
+
+        public static byte[] ToBytes(object o) => Helper.ToBytes(o);
+
+        public static object FromBytes(byte[] data, Type objType) => Helper.FromBytes(data, objType);
+
+        /// <summary>
+        /// The bytes that a base64 text stands for; base64 text reads the same in any of the
+        /// encodings callers name (UTF-8, ASCII).
+        /// </summary>
+        public static byte[] DecodeBase64(System.Text.Encoding encoding, string data) => Convert.FromBase64String(data);
     }
 }

@@ -7,8 +7,6 @@ using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
 using Intel.Alrovel.Windows.Core.Utils;
-using Intel.Alrovel.Windows.Core.Uri.Client;
-using Intel.Alrovel.Windows.Core.Utils.Constant;
 
 
 namespace Intel.Alrovel.Windows.Core.Context

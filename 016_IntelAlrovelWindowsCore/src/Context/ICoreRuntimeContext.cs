@@ -13,8 +13,6 @@ using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Ui;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
-using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
-using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging.FileSystem;
 using Intel.Alrovel.Windows.Core.Module.Feature;
 using Intel.Alrovel.Windows.Core.Preview;
 using Intel.Alrovel.Windows.Core.Utils;

@@ -1,8 +1,9 @@
 using System;
 using System.Windows.Threading;
-using Intel.Alrovel.Common.Manifest;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Common.Module.Common;
 using Intel.Alrovel.Common.Module.Credentials;
+using ModuleType = Intel.Alrovel.Common.Module.Common.ModuleType;
 
 namespace Intel.Alrovel.Windows.Core.Credentials
 {

@@ -97,8 +97,8 @@ namespace Intel.Alrovel.Windows.Core.Extensions
         /// </summary>
         public static bool ValidateAbsoluteUri(this string url)
         {
-            return Uri.TryCreate(url, UriKind.Absolute, out var tempUri) &&
-                   (tempUri.Scheme == Uri.UriSchemeHttp || tempUri.Scheme == Uri.UriSchemeHttps);
+            return System.Uri.TryCreate(url, UriKind.Absolute, out var tempUri) &&
+                   (tempUri.Scheme == System.Uri.UriSchemeHttp || tempUri.Scheme == System.Uri.UriSchemeHttps);
         }
         public static string ParseTokens(this string str, Dictionary<string, string> tokens)
         {

@@ -11,7 +11,6 @@ using Intel.Alrovel.Windows.Core.Utils;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
-using Intel.Alrovel.Windows.Core.Management.Charm;
 using Intel.Alrovel.Windows.Core.Registry;
 
 namespace Intel.Alrovel.Windows.Core.Kpi

@@ -4,10 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using Intel.Alrovel.Common.Manifest;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Common.Module.Common;
 using Intel.Alrovel.Windows.Core.Extensions;
-using Intel.Alrovel.Windows.Core.Manifest.Serialize;
+using Intel.Alrovel.Server.Manifest.Serializer;
 
 namespace Intel.Alrovel.Windows.Core.Manifest
 {

@@ -148,7 +148,7 @@ namespace Intel.Alrovel.Windows.Core.Notification
             // for the pack URI.
             string alrovelCoreAssemblyName = myAssembly.ToString().Split(',')[0];
             var path = $"pack://application:,,,/{alrovelCoreAssemblyName};component/Images/AlrovelLogo.ico";
-            Uri uri = new Uri(path);
+            System.Uri uri = new System.Uri(path);
             try
             {
                 StreamResourceInfo info = System.Windows.Application.GetResourceStream(uri);
@@ -164,7 +164,7 @@ namespace Intel.Alrovel.Windows.Core.Notification
                 //If AlrovelLogo.ico is not found, look for Alrovel.ico
             }
             path = $"pack://application:,,,/{alrovelCoreAssemblyName};component/Images/Alrovel.ico";
-            uri = new Uri(path);
+            uri = new System.Uri(path);
             try
             {
                 StreamResourceInfo info = System.Windows.Application.GetResourceStream(uri);

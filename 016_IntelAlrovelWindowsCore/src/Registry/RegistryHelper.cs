@@ -141,6 +141,60 @@ namespace Intel.Alrovel.Windows.Core.Registry
             _registryWrapper.DeleteValue(parameters);
         }
 
+        public bool SubKeyExists(string subKey, RegistryKeyType type)
+        {
+            var registryHive = type == RegistryKeyType.LocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser;
+            return _registryWrapper.DoesKeyExist(new RegistryWrapperPathKeyParameters(registryHive, RegistryView.Default, subKey));
+        }
+
+        /// <summary>
+        /// Like GetRegistryWithLocalMachinePrecedence, for an organization's key under the client or
+        /// hub key: the machine key, then its 32-bit copy under WOW6432Node (where the organizations
+        /// are also listed), then the current user.
+        /// </summary>
+        public object GetRegistryWithLocalMachinePrecedenceWithOrg(string keyName, string valueName, out RegistryKeyType registryKeyType)
+        {
+            registryKeyType = RegistryKeyType.LocalMachine;
+            var parameters = new RegistryWrapperPathKeyValueParameters(RegistryHive.LocalMachine, RegistryView.Default, keyName, valueName);
+            var value = _registryWrapper.GetObjectFromRegistry(parameters, DefaultReturnValue);
+            if (value != null)
+            {
+                return value;
+            }
+
+            var wowKeyName = keyName.Replace(@"SOFTWARE\Intel\", @"SOFTWARE\WOW6432Node\Intel\");
+            parameters = new RegistryWrapperPathKeyValueParameters(RegistryHive.LocalMachine, RegistryView.Default, wowKeyName, valueName);
+            value = _registryWrapper.GetObjectFromRegistry(parameters, DefaultReturnValue);
+            if (value != null)
+            {
+                return value;
+            }
+
+            registryKeyType = RegistryKeyType.CurrentUser;
+            parameters = new RegistryWrapperPathKeyValueParameters(RegistryHive.CurrentUser, RegistryView.Default, keyName, valueName);
+            return _registryWrapper.GetObjectFromRegistry(parameters, DefaultReturnValue);
+        }
+
+        public string[] GetLocalMachineSubKey(string keyName)
+        {
+            return _registryWrapper.GetSubKeyNames(new RegistryWrapperPathKeyParameters(RegistryHive.LocalMachine, RegistryView.Default, keyName));
+        }
+
+        public string[] GetSubKey(string keyName)
+        {
+            return _registryWrapper.GetSubKeyNames(new RegistryWrapperPathKeyParameters(RegistryHive.CurrentUser, RegistryView.Default, keyName));
+        }
+
+        // The statics of the same names carry the logic.
+        void IRegistryKeyHelper.DeleteSubKey(string keyName, string subKey, RegistryKeyType type) => DeleteSubKey(keyName, subKey, type);
+
+        void IRegistryKeyHelper.DeleteValue(string keyName, string valueName, RegistryKeyType type) => DeleteValue(keyName, valueName, type);
+
+        object IRegistryKeyHelper.GetRegistryWithLocalMachinePrecedence(string keyName, string valueName, out RegistryKeyType registryKeyType) =>
+            GetRegistryWithLocalMachinePrecedence(keyName, valueName, out registryKeyType);
+
+        object IRegistryKeyHelper.GetRegistry(string keyName, string valueName, RegistryKeyType type) => GetRegistry(keyName, valueName, type);
+
         private static object LookBothSimpleKeyAndWow(string keyName, string valueName)
         {
             var wowKeyName = "";

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Intel.Alrovel.Common.Utilities.Extension;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 
 namespace Intel.Alrovel.Windows.Core.Utils

@@ -43,6 +43,11 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
         AllowPluginsToSaveFiles,
 
         /// <summary>
+        /// Allow plugins to create files
+        /// </summary>
+        AllowPluginsToCreateFiles,
+
+        /// <summary>
         /// Blocked file extensions
         /// </summary>
         BlockedFileExtensions,

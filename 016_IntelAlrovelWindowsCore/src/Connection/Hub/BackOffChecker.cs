@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Intel.Alrovel.Utilities.Network;
 using System.Linq;
 using System.Net;
 using Intel.Alrovel.Windows.Core.Context.Hub;

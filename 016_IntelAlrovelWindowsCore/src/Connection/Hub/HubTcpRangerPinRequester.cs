@@ -1,7 +1,6 @@
 using Intel.Alrovel.Common.Context.Hub;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Logging;
-using Intel.Alrovel.UiControls.Notifications;
 using Intel.Alrovel.Utilities;
 using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Utilities.Helper;

@@ -48,7 +48,7 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
             //Get host from URL
             try
             {
-                Uri uri = new Uri(url);
+                System.Uri uri = new System.Uri(url);
                 Host = uri.Host;
             }
             catch (Exception ex)

@@ -8,23 +8,17 @@ using Intel.Alrovel.Common.HotKeys.Client;
 using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Common.Notification;
-using Intel.Alrovel.UiControls.Application;
-using Intel.Alrovel.UiControls.Windows.Miracast;
 using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Windows.Core.Command.Client;
-using Intel.Alrovel.Windows.Core.Communication.ActivityLog;
 using Intel.Alrovel.Windows.Core.Connection;
 using Intel.Alrovel.Windows.Core.Connection.Client;
 using Intel.Alrovel.Windows.Core.Display.Client;
-using Intel.Alrovel.Windows.Core.Media;
-using Intel.Alrovel.Windows.Core.Miracast;
 using Intel.Alrovel.Windows.Core.Module.Feature.Client;
 using Intel.Alrovel.Windows.Core.Moderation.Client;
 using Intel.Alrovel.Windows.Core.PeerToPeer;
 using Intel.Alrovel.Windows.Core.Preview.Client;
 using Intel.Alrovel.Windows.Core.Ui.Client;
 using Intel.Alrovel.Windows.Core.Uri;
-using Intel.Alrovel.Windows.Core.UserTracking;
 
 namespace Intel.Alrovel.Windows.Core.Context.Client
 {

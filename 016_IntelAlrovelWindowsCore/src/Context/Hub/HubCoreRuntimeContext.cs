@@ -14,7 +14,6 @@ using Intel.Alrovel.Windows.Core.Module.Background;
 using Intel.Alrovel.Windows.Core.Module.Credentials;
 using Intel.Alrovel.Windows.Core.Module.Feature.Hub;
 using Intel.Alrovel.Windows.Core.Ui.Hub;
-using Intel.Alrovel.Windows.Core.Utils.Constant;
 using Intel.Alrovel.Common.Notification;
 using Intel.Alrovel.Common.Sensor;
 
@@ -180,7 +179,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
 	        {
 	            var serverValue = ServerConfiguration["clientPairingMode"];
 
-	            if (PairingMode.TrySecureParse(serverValue, true, out var parsedValue))
+	            if (PairingMode.TrySecureParse(serverValue, true, out PairingMode parsedValue))
 	            {
 	                ClientPairingMode = parsedValue;
 	            }
@@ -193,7 +192,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
 	        {
 	            var serverValue = ServerConfiguration["pairingMode"];
 
-	            if (PairingMode.TrySecureParse(serverValue, true, out var parsedValue))
+	            if (PairingMode.TrySecureParse(serverValue, true, out PairingMode parsedValue))
 	            {
 	                ClientPairingMode = parsedValue;
 	            }
@@ -216,7 +215,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
             {
                 var serverValue = ServerConfiguration["pairingMode"];
 
-                if (PairingMode.TrySecureParse(serverValue, true, out var parsedValue))
+                if (PairingMode.TrySecureParse(serverValue, true, out PairingMode parsedValue))
                 {
                     PairingMode = parsedValue;
                 }

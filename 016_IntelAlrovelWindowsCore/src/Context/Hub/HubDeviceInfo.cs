@@ -1,8 +1,6 @@
 namespace Intel.Alrovel.Windows.Core.Context.Hub
 {
-    using Intel.Alrovel.UiControls.Section;
     using Intel.Alrovel.Utilities.Helper;
-    using Intel.Alrovel.Windows.Core.Models.Config;
     using Intel.Alrovel.Windows.Core.Utils;
     using System;
     using Intel.Alrovel.Common.Context.Hub;

@@ -3,7 +3,6 @@ using Intel.Alrovel.Common.Context;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Common.Module.Common;
-using Intel.Alrovel.Common.Presentation.ModuleContract;
 using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Windows.Core.Context;
 using Intel.Alrovel.Windows.Core.Manifest;

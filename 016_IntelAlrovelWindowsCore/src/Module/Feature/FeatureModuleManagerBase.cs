@@ -6,7 +6,6 @@ using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Extensions;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Common.Module.Feature;
-using Intel.Alrovel.Common.Utilities.ThreadSieve;
 using Intel.Alrovel.Windows.Core.Module.Common;
 using Intel.Alrovel.Windows.Core.Utils;
 using System.Linq;
@@ -160,7 +159,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Feature
             // The Guid's string form is compared case-insensitively against the configured list. A
             // null message yields a null key and defaults to a new thread.
             var moduleKey = message?.TargetModuleId.ToString();
-            if (moduleKey != null && GlobalConts.ModulesRunInSameThread.Any(s => s.Equals(moduleKey, StringComparison.OrdinalIgnoreCase)))
+            if (moduleKey != null && GlobalConsts.ModulesRunInSameThread.Any(s => s.Equals(moduleKey, StringComparison.OrdinalIgnoreCase)))
             {
                 return false;
             }

@@ -2,7 +2,6 @@ namespace Intel.Alrovel.Windows.Core.Module.Html
 {
     using Intel.Alrovel.Common.Command;
     using Intel.Alrovel.Common.Configuration;
-    using Intel.Alrovel.Common.Configuration.AppConfiguration;
     using Intel.Alrovel.Common.Display;
     using Intel.Alrovel.Common.Logging;
     using Intel.Alrovel.Windows.Core.Context.Client;

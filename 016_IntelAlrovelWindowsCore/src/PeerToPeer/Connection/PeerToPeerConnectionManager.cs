@@ -6,7 +6,6 @@ using Intel.Alrovel.Common.Extensions;
 using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Common.Notification;
-using Intel.Alrovel.Common.Registry;
 using Intel.Alrovel.UiControls.Hub.Connection;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Utilities.Extension;

@@ -197,7 +197,7 @@ namespace Intel.Alrovel.Windows.Core.Preview.Client
                 else
                 {
                     // If the client supports preview and it is not presenting. Let's allow present mode.
-                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Debug, GetType().Name, $"At {nameof(ProcessStartPresentationRequest)}, applying {nameof(Context.Client.IClientFeatureModuleManager.StartDesktopScreenSharing)}.");
+                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Debug, GetType().Name, $"At {nameof(ProcessStartPresentationRequest)}, applying {nameof(Module.Feature.Client.IClientFeatureModuleManager.StartDesktopScreenSharing)}.");
                     // Status becomes Success only if StartDesktopSharingScreenSharing returns
                     // without throwing. A throw here skips the response entirely.
                     ClientCoreRuntimeContext.Instance.FeatureModuleManager.StartDesktopScreenSharing();
@@ -259,7 +259,7 @@ namespace Intel.Alrovel.Windows.Core.Preview.Client
                 else
                 {
                     // If the client supports preview and it is presenting. Let's stop presenting.
-                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Debug, GetType().Name, $"At {nameof(ProcessStopPresentationRequest)}, applying {nameof(Context.Client.IClientFeatureModuleManager.StopScreenSharing)}.");
+                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Debug, GetType().Name, $"At {nameof(ProcessStopPresentationRequest)}, applying {nameof(Module.Feature.Client.IClientFeatureModuleManager.StopScreenSharing)}.");
                     // As with start, a throw here goes to the outer catch and no response is sent.
                     ClientCoreRuntimeContext.Instance.FeatureModuleManager.StopScreenSharing();
                     stopDesktopSharingResponseCommand.StopDesktopSharingResponseStatus = StopDesktopSharingResponseStatus.Success;

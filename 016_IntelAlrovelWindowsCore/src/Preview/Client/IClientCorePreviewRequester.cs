@@ -8,14 +8,12 @@ using Intel.Alrovel.Common.Context;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Display;
 using Intel.Alrovel.Common.Logging;
-using Intel.Alrovel.Common.Utilities.Extension;
 using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Connection.Client;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Module.Feature.Client;
-using Intel.Alrovel.Windows.Core.Session.Client;
 using Intel.Alrovel.Windows.Core.Ui.Client;
 
 namespace Intel.Alrovel.Windows.Core.Preview.Client

@@ -7,7 +7,6 @@ using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Display;
 using Intel.Alrovel.Windows.Core.Module.Feature.Client;
-using Intel.Alrovel.Windows.Core.Session.Client;
 using Intel.Alrovel.Windows.Core.Ui.Client;
 using System;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Intel.Alrovel.Common;
-using Intel.Alrovel.Common.Activation;
 using Intel.Alrovel.Common.Command;
-using Intel.Alrovel.Common.Session;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 
 namespace Intel.Alrovel.Windows.Core.Preview.Hub

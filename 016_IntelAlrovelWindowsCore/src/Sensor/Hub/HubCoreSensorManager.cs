@@ -6,6 +6,7 @@ using Intel.Alrovel.Windows.Core.Context.Hub;
 using System.Collections.Generic;
 using System.Linq;
 using Intel.Alrovel.Utilities.Extension;
+using Intel.Alrovel.Common.Extensions;
 
 namespace Intel.Alrovel.Windows.Core.Sensor.Hub
 {

@@ -4,7 +4,6 @@ using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core;
 using Intel.Alrovel.MessageBreaker;
 

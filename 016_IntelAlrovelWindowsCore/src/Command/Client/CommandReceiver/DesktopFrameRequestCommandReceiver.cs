@@ -1,7 +1,6 @@
 using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
-using Intel.Alrovel.Windows.Core.Network.Data;
 using Message = Intel.Alrovel.Common.Command.Message;
 
 namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver

@@ -5,7 +5,6 @@ using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.MessageBreaker;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
-using Intel.Alrovel.Windows.Core.Network.Data;
 using Message = Intel.Alrovel.Common.Command.Message;
 using Size = System.Windows.Size;
 

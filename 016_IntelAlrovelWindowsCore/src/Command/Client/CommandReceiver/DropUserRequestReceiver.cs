@@ -5,7 +5,6 @@ using Intel.Alrovel.Common.Notification;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core;
 
 namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver

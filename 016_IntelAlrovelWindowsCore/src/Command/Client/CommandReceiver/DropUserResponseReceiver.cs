@@ -3,7 +3,6 @@ using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core;
 
 namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver

@@ -9,7 +9,6 @@ using Intel.Alrovel.Utilities.Extension;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Context;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core;
 
 namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver

@@ -1,6 +1,5 @@
 using System;
 using Intel.Alrovel.Common.Command;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;

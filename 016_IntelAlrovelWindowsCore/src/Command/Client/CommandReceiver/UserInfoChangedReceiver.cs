@@ -1,7 +1,6 @@
 using System;
 using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Common.Logging;
-using Intel.Alrovel.CoreCommand;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Command.Core;

@@ -28,7 +28,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Connection.Commands
             message.Priority = MessagePriority.Low;
             message.SourceId = MessageConstants.CoreId;
             message.Data = CommandSerializer.Serialize(this);
-            message.DataType = (uint)MessageIdentificationKeyCore.AuthorizationRequest;
+            message.DataType = (int)MessageIdentificationKeyCore.AuthorizationRequest;
             message.SourceModuleId = MessageConstants.CoreId;
             message.TargetId = MessageConstants.TargetBroadcastId;
             message.TargetModuleId = MessageConstants.CoreId;

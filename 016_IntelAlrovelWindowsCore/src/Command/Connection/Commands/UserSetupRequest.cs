@@ -43,7 +43,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Connection.Commands
             message.Priority = MessagePriority.Low;
             message.SourceId = MessageConstants.CoreId;
             message.Data = CommandSerializer.Serialize(this);
-            message.DataType = (uint) MessageIdentificationKeyCore.UserSetupRequest;
+            message.DataType = (int)MessageIdentificationKeyCore.UserSetupRequest;
             message.SourceModuleId = MessageConstants.CoreId;
             message.TargetId = MessageConstants.TargetBroadcastId;
             message.TargetModuleId = MessageConstants.CoreId;

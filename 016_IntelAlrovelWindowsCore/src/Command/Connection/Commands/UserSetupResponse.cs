@@ -28,7 +28,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Connection.Commands
             message.Priority = MessagePriority.Low;
             message.SourceId = MessageConstants.CoreId;
             message.Data = CommandSerializer.Serialize(this);
-            message.DataType = (uint)MessageIdentificationKeyCore.UserSetupResponse;
+            message.DataType = (int)MessageIdentificationKeyCore.UserSetupResponse;
             message.SourceModuleId = MessageConstants.CoreId;
             message.TargetId = MessageConstants.TargetBroadcastId;
             message.TargetModuleId = MessageConstants.CoreId;

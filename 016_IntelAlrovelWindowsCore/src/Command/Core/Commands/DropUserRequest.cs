@@ -25,7 +25,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Core.Commands
             message.Priority = MessagePriority.Low;
             message.SourceId = MessageConstants.CoreId;
             message.Data = CommandSerializer.Serialize(this);
-            message.DataType = (uint)MessageIdentificationKeyCore.DropUserRequest;
+            message.DataType = (int)MessageIdentificationKeyCore.DropUserRequest;
             message.SourceModuleId = MessageConstants.CoreId;
             message.TargetId = MessageConstants.TargetBroadcastId;
             message.TargetModuleId = MessageConstants.CoreId;

@@ -24,7 +24,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Core.Commands
                 Priority = MessagePriority.Low,
                 SourceId = MessageConstants.CoreId,
                 Data = CommandSerializer.Serialize(this),
-                DataType = (uint)MessageIdentificationKeyCore.UserAdded,
+                DataType = (int)MessageIdentificationKeyCore.UserAdded,
                 SourceModuleId = MessageConstants.CoreId,
                 TargetId = MessageConstants.TargetBroadcastId,
                 TargetModuleId = MessageConstants.CoreId

@@ -28,7 +28,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Core.Commands
                 Priority = MessagePriority.Low,
                 SourceId = MessageConstants.CoreId,
                 Data = CommandSerializer.Serialize(this),
-                DataType = (uint)MessageIdentificationKeyCore.UserInfoChanged,
+                DataType = (int)MessageIdentificationKeyCore.UserInfoChanged,
                 SourceModuleId = MessageConstants.CoreId,
                 TargetId = MessageConstants.TargetBroadcastId,
                 TargetModuleId = MessageConstants.CoreId

@@ -23,7 +23,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Core.Commands
                 Priority = MessagePriority.Low,
                 SourceId = MessageConstants.CoreId,
                 Data = CommandSerializer.Serialize(this),
-                DataType = (uint)MessageIdentificationKeyCore.UserRemoved,
+                DataType = (int)MessageIdentificationKeyCore.UserRemoved,
                 SourceModuleId = MessageConstants.CoreId,
                 TargetId = MessageConstants.TargetBroadcastId,
                 TargetModuleId = MessageConstants.CoreId

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Windows.Core.PeerToPeer.Command.CommandReceiver;
 using Intel.Alrovel.Windows.Core.SingletonHider;
-using BaseCommandReceiver = Intel.Alrovel.Windows.Core.Command.Hub.CommandReceiver.BaseCommandReceiver;
+using BaseCommandReceiver = Intel.Alrovel.Windows.Core.Command.BaseCommandReceiver;
 using Message = Intel.Alrovel.Common.Command.Message;
 using MessageConstants = Intel.Alrovel.Common.Command.MessageConstants;
 using HubCoreRuntimeContext = Intel.Alrovel.Windows.Core.Context.Hub.HubCoreRuntimeContext;

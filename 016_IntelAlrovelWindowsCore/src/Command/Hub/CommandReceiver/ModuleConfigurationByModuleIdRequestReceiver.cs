@@ -2,7 +2,6 @@ using System;
 using Intel.Alrovel.Common.Command;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using System.Linq;
-using Intel.Alrovel.Common.Module.Configuration;
 using Intel.Alrovel.Windows.Core.SingletonHider;
 
 namespace Intel.Alrovel.Windows.Core.Command.Hub.CommandReceiver

@@ -1,5 +1,4 @@
 using Intel.Alrovel.Common.Command;
-using Intel.Alrovel.Common.Module.Configuration;
 using Intel.Alrovel.Windows.Core.Command.Core.Commands;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using System.Linq;

@@ -33,7 +33,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Hub.CommandReceiver
             unlocked.TargetId = messageReceived.SourceId;
             HubCoreRuntimeContext.Instance.MessageSender.TrySendMessage(unlocked);
 
-            string className = nameof(TakeOverTokenResponseReceiver);
+            string className = nameof(Client.CommandReceiver.TakeOverTokenResponseReceiver);
             CommandReceived?.Invoke(className, takeOverTokenRequest);
         }
     }

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Intel.Alrovel.Common.Context.Hub;
 using Intel.Alrovel.Common.Module.Background;
-using Intel.Alrovel.Utilities.Extensions;
 
 namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
 {

@@ -4,19 +4,17 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Media;
 using Intel.Alrovel.Common.Command;
-using Intel.Alrovel.Common.Command.Core;
 using Intel.Alrovel.Common.Context.Hub;
 using Intel.Alrovel.Common.Display;
 using Intel.Alrovel.Common.Display.Hub;
 using Intel.Alrovel.Common.Logging;
-using Intel.Alrovel.Common.Manifest;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Common.Module.Background;
 using Intel.Alrovel.Common.Module.Common;
-using Intel.Alrovel.Common.Utilities.Constants;
 using Intel.Alrovel.UiControls.Hub.Display.Background;
-using Intel.Alrovel.Utilities.Extensions;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Extensions;
+using ModuleType = Intel.Alrovel.Common.Module.Common.ModuleType;
 
 namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
 {
@@ -74,7 +72,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
 
             // The manifest and info share the same fixed module id, which is also used as the log
             // source id below.
-            ModuleManifest = new ModuleManifest(){ModuleId = new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A4"),ModuleType = ModuleType.Background};
+            ModuleManifest = new ModuleManifest(){ModuleId = new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A4"),ModuleType = Intel.Alrovel.Server.Manifest.ModuleType.Background};
             ModuleInfo = new ModuleInfo()
             {
                 Id = new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A4"),
@@ -402,31 +400,31 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
                 {
                     switch (coreProperty.Key)
                     {
-                        case CoreBackgroundProperties.Visibility: IsVisible = Convert.ToBoolean(coreProperty.Value);
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Visibility: IsVisible = Convert.ToBoolean(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.InstructionsTitle: InstructionsTitle = coreProperty.Value;
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.InstructionsTitle: InstructionsTitle = coreProperty.Value;
                             break;
-                        case CoreBackgroundProperties.Instructions: Instructions = coreProperty.Value;
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Instructions: Instructions = coreProperty.Value;
                             break;
-                        case CoreBackgroundProperties.InstructionsPin:
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.InstructionsPin:
                             // BrushConverter accepts names like "Red" or hex like "#FF0071C5". A
                             // null value throws here and is caught below.
                             PinColorInstructions = (Brush) converter.ConvertFromString(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.InstructionsColor:
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.InstructionsColor:
                             InstructionsColor = (Brush) converter.ConvertFromString(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.InstructionsFont: InstructionsFont = coreProperty.Value;
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.InstructionsFont: InstructionsFont = coreProperty.Value;
                             break;
-                        case CoreBackgroundProperties.Color:Color = (Brush) converter.ConvertFromString(coreProperty.Value);
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Color:Color = (Brush) converter.ConvertFromString(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.Image: ImageUrl = coreProperty.Value;
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Image: ImageUrl = coreProperty.Value;
                             break;
-                        case CoreBackgroundProperties.Stretch: ImageStretched = Convert.ToBoolean(coreProperty.Value);
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Stretch: ImageStretched = Convert.ToBoolean(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.Clock: ClockVisible = Convert.ToBoolean(coreProperty.Value);
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.Clock: ClockVisible = Convert.ToBoolean(coreProperty.Value);
                             break;
-                        case CoreBackgroundProperties.RoomCapacity:
+                        case Intel.Alrovel.Common.Display.Hub.CoreBackgroundProperties.RoomCapacity:
                             BackgroundParseableTokens[AllowedRoomCapacityToken] = coreProperty.Value;
                             break;
                     }

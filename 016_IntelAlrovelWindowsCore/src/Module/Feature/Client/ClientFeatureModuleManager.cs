@@ -1401,7 +1401,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Feature.Client
             {
                 try
                 {
-                    webBrowser.Navigate(new Uri(holder.Information.HtmlContentOrUrl));
+                    webBrowser.Navigate(new System.Uri(holder.Information.HtmlContentOrUrl));
                 }
                 catch(Exception exception)
                 {

@@ -9,7 +9,7 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
     using Common.Logging;
     using Common.Module.Common;
     using Core;
-    using Core.ModuleConstants;
+    using static Core.ModuleConstants;
     using Protocol;
     using Streamer;
     using System;

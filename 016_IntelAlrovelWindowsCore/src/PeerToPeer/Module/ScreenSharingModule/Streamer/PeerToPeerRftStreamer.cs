@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Intel.Alrovel.Common.Command.Serialize;
 using Intel.Alrovel.Common.Display;
-using Intel.Alrovel.Common.Log;
 using Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule.Protocol;
 
 namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule.Streamer
