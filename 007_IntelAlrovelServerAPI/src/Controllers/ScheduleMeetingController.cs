@@ -8,6 +8,7 @@ using Intel.Alrovel.Server.LogManager;
 using Intel.Alrovel.Server.Model;
 using System.Linq;
 using System.Web.Http;
+using Microsoft.Web.Http;
 
 namespace Intel.Alrovel.Server.API.Controllers
 {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Resources;
 using System.Web.Http;
+using Microsoft.Web.Http;
 
 namespace Intel.Alrovel.Server.API.Controllers
 {

@@ -1,0 +1,7 @@
+namespace Intel.Alrovel.Server.BL.Helpers
+{
+   public interface IHelperMethods
+   {
+      string GetCurrentCultureString();
+   }
+}

@@ -1,0 +1,42 @@
+#!/usr/bin/env bash
+# Starts the server under Mono: builds the host, brings up a MariaDB for it in $ALROVEL_DATA (default
+# ~/.alrovel-server; the first run creates the database and loads 009's schema and seed), loads the procedures,
+# makes this machine's certificate for the host's HTTPS port (makecert + httpcfg), then runs the host.
+# Ports, database and account come from the host's App.config (hostUrl, DBConnection).
+set -euo pipefail
+root="$(cd "$(dirname "$0")/../.." && pwd)"
+data="${ALROVEL_DATA:-$HOME/.alrovel-server}"
+dotnet build "$root/stubs/OwinHost/OwinHost.csproj" -nologo -v q >/dev/null
+bin="$root/stubs/OwinHost/bin/Debug"
+cfg="$bin/OwinHost.exe.config"
+url=$(grep -o 'key="hostUrl" value="[^"]*' "$cfg" | sed 's/.*value="//')
+conn=$(grep -o 'connectionString="[^"]*' "$cfg" | sed 's/connectionString="//')
+get() { echo "$conn" | tr ';' '\n' | sed -n "s/^$1=//p"; }
+sock="$data/mariadb.sock"
+sql() { mariadb --no-defaults -uroot --socket="$sock" "$@"; }
+mkdir -p "$data"
+if [ ! -d "$data/db" ]; then
+  mariadb-install-db --no-defaults --datadir="$data/db" --user="$(whoami)" --auth-root-authentication-method=normal --skip-test-db >/dev/null
+  fresh=1
+fi
+if ! mariadb-admin --no-defaults -uroot --socket="$sock" ping >/dev/null 2>&1; then
+  mariadbd --no-defaults --datadir="$data/db" --socket="$sock" --port="$(get Port)" --bind-address=127.0.0.1 \
+    --user="$(whoami)" --skip-log-bin --log-error="$data/mariadb.log" &
+  for _ in $(seq 100); do mariadb-admin --no-defaults -uroot --socket="$sock" ping >/dev/null 2>&1 && break; sleep 0.2; done
+fi
+if [ -n "${fresh:-}" ]; then
+  db=$(get Database); user=$(get Uid); pwd=$(get Pwd)
+  sql -e "CREATE DATABASE \`$db\`; CREATE USER '$user'@'%' IDENTIFIED BY '$pwd'; GRANT ALL ON \`$db\`.* TO '$user'@'%';"
+  sql "$db" < "$root/009_IntelAlrovelServerDA/sql/01_schema.sql"
+  sql "$db" < "$root/009_IntelAlrovelServerDA/sql/02_seed.sql"
+fi
+sql "$(get Database)" < "$root/009_IntelAlrovelServerDA/sql/03_procedures.sql"
+port=$(echo "$url" | sed -n 's|.*:\([0-9][0-9]*\)/.*|\1|p')
+if [[ "$url" == https* && ! -f "$HOME/.config/.mono/httplistener/$port.cer" ]]; then
+  tmp=$(mktemp -d)
+  makecert -r -n "CN=$(hostname -f)" -sv "$tmp/key.pvk" "$tmp/cert.cer" >/dev/null
+  httpcfg -add -port "$port" -pvk "$tmp/key.pvk" -cert "$tmp/cert.cer" >/dev/null
+  rm -rf "$tmp"
+fi
+export MONO_IOMAP=all
+exec mono "$bin/OwinHost.exe"

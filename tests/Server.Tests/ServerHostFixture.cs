@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Xml.Linq;
+
+namespace Server.Tests
+{
+    /// <summary>
+    /// The server as the README starts it: the host program (stubs/OwinHost) under Mono, copied with its config to a
+    /// temporary folder, serving HTTPS on a free loopback port (certificate through makecert + httpcfg) over a
+    /// throwaway MariaDB.
+    /// </summary>
+    public sealed class ServerHostFixture : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "alrovel-host-" + Guid.NewGuid().ToString("N"));
+        private Process _host;
+        private readonly int _port = MariaDbFixture.FreePort();
+
+        public MariaDbFixture Db { get; } = new MariaDbFixture();
+        public HttpClient Client { get; }
+
+        public ServerHostFixture()
+        {
+            try
+            {
+                Start();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+            Client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = (m, c, ch, e) => true })
+                { BaseAddress = new Uri($"https://127.0.0.1:{_port}/") };
+        }
+
+        private void Start()
+        {
+            var bin = Path.Combine(MariaDbFixture.RepoRoot, "stubs", "OwinHost", "bin", "Debug");
+            Directory.CreateDirectory(_dir);
+            foreach (var file in Directory.GetFiles(bin))
+                File.Copy(file, Path.Combine(_dir, Path.GetFileName(file)));
+            var config = XDocument.Load(Path.Combine(_dir, "OwinHost.exe.config"));
+            config.Descendants("add").Single(e => (string)e.Attribute("key") == "hostUrl").SetAttributeValue("value", $"https://127.0.0.1:{_port}/");
+            config.Descendants("add").Single(e => (string)e.Attribute("name") == "DBConnection").SetAttributeValue("connectionString", Db.ConnectionString);
+            config.Save(Path.Combine(_dir, "OwinHost.exe.config"));
+
+            Run("makecert", $"-r -n CN=localhost -sv {_dir}/key.pvk {_dir}/cert.cer");
+            Run("httpcfg", $"-add -port {_port} -pvk {_dir}/key.pvk -cert {_dir}/cert.cer");
+            var start = new ProcessStartInfo("mono", Path.Combine(_dir, "OwinHost.exe")) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = _dir };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _host = Process.Start(start);
+            var line = _host.StandardOutput.ReadLine();
+            if (line == null || !line.StartsWith("Listening"))
+                throw new InvalidOperationException("The host did not start: " + line);
+            _host.StandardOutput.ReadToEndAsync();
+        }
+
+        private static void Run(string file, string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+            }
+        }
+
+        public void Dispose()
+        {
+            Client?.Dispose();
+            if (_host != null && !_host.HasExited) _host.Kill();
+            Run("httpcfg", $"-del -port {_port}");
+            if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
+            Db.Dispose();
+        }
+    }
+}
