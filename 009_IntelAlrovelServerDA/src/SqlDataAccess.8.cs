@@ -222,17 +222,7 @@ namespace Intel.Alrovel.Server.DA
         #region Roles
         public Role GetRole(string orgId, string roleId, string language)
         {
-            var sp = new StoredProcedure
-            {
-                Name = "usp_role_get_details",
-                Parameters = new List<IDbDataParameter>
-                {
-                    new SqlParameter("org_id", orgId),
-                    new SqlParameter("role_id", roleId),
-                    new SqlParameter("language", language)
-                }
-            };
-            var roles = ExecuteStoredProcedure<Role>(sp);
+            var roles = ExecuteStoredProcedure<Role>(RoleDetailsProcedure(orgId, roleId, language));
             if (roles.Count == 0)
                 return null;
             roles[0].Permissions = GetPermissionsList(orgId, roleId, language);
@@ -241,17 +231,7 @@ namespace Intel.Alrovel.Server.DA
 
         public async Task<Role> GetRoleAsync(string orgId, string roleId, string language)
         {
-            var sp = new StoredProcedure
-            {
-                Name = "usp_role_get_details",
-                Parameters = new List<IDbDataParameter>
-                {
-                    new SqlParameter("org_id", orgId),
-                    new SqlParameter("role_id", roleId),
-                    new SqlParameter("language", language)
-                }
-            };
-            var roles = await ExecuteStoredProcedureAsync<Role>(sp);
+            var roles = await ExecuteStoredProcedureAsync<Role>(RoleDetailsProcedure(orgId, roleId, language));
             if (roles.Count == 0)
                 return null;
             roles[0].Permissions = GetPermissionsList(orgId, roleId, language);
@@ -266,6 +246,20 @@ namespace Intel.Alrovel.Server.DA
         public async Task<PaginatedData<Role>> GetRoleListAsync(string orgId, string language, string orderByColumn = null, bool? ascend = null, string query = null, int? currentPage = null, int? pageSize = null)
         {
             return await ExecutePaginatedStoredProcedureAsync<Role>(RoleListProcedure(orgId, language, orderByColumn, ascend, query, currentPage, pageSize));
+        }
+
+        private static StoredProcedure RoleDetailsProcedure(string orgId, string roleId, string language)
+        {
+            return new StoredProcedure
+            {
+                Name = "usp_role_get_details",
+                Parameters = new List<IDbDataParameter>
+                {
+                    new SqlParameter("org_id", orgId),
+                    new SqlParameter("role_id", roleId),
+                    new SqlParameter("language", language)
+                }
+            };
         }
 
         private static StoredProcedure RoleListProcedure(string orgId, string language, string orderByColumn, bool? ascend, string query, int? currentPage, int? pageSize)
