@@ -5,9 +5,14 @@ namespace Intel.Alrovel.Common.Command
     /// </summary>
     public enum MessagePriority
     {
-        Low,
-        Normal,
-        High,
+        // Each alias is placed so that ToString still gives its member's own name.
+        Notify = Low,
+        Low = 0,
+        Medium = Normal,
+        Normal = 1,
+        Urgent = High,
+        High = 2,
         Core,
+        Critical = Core,
     }
 }

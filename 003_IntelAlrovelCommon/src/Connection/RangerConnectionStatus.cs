@@ -7,6 +7,16 @@ namespace Intel.Alrovel.Common.Connection
     {
         ConnectingToRanger,
         ErrorConnectingToRanger,
-        Connecting
+        Connecting,
+        /// <summary>
+        /// A room was reached; the label shows its id and name.
+        /// </summary>
+        Connected,
+        UserConnecting = Connected,
+        /// <summary>
+        /// Pairing with the room is under way.
+        /// </summary>
+        ReadyToPair,
+        Pairing = ReadyToPair
     }
 }

@@ -8,7 +8,11 @@ namespace Intel.Alrovel.Common.Context
     [Serializable]
     public enum LockStatus
     {
-        Unlocked,
-        Locked
+        // Each alias is placed so that ToString still gives its member's own name.
+        Unlock = Unlocked,
+        Free = Unlocked,
+        Unlocked = 0,
+        Locked,
+        Lock = Locked
     }
 }

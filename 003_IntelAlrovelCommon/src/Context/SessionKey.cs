@@ -9,7 +9,10 @@ namespace Intel.Alrovel.Common.Context
     public enum SessionKey
     {
         LockStatus,
+        Locked = LockStatus,
         ModerationMode,
-        SessionPreviewStatus
+        Moderation = ModerationMode,
+        SessionPreviewStatus,
+        PreviewStatus = SessionPreviewStatus
     }
 }

@@ -8,7 +8,13 @@ namespace Intel.Alrovel.Common.Context
     [Serializable]
     public enum SessionPreviewStatus
     {
-        PreviewNotSupported,
-        PreviewStrictModerationSupported
+        // Each alias is placed so that ToString still gives its member's own name.
+        None = PreviewNotSupported,
+        Off = PreviewNotSupported,
+        Disabled = PreviewNotSupported,
+        PreviewNotSupported = 0,
+        Ready = PreviewStrictModerationSupported,
+        PreviewStrictModerationSupported = 1,
+        OnPreview = PreviewStrictModerationSupported
     }
 }

@@ -6,7 +6,10 @@ namespace Intel.Alrovel.Common.Core
     public enum AlrovelHashAlgorithm
     {
         Sha256,
+        SHA256 = Sha256,
         Sha384,
-        Sha512
+        SHA384 = Sha384,
+        Sha512,
+        SHA512 = Sha512
     }
 }

@@ -8,8 +8,26 @@ namespace Intel.Alrovel.Common.Core
     [Serializable]
     public enum ModerationMode
     {
-        None,
-        FirstToPromote,
-        Strict
+        // Each alias is placed so that ToString still gives its member's own name.
+        Undefined = None,
+        NoModerators = None,
+        None = 0,
+        AnyUserIsModerator = FirstToPromote,
+        Manual = FirstToPromote,
+        AskModerator = FirstToPromote,
+        FirstToPromote = 1, // the first user to ask becomes moderator
+        SpecialUserIsModerator = Strict,
+        HandsDown = Strict,
+        Strict = 2, // only a verified user becomes moderator
+        AskMeetingOwner = Strict,
+        /// <summary>
+        /// Peer-to-peer: a moderator's screen is not shown while a restricted user is in the
+        /// session.
+        /// </summary>
+        meeting,
+        /// <summary>
+        /// Peer-to-peer: a moderator's screen is never shown.
+        /// </summary>
+        interview
     }
 }

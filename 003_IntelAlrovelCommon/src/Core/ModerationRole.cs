@@ -8,8 +8,13 @@ namespace Intel.Alrovel.Common.Core
     [Serializable]
     public enum ModerationRole
     {
-        None,
-        Guest,
+        // Each alias is placed so that ToString still gives its member's own name.
+        Remote = None,
+        None = 0,
+        Attendee = Guest,
+        Guest = 1,
+        Audience = Guest,
+        Restricted = Guest,
         Presenter,
         Moderator
     }

@@ -5,7 +5,11 @@ namespace Intel.Alrovel.Common.Core
     /// </summary>
     public enum PairingMode
     {
-        Enhanced,
-        Legacy
+        Enhanced, // the user's e-mail pairs the device
+        Email = Enhanced,
+        Legacy, // a code pairs the device, as on a kiosk
+        PasscodePairing = Legacy,
+        CheckinKiosk = Legacy,
+        Code = Legacy
     }
 }

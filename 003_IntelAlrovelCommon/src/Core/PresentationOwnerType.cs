@@ -6,7 +6,10 @@ namespace Intel.Alrovel.Common.Core
     public enum PresentationOwnerType
     {
         Unknown = 0,
+        // Each alias is placed so that ToString still gives its member's own name.
+        User = Client,
         Client = 1,
-        Hub
+        Hub,
+        Screen = Hub
     }
 }

@@ -5,9 +5,16 @@ namespace Intel.Alrovel.Common.Core
     /// </summary>
     public enum PrivacyMode
     {
+        // Each alias is placed so that ToString still gives its member's own name.
+        Everything = CollectAndForward,
         CollectAndForward = 0,
+        ThirdPartiesEnabled = CollectAndForward,
+        PrivacyBasic = Collect,
         Collect = 1,
         DoNotCollect = 2,
-        PromptUser = 3
+        Disabled = DoNotCollect,
+        PromptUser = 3,
+        Enabled = PromptUser, // collection follows the user's answer to the privacy statement
+        UserDecision = PromptUser
     }
 }

@@ -9,6 +9,7 @@ namespace Intel.Alrovel.Common.HotKeys
         /// cant register hot key.
         /// </summary>
         Error,
+        InvalidArguements = Error,
         /// <summary>
         /// hot key is reserved by widnows os and cant be used for this hot key.
         /// </summary>
@@ -16,6 +17,14 @@ namespace Intel.Alrovel.Common.HotKeys
         /// <summary>
         /// hot key is reserved by the Intel® Alrovel™ solution software and can not be used.
         /// </summary>
-        HotKeyReserved
+        HotKeyReserved,
+        /// <summary>
+        /// the hot key was already registered for this class; its existing command is returned.
+        /// </summary>
+        AlreadyExists,
+        /// <summary>
+        /// the hot key was registered.
+        /// </summary>
+        Added
     }
 }

@@ -5,8 +5,11 @@ namespace Intel.Alrovel.Common.Kpi
     /// </summary>
     public enum KpiEvent
     {
+        // Each alias is placed so that ToString still gives its member's own name.
         ApplicationLaunch,
+        LauncherStart = ApplicationLaunch,
         ConnectionToHub,
+        Connection = ConnectionToHub,
         PinEntry,
         Presenting,
         PresentingAnApp,
@@ -15,11 +18,15 @@ namespace Intel.Alrovel.Common.Kpi
         PlugExtendedDisplay,
         PresentingStatic,
         PresentingAv,
+        Video = PresentingAv,
         ScheduledMeeting,
         FileTransfer,
-        DownloadAndInstall,
+        File_Transfer = FileTransfer,
+        LauncherVersionDownloaded = DownloadAndInstall,
+        DownloadAndInstall = 12,
         P2PPinReady,
-        P2PConnection,
+        UserConnected = P2PConnection,
+        P2PConnection = 14,
         AnnotationDrewOnClient,
         AnnotationDrewOnHub,
         /// <summary>

@@ -17,5 +17,7 @@ namespace Intel.Alrovel.Common.Kpi
         /// Used to define a generic event without further sub classification of events.
         /// </summary>
         Generic=2,
+        Heartbeat = Generic,
+        Session = Generic,
     }
 }

@@ -17,9 +17,12 @@ namespace Intel.Alrovel.Common.Moderation
         AnnotateLocally = 8,
         SendFiles = 16,
         ReceiveFiles = 32,
+        // Each alias is placed so that ToString still gives its member's own name.
+        DropUser = DisconnectOtherUsers,
         DisconnectOtherUsers = 64,
         UpdateAvatar = 128,
         UpdateUsername = 256,
+        TakeOverPresentation = TakeOver,
         TakeOver = 512,
         LockSession = 1024,
 

@@ -9,7 +9,10 @@ namespace Intel.Alrovel.Common.PlatformCheck
     public enum CpuGeneration
     {
         None = 0x0,
+        // Each alias is placed so that ToString still gives its member's own name.
+        Gen7OrLess = Generation7OrLess,
         Generation7OrLess = 0x1,
+        Gen8OrNewer = Generation8OrGreater,
         Generation8OrGreater = 0x2,
     }
 }

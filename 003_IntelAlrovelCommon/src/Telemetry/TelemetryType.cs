@@ -8,8 +8,13 @@ namespace Intel.Alrovel.Common.Telemetry
         /// <summary>
         /// Matches KpiType's Start, End and Generic, but in a different order.
         /// </summary>
-        General,
+        // Each alias is placed so that ToString still gives its member's own name.
+        Regular = General,
+        General = 0,
+        Single = General,
         Start,
-        Stop
+        Initial = Start,
+        Stop,
+        Final = Stop
     }
 }

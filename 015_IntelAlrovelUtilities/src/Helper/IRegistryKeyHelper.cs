@@ -7,8 +7,23 @@ namespace Intel.Alrovel.Utilities.Helper
     /// </summary>
     public enum RegistryKeyType
     {
+        // Each alias is placed so that ToString still gives its member's own name.
+        HKCU = CurrentUser,
+        CURRENT_USER = CurrentUser,
+        UserRoot = CurrentUser,
         CurrentUser = 0,
-        LocalMachine = 1
+        DefaultRegistry = CurrentUser,
+        ProtocolRegistry = CurrentUser,
+        PersistentRegistry = CurrentUser,
+        LocalMachine = 1,
+        HKEY_LOCAL_MACHINE = LocalMachine,
+        HLKM = LocalMachine,
+        Local = LocalMachine,
+        System = LocalMachine,
+        Software = LocalMachine,
+        Common = LocalMachine, // shared by all users of the machine
+        DWORD = LocalMachine,
+        DWord = LocalMachine
     }
 
     /// <summary>

@@ -6,22 +6,35 @@ namespace Intel.Alrovel.Common.Display.Hub
     /// </summary>
     public enum CoreBackgroundProperties
     {
+        // Each alias is placed so that ToString still gives its member's own name.
         IsBackgroundVisible,
+        Visibility = IsBackgroundVisible,
         BackgroundInstructionsTitle,
-        BackgroundInstructions,
+        InstructionsTitle = BackgroundInstructionsTitle,
+        Instructions = BackgroundInstructions,
+        BackgroundInstructions = 2,
         PinColor,
+        InstructionsPin = PinColor,
         BackgroundInstructionsColor,
+        InstructionsColor = BackgroundInstructionsColor,
         BackgroundInstructionsFont,
+        InstructionsFont = BackgroundInstructionsFont,
         BackgroundColor,
-        BackgroundImageUrl,
+        Color = BackgroundColor,
+        Image = BackgroundImageUrl,
+        BackgroundImageUrl = 7,
         IsBackgroundImageStretched,
+        Stretch = IsBackgroundImageStretched,
         IsBackgroundClockVisible,
+        Clock = IsBackgroundClockVisible,
         /// <summary>
         /// MaxRoomCapacity holds the fixed limit, while the two entries below describe the dynamic
         /// percentage-based limit.
         /// </summary>
-        MaxRoomCapacity, // Background capacity that can be used to override the configured capacity
+        RoomCapacity = MaxRoomCapacity,
+        MaxRoomCapacity = 10, // Background capacity that can be used to override the configured capacity
         RoomCapacityAllowedPercentage, // For dynamic calculation room capacity in using of the Background capacity in new fields for BG: MaxCapacity, %Extra
-        MaxRoomCapacityCalculated // Field for room capacity dynamically calculated from the number of sits (Room Capacity Allowed Percentage)
+        MaxRoomCapacityCalculated, // Field for room capacity dynamically calculated from the number of sits (Room Capacity Allowed Percentage)
+        RoomCapacityAllowed = MaxRoomCapacityCalculated
     }
 }

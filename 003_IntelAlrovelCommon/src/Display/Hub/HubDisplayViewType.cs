@@ -10,12 +10,20 @@ namespace Intel.Alrovel.Common.Display.Hub
         /// number means.
         /// </summary>
         BackgroundView,
+        FullScreen = BackgroundView,
         AuthView,
         StatusView,
         PresentationView,
+        Captured = PresentationView, // a peer-to-peer screen share
         PresentationRibbonView,
         PartialBackgroundView,
         QuickAccessAppView,
-        QuickAccessAppIconView
+        QuickAccessAppIconView,
+        QuickAccessView = QuickAccessAppIconView,
+        QuickAccessApps = QuickAccessAppIconView,
+        /// <summary>
+        /// The lock screen shown on every display while the session is locked.
+        /// </summary>
+        Lock
     }
 }

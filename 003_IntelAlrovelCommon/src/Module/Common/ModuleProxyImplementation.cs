@@ -6,19 +6,24 @@ namespace Intel.Alrovel.Common.Module.Common
     /// </summary>
     public enum ModuleProxyImplementation
     {
+        // Each alias is placed so that ToString still gives its member's own name.
+        Ipc = ModuleProxyRemote,
         /// <summary>
         /// ModuleProxyRemote is used for proxy modules when a module is loaded into its own host on a separate thread.
         /// </summary>
-        ModuleProxyRemote,
+        ModuleProxyRemote = 0,
+        EntryPoint = ModuleProxyRemote, // set by the module's own host process
 
         /// <summary>
         /// ModuleProxyLocal is used for proxy modules when the module is loaded in a separate application domain.
         /// </summary>
         ModuleProxyLocal,
+        Local = ModuleProxyLocal,
 
         /// <summary>
         /// ProxyLessModules loaded in to the main app domain. For modules without a proxy, this value must be specified.
         /// </summary>
-        ProxyLessModule
+        ProxyLessModule,
+        Proxyless = ProxyLessModule
     }
 }

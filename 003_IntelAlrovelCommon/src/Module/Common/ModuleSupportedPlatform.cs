@@ -14,6 +14,9 @@ namespace Intel.Alrovel.Common.Module.Common
         /// </summary>
         Undefined = 0,
 
+        // Each alias is placed so that ToString still gives its member's own name.
+        Room = Windows, // a hub room device runs Windows
+
         /// <summary>
         /// Windows platform
         /// </summary>
@@ -43,5 +46,10 @@ namespace Intel.Alrovel.Common.Module.Common
         /// Linux platform
         /// </summary>
         Linux = 32,
+
+        /// <summary>
+        /// Every platform above
+        /// </summary>
+        All = Windows | Mac | Ios | Android | Chrome | Linux,
     }
 }

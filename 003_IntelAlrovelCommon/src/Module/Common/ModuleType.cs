@@ -9,14 +9,17 @@ namespace Intel.Alrovel.Common.Module.Common
         /// The module is a feature
         /// </summary>
         Feature,
+        DotNet = Feature, // a feature module built as a .NET assembly
         /// <summary>
         /// The module is a background
         /// </summary>
         Background,
+        // Each alias is placed so that ToString still gives its member's own name.
+        Authentication = Credentials,
         /// <summary>
         /// The module is a credentials
         /// </summary>
-        Credentials,
+        Credentials = 2,
         /// <summary>
         /// The module is a connecion
         /// </summary>
