@@ -12,6 +12,8 @@ namespace Intel.Alrovel.Server.Manifest
         /// Tells whether the module belongs to the client or the hub side.
         /// </summary>
         Client,
-        Hub
+        Hub,
+        // The hub launcher's name for the hub's own modules.
+        Intel = Hub
     }
 }

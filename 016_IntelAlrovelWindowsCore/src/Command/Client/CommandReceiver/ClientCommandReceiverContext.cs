@@ -51,7 +51,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.UserAdded, new UserAddedReceiver());
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.UserInfoChanged, new UserInfoChangedReceiver());
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.UserRemoved, new UserRemovedReceiver());
-            CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.ModuleConfigurationResponse, new ConfigurationResponseReceiver());
+            CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.ConfigurationResponse, new ConfigurationResponseReceiver());
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.ModuleConfigurationByMacResponse, new ModuleConfigurationResponseReceiver());
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.TakeOverTokenResponse, new TakeOverTokenResponseReceiver());
             CommandReceivers.Add(Common.Command.MessageConstants.CoreMessagesIdentifier.ModuleStatusChanged, new ModuleStatusChangedReceiver());
