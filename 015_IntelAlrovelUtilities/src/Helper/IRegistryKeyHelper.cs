@@ -34,6 +34,7 @@ namespace Intel.Alrovel.Utilities.Helper
     {        
         void DeleteSubKey( string keyName,  string subKey,  RegistryKeyType type);
         object GetRegistryValue( string key,  string registryName,  RegistryKeyType type);
+        object GetRegistryValueWithLocalMachine(string keyName, string valueName);
 
         bool SubKeyExists( string subKey,  RegistryKeyType type);
 
