@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using Intel.Resources.Strings;
 
 namespace Intel.Alrovel.UiControls.Common
 {

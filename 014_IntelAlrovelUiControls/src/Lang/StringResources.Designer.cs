@@ -590,6 +590,12 @@ namespace Intel.Alrovel.UiControls.Lang {
             }
         }
         
+        public static string U4_Licensing_insufficient_p2p_available_licenses {
+            get {
+                return ResourceManager.GetString("U4_Licensing_insufficient_p2p_available_licenses", resourceCulture);
+            }
+        }
+        
         public static string U4_LocalNotification_AnotherParticipantHasStoppedYourSharing {
             get {
                 return ResourceManager.GetString("U4_LocalNotification_AnotherParticipantHasStoppedYourSharing", resourceCulture);
@@ -941,6 +947,12 @@ namespace Intel.Alrovel.UiControls.Lang {
         public static string U4_NetworkStatusIndicator_NetworkHealthIsPoor {
             get {
                 return ResourceManager.GetString("U4_NetworkStatusIndicator_NetworkHealthIsPoor", resourceCulture);
+            }
+        }
+        
+        public static string U4_Notification_LocalNotification_DisablePluginForNonModerators {
+            get {
+                return ResourceManager.GetString("U4_Notification_LocalNotification_DisablePluginForNonModerators", resourceCulture);
             }
         }
         
@@ -1724,6 +1736,12 @@ namespace Intel.Alrovel.UiControls.Lang {
             }
         }
         
+        public static string U4_Session_UnableToStartHostedSession {
+            get {
+                return ResourceManager.GetString("U4_Session_UnableToStartHostedSession", resourceCulture);
+            }
+        }
+        
         public static string U4_Settings_About {
             get {
                 return ResourceManager.GetString("U4_Settings_About", resourceCulture);
@@ -2171,6 +2189,48 @@ namespace Intel.Alrovel.UiControls.Lang {
         public static string U4_SilentModeWindow_YouHaveANewVersionAvailable {
             get {
                 return ResourceManager.GetString("U4_SilentModeWindow_YouHaveANewVersionAvailable", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_FailedToPreview {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_FailedToPreview", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_PreviewClientFeaturePreviewing {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_PreviewClientFeaturePreviewing", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_PreviewedUserLeftSession {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_PreviewedUserLeftSession", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_ProcessingPreview {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_ProcessingPreview", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_StartPresentFailed {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_StartPresentFailed", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_StopPresentFailed {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_StopPresentFailed", resourceCulture);
+            }
+        }
+        
+        public static string U4_TeacherFeature_UnableToPreviewContentOf {
+            get {
+                return ResourceManager.GetString("U4_TeacherFeature_UnableToPreviewContentOf", resourceCulture);
             }
         }
         

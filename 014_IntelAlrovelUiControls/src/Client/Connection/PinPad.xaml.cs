@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Intel.Alrovel.Common.Display.Client;
-using Intel.Alrovel.Common.Display.Client.View;
 using Intel.Alrovel.UiControls.Client.Display;
 using Intel.Alrovel.UiControls.Lang;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using Intel.Alrovel.Common.Diagnostics;
 using Intel.Alrovel.UiControls.Client.Display;
 using Intel.Alrovel.UiControls.Lang;
 

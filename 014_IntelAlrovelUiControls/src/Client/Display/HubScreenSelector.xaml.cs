@@ -48,7 +48,7 @@ namespace Intel.Alrovel.UiControls.Client.Display
             if (!success)
             {
                 //Log Error
-                _clientContext.LogManager.LogMessage(new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A2"), Common.Logging.LogLevel.Warning, "HubScreenSelector->UpdateTakeOverToken", "Error updating take over token");
+                _clientContext.LogManager.LogMessage(new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A2"), Intel.Alrovel.Common.Logging.LogLevel.Warning, "HubScreenSelector->UpdateTakeOverToken", "Error updating take over token");
                 return;
             }
             // Must be stored before GenerateCallback, which copies it into the callback args and

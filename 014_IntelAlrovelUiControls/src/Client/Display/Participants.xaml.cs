@@ -11,7 +11,6 @@ using Intel.Alrovel.Common.HotKeys;
 using Intel.Alrovel.Common.HotKeys.Client;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Utilities;
-using Intel.Alrovel.Common.Client.Core;
 
 namespace Intel.Alrovel.UiControls.Client.Display
 {

@@ -228,7 +228,7 @@ namespace Intel.Alrovel.UiControls.Client.Display
         {
             try
             {
-                var settingsLayerGrid = GetWindow(this)?.FindName("SettingsLayer") as Grid;
+                var settingsLayerGrid = Window.GetWindow(this)?.FindName("SettingsLayer") as Grid;
                 if (settingsLayerGrid != null)
                 {
                     settingsLayerGrid.Visibility = Visibility.Collapsed;

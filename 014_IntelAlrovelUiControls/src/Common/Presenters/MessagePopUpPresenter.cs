@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Intel.Resources.Strings;
 using Intel.Alrovel.UiControls.Common.PopUps;
 
 namespace Intel.Alrovel.UiControls.Common.Presenters

@@ -99,7 +99,7 @@ namespace Intel.Alrovel.UiControls.Hub.Display
                 {
                     foreach (Path p in StrokeHolder.Children)
                     {
-                        p.FadeOut(OnFadeOutFinished, alwaysFadeOut: true);
+                        p.FadeOut(OnFadeOutFinished, 5, true);
                     }
                 }
             }));
@@ -181,7 +181,7 @@ namespace Intel.Alrovel.UiControls.Hub.Display
             {
                 foreach (Path p in StrokeHolder.Children)
                 {
-                    p.FadeOut(OnFadeOutFinished, alwaysFadeOut: true);
+                    p.FadeOut(OnFadeOutFinished, 5, true);
                 }
             }
 
@@ -290,7 +290,7 @@ namespace Intel.Alrovel.UiControls.Hub.Display
                 {
                     foreach (Path p in StrokeHolder.Children)
                     {
-                        p.FadeOut(OnFadeOutFinished, alwaysFadeOut: true);
+                        p.FadeOut(OnFadeOutFinished, 5, true);
                     }
                 }
                 lock(_pointsCaptured)

@@ -3,8 +3,8 @@ namespace Intel.Alrovel.UiControls.Hub.Display
     using System;
     using System.Windows.Controls;
     using System.Windows;
-    using Common.Logging;
-    using Common.Display;
+    using Intel.Alrovel.Common.Logging;
+    using Intel.Alrovel.Common.Display;
     using Lang;
 
     /// <summary>

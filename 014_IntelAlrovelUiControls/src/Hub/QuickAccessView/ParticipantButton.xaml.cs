@@ -3,14 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Intel.Alrovel.Common.Diagnostics;
-using Intel.Alrovel.Common.Log;
-using Intel.Alrovel.Common.Settings;
 using Brushes = System.Windows.Media.Brushes;
 using System.Windows.Media.Animation;
 using Intel.Alrovel.UiControls.Lang;
-using Intel.Alrovel.UiControls.Settings;
-using Setting = Intel.Alrovel.Common.Settings.Setting;
 
 namespace Intel.Alrovel.UiControls.Hub.QuickAccessView
 {

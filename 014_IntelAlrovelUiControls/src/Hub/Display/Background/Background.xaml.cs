@@ -2,8 +2,8 @@
 
 namespace Intel.Alrovel.UiControls.Hub.Display.Background
 {
-    using Common.Display;
-    using Common.Logging;
+    using Intel.Alrovel.Common.Display;
+    using Intel.Alrovel.Common.Logging;
     using System;
     using System.Linq;
     using System.Collections.Generic;
