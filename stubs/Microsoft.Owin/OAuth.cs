@@ -72,8 +72,8 @@ namespace Microsoft.Owin.Security
 
         public string Protect(AuthenticationTicket ticket)
         {
-            var plain = new MemoryStream();
-            using (var w = new BinaryWriter(plain))
+            var stream = new MemoryStream();
+            using (var w = new BinaryWriter(stream))
             {
                 w.Write(ticket.Identity.AuthenticationType ?? "");
                 w.Write(ticket.Identity.Claims.Count());
@@ -94,7 +94,8 @@ namespace Microsoft.Owin.Security
             {
                 aes.Key = _encryptionKey;
                 aes.GenerateIV();
-                var body = aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain.ToArray(), 0, (int)plain.Length)).ToArray();
+                var plain = stream.ToArray();
+                var body = aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)).ToArray();
                 return ToBase64Url(body.Concat(hmac.ComputeHash(body)).ToArray());
             }
         }

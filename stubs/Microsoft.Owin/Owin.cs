@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Controllers;
+using System.Web.Http.Dispatcher;
 using System.Web.Http.Routing;
 using Microsoft.Owin;
 using Microsoft.Owin.Cors;
@@ -75,6 +76,9 @@ namespace Owin
         /// <summary>Hands each request to Web API's HttpServer, with the authenticated user as the request's principal.</summary>
         public static IAppBuilder UseWebApi(this IAppBuilder app, HttpConfiguration configuration)
         {
+            // Mono lacks some framework assemblies (System.DirectoryServices.AccountManagement): controller discovery
+            // passes over the types of loaded assemblies that cannot load instead of failing on them.
+            configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(IsControllerType));
             var invoker = new HttpMessageInvoker(new HttpServer(configuration));
             return app.Use(next => async ctx =>
             {
@@ -107,6 +111,19 @@ namespace Owin
                     await response.Content.CopyToAsync(ctx.Response.Body);
                 }
             });
+        }
+
+        private static bool IsControllerType(Type type)
+        {
+            try
+            {
+                return type.IsClass && type.IsVisible && !type.IsAbstract && typeof(IHttpController).IsAssignableFrom(type)
+                       && type.Name.EndsWith("Controller", StringComparison.OrdinalIgnoreCase);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
     }
 }

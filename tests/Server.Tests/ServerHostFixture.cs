@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Xml.Linq;
+using Xunit;
 
 namespace Server.Tests
 {
@@ -12,10 +13,13 @@ namespace Server.Tests
     /// temporary folder, serving HTTPS on a free loopback port (certificate through makecert + httpcfg) over a
     /// throwaway MariaDB.
     /// </summary>
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<ServerHostFixture> { }
+
     public sealed class ServerHostFixture : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "alrovel-host-" + Guid.NewGuid().ToString("N"));
-        private Process _host;
+        private Process _host, _smtp;
         private readonly int _port = MariaDbFixture.FreePort();
 
         public MariaDbFixture Db { get; } = new MariaDbFixture();
@@ -45,7 +49,11 @@ namespace Server.Tests
             var config = XDocument.Load(Path.Combine(_dir, "OwinHost.exe.config"));
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "hostUrl").SetAttributeValue("value", $"https://127.0.0.1:{_port}/");
             config.Descendants("add").Single(e => (string)e.Attribute("name") == "DBConnection").SetAttributeValue("connectionString", Db.ConnectionString);
+            var smtpPort = MariaDbFixture.FreePort();
+            config.Descendants("network").Single().SetAttributeValue("port", smtpPort);
             config.Save(Path.Combine(_dir, "OwinHost.exe.config"));
+            // Debian's python3-aiosmtpd takes the e-mails that the server sends.
+            _smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -c aiosmtpd.handlers.Sink -l 127.0.0.1:{smtpPort}") { UseShellExecute = false });
 
             Run("makecert", $"-r -n CN=localhost -sv {_dir}/key.pvk {_dir}/cert.cer");
             Run("httpcfg", $"-add -port {_port} -pvk {_dir}/key.pvk -cert {_dir}/cert.cer");
@@ -71,6 +79,7 @@ namespace Server.Tests
         {
             Client?.Dispose();
             if (_host != null && !_host.HasExited) _host.Kill();
+            if (_smtp != null && !_smtp.HasExited) _smtp.Kill();
             Run("httpcfg", $"-del -port {_port}");
             if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
             Db.Dispose();

@@ -7,7 +7,8 @@ using Xunit;
 namespace Server.Tests
 {
     /// <summary>Step 11: the server starts under its host, routes versioned calls and answers CORS preflights.</summary>
-    public class ServerStartTests : IClassFixture<ServerHostFixture>
+    [Collection("server")]
+    public class ServerStartTests
     {
         private readonly HttpClient _client;
 

@@ -1,21 +1,31 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http.Controllers;
 using System.Web.Http.Filters;
 using Intel.Alrovel.Server.BL.Helpers;
+using Intel.Alrovel.Server.BL.Providers;
+using Intel.Alrovel.Server.DA;
 using Intel.Alrovel.Server.Model;
 
 namespace Intel.Alrovel.Server.BL.AuthFilters
 {
    /// <summary>
-   /// Decides whether a call may reach its action: AuthLevel.None lets everyone through; any other level is refused
-   /// with 401 (Unauthorized).
+   /// Decides whether a call may reach its action. AuthLevel.None lets everyone through. The device levels (Device,
+   /// ComponentToken, ModuleList, ClientOrMod) need the "Token" header of an enabled device of the route's org. Every
+   /// other level needs a signed-in user (bearer token with an "id" claim) of the route's org; Composite also takes a
+   /// device. When modules are named, the user's roles must grant one of them at its level or above. A caller that is
+   /// not known answers 401 (Unauthorized), one without the right 403 (Forbidden).
    /// </summary>
    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
    public class AuthorizationAttribute : AuthorizationFilterAttribute
    {
+      private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.ComponentToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod };
+
       public AuthLevel[] AuthLevels { get; }
       public string[] Modules { get; }
       public PermLevel[] PermissionLevels { get; }
@@ -44,9 +54,50 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
 
       public override Task OnAuthorizationAsync(HttpActionContext actionContext, CancellationToken cancellationToken)
       {
-         if (!AuthLevels.Contains(AuthLevel.None))
-            actionContext.Response = ResponseHelper.CreateResponseWithMessage(actionContext.Request, ApiError.Unauthorized);
+         if (AuthLevels.Contains(AuthLevel.None))
+            return Task.FromResult(0);
+         var request = actionContext.Request;
+         actionContext.ControllerContext.RouteData.Values.TryGetValue("orgId", out var routeOrg);
+         var orgId = routeOrg as string;
+         var error = ApiError.Unauthorized;
+         using (var dataAccess = DataAccessProvider.GetDataAccess())
+         {
+            var user = actionContext.RequestContext.Principal as ClaimsPrincipal;
+            var userId = user?.FindFirst("id")?.Value;
+            var deviceAllowed = AuthLevels.Any(l => DeviceLevels.Contains(l) || l == AuthLevel.Composite);
+            var userAllowed = AuthLevels.Any(l => !DeviceLevels.Contains(l));
+            if (userAllowed && userId != null)
+            {
+               var userOrg = user.FindFirst("orgId")?.Value;
+               if (orgId != null && userOrg != orgId)
+                  error = ApiError.Forbidden;
+               else if (Modules.Length == 0 || HasPermission(dataAccess, orgId ?? userOrg, userId))
+                  return Task.FromResult(0);
+               else
+                  error = ApiError.Forbidden;
+            }
+            else if (deviceAllowed && orgId != null && request.Headers.TryGetValues("Token", out var tokens))
+            {
+               var device = dataAccess.GetDeviceByLongToken(orgId, tokens.First());
+               if (device?.DeviceId != null && device.IsEnabled != false)
+                  return Task.FromResult(0);
+            }
+         }
+         actionContext.Response = ResponseHelper.CreateResponseWithMessage(request, error);
          return Task.FromResult(0);
+      }
+
+      /// <summary>
+      /// Whether one of the user's roles grants one of the modules at (or above) the level named with it.
+      /// </summary>
+      private bool HasPermission(IDataAccess dataAccess, string orgId, string userId)
+      {
+         var required = Modules.Select((module, i) => new Permission(module, i < PermissionLevels.Length ? PermissionLevels[i] : PermLevel.None)).ToList();
+         var language = HelperMethods.GetCurrentCultureString();
+         var granted = new List<Permission>();
+         foreach (var role in dataAccess.GetUserRoles(Guid.Parse(userId)))
+            granted.AddRange(dataAccess.GetPermissionsList(orgId, role.RoleId, language));
+         return granted.Any(permission => permission.CompareList(required));
       }
    }
 }

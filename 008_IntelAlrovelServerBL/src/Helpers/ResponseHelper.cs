@@ -20,10 +20,13 @@ namespace Intel.Alrovel.Server.BL.Helpers
          return request.CreateResponse(HttpStatusCode.OK, new ResponseModel { Code = (short)ApiError.Success, Success = true, Data = data });
       }
 
-      public static HttpResponseMessage CreateResponseWithMessage(HttpRequestMessage request, ApiError message, bool success = false)
+      /// <summary>
+      /// The data is the error's localized message, or additionalData when given.
+      /// </summary>
+      public static HttpResponseMessage CreateResponseWithMessage(HttpRequestMessage request, ApiError message, bool success = false, object additionalData = null)
       {
          return request.CreateResponse(StatusFor(message, success),
-            new ResponseModel { Code = (short)message, Success = success, Data = Localization.ResourceManager.GetString(message.ToString()) });
+            new ResponseModel { Code = (short)message, Success = success, Data = additionalData ?? Localization.ResourceManager.GetString(message.ToString()) });
       }
 
       public static HttpResponseMessage CreateMultipleMessageResponse(HttpRequestMessage request, ApiError message, IEnumerable<IBulkMessage> messageList, bool success)
