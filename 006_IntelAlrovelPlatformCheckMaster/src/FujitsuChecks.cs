@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Intel.Alrovel.Common.PlatformCheck;
 
 namespace Intel.Alrovel.PlatformCheck.Master
 {

@@ -3,6 +3,7 @@ namespace Intel.Alrovel.PlatformCheck.Master
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
+    using Common.PlatformCheck;
     using Windows.Core.Context;
     using Windows.Core.SmBios;
     using Windows.Core.VproAndPlatformCheck;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Intel.Alrovel.Common.PlatformCheck;
 using Intel.Alrovel.Windows.Core.VproAndPlatformCheck;
 
 namespace Intel.Alrovel.PlatformCheck.Master

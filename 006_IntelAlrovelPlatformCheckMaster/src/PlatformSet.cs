@@ -1,4 +1,4 @@
-using Intel.Alrovel.Common.System;
+using Intel.Alrovel.Common.PlatformCheck;
 using System;
 using System.Collections.Generic;
 
