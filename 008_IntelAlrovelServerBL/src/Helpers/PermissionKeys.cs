@@ -1,0 +1,21 @@
+namespace Intel.Alrovel.Server.BL.Helpers
+{
+   // The module keys that AuthorizationAttribute checks: the permission table's permission_key_name.
+
+   public static class APIPermissions
+   {
+      public const string DeviceManagement = "DeviceManagement";
+      public const string ServerManagement = "ServerManagement";
+   }
+
+   public static class PermEntity
+   {
+      public const string DeviceManagement = "DeviceManagement";
+      public const string ServerManagement = "ServerManagement";
+   }
+
+   public static class ManagementType
+   {
+      public const string DeviceManagement = "DeviceManagement";
+   }
+}
