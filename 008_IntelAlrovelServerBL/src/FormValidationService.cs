@@ -1,3 +1,5 @@
+using System;
+using System.Net.Mail;
 using Intel.Alrovel.Server.DA;
 
 namespace Intel.Alrovel.Server.BL
@@ -9,6 +11,21 @@ namespace Intel.Alrovel.Server.BL
       public FormValidationService(IDataAccess dataAccess)
       {
          _dataAccess = dataAccess;
+      }
+
+      /// <summary>
+      /// Whether the text is one plain e-mail address.
+      /// </summary>
+      public bool ValidateEmail(string email)
+      {
+         try
+         {
+            return !string.IsNullOrWhiteSpace(email) && new MailAddress(email).Address == email;
+         }
+         catch (FormatException)
+         {
+            return false;
+         }
       }
    }
 }

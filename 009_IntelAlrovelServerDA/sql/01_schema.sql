@@ -291,6 +291,7 @@ CREATE TABLE logging (
   logging_id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   org_id VARCHAR(36) NULL,
   device_id VARCHAR(36) NULL,
+  fqdn VARCHAR(256) NULL,
   timestamp BIGINT NOT NULL,
   level VARCHAR(32) NULL,
   source VARCHAR(256) NULL,

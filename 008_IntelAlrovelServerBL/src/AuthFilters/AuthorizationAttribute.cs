@@ -16,7 +16,7 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
 {
    /// <summary>
    /// Decides whether a call may reach its action. AuthLevel.None lets everyone through. The device levels (Device,
-   /// ComponentToken, ModuleList, ClientOrMod) need the "Token" header of an enabled device of the route's org. Every
+   /// ComponentToken, ModuleList, ClientOrMod, Partner) need the "Token" header of an enabled device of the route's org. Every
    /// other level needs a signed-in user (bearer token with an "id" claim) of the route's org; Composite also takes a
    /// device. When modules are named, the user's roles must grant one of them at its level or above. A caller that is
    /// not known answers 401 (Unauthorized), one without the right 403 (Forbidden).
@@ -24,7 +24,7 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
    public class AuthorizationAttribute : AuthorizationFilterAttribute
    {
-      private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.ComponentToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod };
+      private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.ComponentToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod, AuthLevel.Partner };
 
       public AuthLevel[] AuthLevels { get; }
       public string[] Modules { get; }

@@ -5,6 +5,19 @@ namespace Intel.Alrovel.Server.BL.Utils
 {
    public class SecureIdentifier
    {
+      public static SecureIdentifier Instance { get; } = new SecureIdentifier();
+
+      /// <summary>
+      /// A device's long token: 32 bytes of the cryptographic random generator, base64url without padding.
+      /// </summary>
+      public string CreateToken()
+      {
+         var bytes = new byte[32];
+         using (var rng = RandomNumberGenerator.Create())
+            rng.GetBytes(bytes);
+         return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+      }
+
       /// <summary>
       /// A random (version 4) GUID whose bytes come from the cryptographic random generator.
       /// </summary>

@@ -1,0 +1,34 @@
+using Intel.Alrovel.Server.BL.Utils;
+using Intel.Alrovel.Server.DA;
+using Intel.Alrovel.Server.Model;
+
+namespace Intel.Alrovel.Server.BL
+{
+   /// <summary>
+   /// Pairing of a hub by the short code that the hub shows on its screens: the admin enters the code, and the hub
+   /// is registered under it with a new long token, which the hub then collects with its code.
+   /// </summary>
+   public class HubPairingTokensService
+   {
+      private readonly IDataAccess _dataAccess;
+      private readonly SecureIdentifier _secureIdentifier;
+
+      public HubPairingTokensService(IDataAccess dataAccess, SecureIdentifier secureIdentifier)
+      {
+         _dataAccess = dataAccess;
+         _secureIdentifier = secureIdentifier;
+      }
+
+      /// <summary>
+      /// Registers the hub of the short code; a code that already waits for its hub is refused.
+      /// </summary>
+      public VerifiedHubModel VerifyShortCode(string orgId, string shortCode)
+      {
+         shortCode = shortCode.Replace(" ", string.Empty);
+         if (_dataAccess.GetUnpairedDeviceByShortCode(new Device { OrgId = orgId, ShortCode = shortCode }).DeviceId != null)
+            throw new ApiException(ApiError.AlreadyValidatedShortCode);
+         var hub = _dataAccess.InsertHubDevice(new Device { OrgId = orgId, ShortCode = shortCode, LongToken = _secureIdentifier.CreateToken() });
+         return new VerifiedHubModel { IsPaired = hub.DeviceId != null };
+      }
+   }
+}
