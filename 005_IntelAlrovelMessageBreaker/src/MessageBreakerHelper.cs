@@ -78,10 +78,6 @@ namespace Intel.Alrovel.MessageBreaker
             {
                 messageArrived = true;
                 messsage = message;
-                if (_allQueueElements.ContainsKey(message.SourceId))
-                {
-                    _allQueueElements[message.SourceId].ClearQueue();
-                }
             }
 
             if (messageArrived)

@@ -15,9 +15,10 @@ namespace Intel.Alrovel.Windows.Core.Utils
     public interface IX509Certificate2Helper
     {
         /// <summary>
-        /// Certificate hash string computed with the given algorithm.
+        /// Certificate hash string computed with the given algorithm, SHA256 (the hash the hub
+        /// stores as CertificateHash) when none is given.
         /// </summary>
-        string GetAlrovelCertHashString(AlrovelHashAlgorithm algorithm);
+        string GetAlrovelCertHashString(AlrovelHashAlgorithm algorithm = AlrovelHashAlgorithm.SHA256);
         AlrovelHashAlgorithm GetAlrovelCertSignatureAlgorithm();
     }
 }

@@ -62,6 +62,11 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module
         void SendAnnotations(Guid userId, Stroke annotation);
 
         /// <summary>
+        /// Current frame of a presentation, null when no streamer has that id
+        /// </summary>
+        byte[] GetScreenShot(Guid displayViewId);
+
+        /// <summary>
         /// Disable annotations for this module
         /// </summary>
         void StopModules();
