@@ -18,7 +18,7 @@ using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.Registry;
 using Intel.Alrovel.Windows.Core.Uri;
 using Intel.Alrovel.Windows.Core.Utils;
-using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Logging;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.Kpi;
 using Microsoft.Win32;
 namespace Intel.Alrovel.HubLauncher

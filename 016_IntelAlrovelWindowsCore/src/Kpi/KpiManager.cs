@@ -12,6 +12,7 @@ using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
 using Intel.Alrovel.Windows.Core.Registry;
+using Intel.Alrovel.Utilities.Helper;
 
 namespace Intel.Alrovel.Windows.Core.Kpi
 {

@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Common.Logging;
-using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Kpi;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry;
@@ -58,6 +57,29 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
         /// </summary>
         private const int BusyTimeOutOnSecs = 1;
 
+        private static readonly object InstanceSync = new object();
+        private static SqLitePlugin _instance;
+
+        /// <summary>
+        /// The database of this process, in the temp folder; hub and client keep separate files.
+        /// </summary>
+        public static string DatabaseFileName => $"Alrovel{ApplicationIdentifier.GetApplicationType()}.db";
+
+        /// <summary>
+        /// The store that this process's logging, telemetry and KPI managers share.
+        /// </summary>
+        public static SqLitePlugin Instance
+        {
+            get
+            {
+                lock (InstanceSync)
+                {
+                    return _instance ?? (_instance = new SqLitePlugin(new SystemIoWrapper(), new SqliteConnectionWrapperProvider(),
+                               DatabaseFileName, CoreRuntimeContextAdapterProvider.ForCurrentApplication()));
+                }
+            }
+        }
+
         /// <summary>
         /// Initializes a new instance of the <see cref="SqLitePlugin" /> class.
         /// </summary>
@@ -78,7 +100,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
             // The database always lives in the user's temp folder. If the file exists it is
             // reopened, otherwise it is created with the base schema; either way CheckDataBase
             // runs next to add the later columns.
-            var filePath = _systemIoWrapper.PathGetTempPath() + "\\" + sqLiteSqLiteDatabaseFileName;
+            var filePath = System.IO.Path.Combine(_systemIoWrapper.PathGetTempPath(), sqLiteSqLiteDatabaseFileName);
             _sqliteConnectionWrapper = _systemIoWrapper.FileExists(filePath) ? OpenDatabase() : CreateDatabase();
             // Must run after the connection is assigned, because every step in CheckDataBase goes
             // through _sqliteConnectionWrapper. A freshly created file lacks Module, OrgId,
@@ -94,7 +116,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
         /// <returns></returns>
         private ISqliteConnectionWrapper CreateDatabase()
         {
-            var filePath = _systemIoWrapper.PathGetTempPath() + "\\" + _sqLiteDatabaseFileName;
+            var filePath = System.IO.Path.Combine(_systemIoWrapper.PathGetTempPath(), _sqLiteDatabaseFileName);
             _sqliteConnectionWrapperProvider.CreateFile(filePath);
             // Creates the empty file first, then opens it and lays down the base tables. OrgId,
             // Module, DeviceId and Guid are left out here and added by CheckDataBase.
@@ -132,7 +154,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
         /// <returns></returns>
         private ISqliteConnectionWrapper OpenDatabase()
         {
-            var filePath = _systemIoWrapper.PathGetTempPath() + "\\" + _sqLiteDatabaseFileName;
+            var filePath = System.IO.Path.Combine(_systemIoWrapper.PathGetTempPath(), _sqLiteDatabaseFileName);
 
             var sqliteConnectionWrapper = _sqliteConnectionWrapperProvider.CreateSqliteConnectionWrapper($"Data Source={filePath};Version=3;");
             // Opening is serialized across all instances through the static lock. The create path

@@ -1,7 +1,5 @@
 using System;
 using Intel.Alrovel.Common.Context.Client;
-using Intel.Alrovel.Common.Context.Client.State;
-using Intel.Alrovel.Common.Context.Common;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry;

@@ -1,7 +1,5 @@
 using System;
-using Intel.Alrovel.Common.Context.Common;
 using Intel.Alrovel.Common.Context.Hub;
-using Intel.Alrovel.Common.Context.Hub.State;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry;

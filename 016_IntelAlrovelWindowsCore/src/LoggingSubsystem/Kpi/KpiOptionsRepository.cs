@@ -1,4 +1,4 @@
-using Intel.Alrovel.Windows.Core.Registry;
+using Intel.Alrovel.Utilities.Helper;
 using System;
 
 namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Kpi

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
 {
     /// <summary>
@@ -8,11 +10,11 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
         /// <summary>
         /// Hub folder name.
         /// </summary>
-        public const string HubFolderName = @"AlrovelRangerLogCache\Hub";
+        public static readonly string HubFolderName = Path.Combine("AlrovelRangerLogCache", "Hub");
 
         /// <summary>
         /// Client folder name.
         /// </summary>
-        public const string ClientFolderName = @"AlrovelRangerLogCache\Client";
+        public static readonly string ClientFolderName = Path.Combine("AlrovelRangerLogCache", "Client");
     }
 }

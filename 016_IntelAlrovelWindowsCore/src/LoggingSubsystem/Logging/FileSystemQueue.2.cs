@@ -40,13 +40,11 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
             var folder = cacheFolderName;
 
             var temp = _systemIoWrapper.PathGetTempPath();
-            // The temp path is expected to end with a separator, since none is added before the
-            // folder name.
-            _pathToStoreFiles = temp + folder + @"\";
+            _pathToStoreFiles = Path.Combine(temp, folder);
             OrgIdChanged += OnOrgIdChanged;
             // Folder for records of the unknown organisation, e.g.
             // temp\AlrovelLog\00000000-0000-0000-0000-000000000000\.
-            _defaultLogPath = $@"{_pathToStoreFiles}{Guid.Empty}\";
+            _defaultLogPath = Path.Combine(_pathToStoreFiles, Guid.Empty.ToString());
             if (flushTempDirectory)
             {
                 // If the unknown-organisation folder could not be removed, later moves out of it
@@ -72,7 +70,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
             }
         }
 
-        private string PathToStoreFilesWithOrgId => $@"{_pathToStoreFiles}{OrgId}\";
+        private string PathToStoreFilesWithOrgId => Path.Combine(_pathToStoreFiles, OrgId.ToString());
 
         /// <exception cref="ArgumentNullException"/>
         public void Enqueue(T logEntryEntity)
@@ -87,7 +85,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
             // this file is written.
             SetOrgId();
             // Same Id gives the same file name, so a repeated entity overwrites its earlier file.
-            var fullPathToFile = $@"{PathToStoreFilesWithOrgId}\{logEntryEntity.Id}.{FileExtension}";
+            var fullPathToFile = Path.Combine(PathToStoreFilesWithOrgId, $"{logEntryEntity.Id}.{FileExtension}");
             _safeFileOperations.WriteAllTextToFile(fullPathToFile, json);
         }
 
@@ -156,7 +154,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
                     var filesToMove = GetFilesFromPath(_defaultLogPath);
                     foreach (var filePath in filesToMove)
                     {
-                        var fileName = $"{defaultLogFilesPath}{_systemIoWrapper.PathGetFileName(filePath)}";
+                        var fileName = Path.Combine(defaultLogFilesPath, _systemIoWrapper.PathGetFileName(filePath));
                         _safeFileOperations.MoveFile(filePath, fileName, 10);
                     }
                 }

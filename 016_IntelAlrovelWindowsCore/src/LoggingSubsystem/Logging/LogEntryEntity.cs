@@ -10,8 +10,6 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
     /// </summary>
     public class LogEntryEntity : Entity
     {
-        public Guid Id { get; }
-
         public LogLevel Severity { get; }
 
         public string Source { get; }

@@ -14,6 +14,25 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
         private readonly IModuleLoggingManager _baseLoggingManager;
         private readonly DebugView _view;
         private readonly Guid _coreModuleId;
+        private static readonly object Sync = new object();
+        private static ILoggingManager _instance;
+
+        /// <summary>
+        /// The host logger of this process: its core module id over the process's logging
+        /// pipeline.
+        /// </summary>
+        public static ILoggingManager Instance
+        {
+            get
+            {
+                lock (Sync)
+                {
+                    return _instance ?? (_instance = new LoggingManager(
+                               CoreRuntimeContextAdapterProvider.ForCurrentApplication().GetCoreModuleId(),
+                               LoggingPipeline.Current.ModuleLoggingManager));
+                }
+            }
+        }
 
         public LoggingManager(Guid coreModuleId, IModuleLoggingManager baseLoggingManager)
         {

@@ -11,9 +11,9 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging
     /// </summary>
     public class RangerCacheRepo : IRepository<LogEntryEntity>
     {
-        private readonly IFileSystemQueue _cache;
+        private readonly IFileSystemQueue<LogEntryEntity> _cache;
 
-        public RangerCacheRepo(IFileSystemQueue logEntryEntities)
+        public RangerCacheRepo(IFileSystemQueue<LogEntryEntity> logEntryEntities)
         {
             _cache = logEntryEntities ?? throw new ArgumentNullException(nameof(logEntryEntities));
         }

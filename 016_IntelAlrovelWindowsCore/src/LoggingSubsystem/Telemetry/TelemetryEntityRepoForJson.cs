@@ -66,7 +66,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
             }
         }
 
-        public void UpdateTelemetryEntityEndTimeStamp(TelemetryEvent telemetryEvent, Guid userId, Guid sessionId, DateTime endTimestamp)
+        public bool UpdateTelemetryEntityEndTimeStamp(TelemetryEvent telemetryEvent, Guid userId, Guid sessionId, DateTime endTimestamp)
         {
             var updated = new List<TelemetryEntity>();
 
@@ -86,6 +86,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
             }
             // Written outside the lock so slow repository writes do not block other cache updates.
             Write(updated);
+            return updated.Count > 0;
         }
 
         public void Write(TelemetryEntity entity)

@@ -23,7 +23,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
             // An empty OrgId is stored as an empty string, not as the all-zero Guid text.
             string orgId = entity.OrgId == Guid.Empty ? string.Empty : entity.OrgId.ToString();            
             UploadStatus uploadStatus = UploadStatus.NotUploaded;
-            // Only the start timestamp is written; the end time is filled in later through
+            // The row is inserted open (end = start); an entity that already has its end time,
+            // such as a session marker, is closed at once, others later through
             // UpdateTelemetryEntityEndTimeStamp. New rows always start as NotUploaded.
             _sqLitePluginForTelemetryManager.InsertInto(
                 entity.SessionId,
@@ -34,6 +35,10 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
                 uploadStatus,
                 entity.UserId,
                 orgId);
+            if (entity.EndTimeStamp != entity.StartTimeStamp)
+            {
+                UpdateTelemetryEntityEndTimeStamp(entity.TelemetryEvent, entity.UserId, entity.SessionId, entity.EndTimeStamp);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Intel.Alrovel.Common.Kpi;
+using Intel.Alrovel.Common.Logging;
+using Intel.Alrovel.Common.Telemetry;
+using Intel.Alrovel.Utilities.Wrappers;
+using Intel.Alrovel.Windows.Core.Connection.Ranger;
+using Intel.Alrovel.Windows.Core.Context.Client;
+using Intel.Alrovel.Windows.Core.Kpi;
+using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
+using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Core.Tests
+{
+    public class LoggingTelemetryTests : IDisposable
+    {
+        private static readonly Guid ModuleId = new Guid("A0A0A0A0-A0A0-A0A0-A0A0-A0A0A0A0A0A1");
+        private readonly string _temp = Path.Combine(Path.GetTempPath(), "CoreTests" + Guid.NewGuid().ToString("N"));
+        private readonly TempIo _io;
+
+        public LoggingTelemetryTests()
+        {
+            Directory.CreateDirectory(_temp);
+            _io = new TempIo(_temp);
+        }
+
+        public void Dispose() => Directory.Delete(_temp, true);
+
+        /// <summary>The temp folder of the process, moved to the test's own folder.</summary>
+        private class TempIo : SystemIoWrapper
+        {
+            private readonly string _path;
+            public TempIo(string path) { _path = path; }
+            public override string PathGetTempPath() => _path;
+        }
+
+        /// <summary>The server: records what is sent, or fails every send (logs throw, telemetry answers false).</summary>
+        private class Ranger : RealProxy
+        {
+            public readonly List<string> Sent = new List<string>();
+            public bool Fail;
+            public Ranger() : base(typeof(IRangerService)) { }
+            public IRangerService Service => (IRangerService)GetTransparentProxy();
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var telemetry = call.MethodName == nameof(IRangerService.SendTelemetryJson);
+                if (Fail && !telemetry) return new ReturnMessage(new System.Net.WebException("offline"), call);
+                if (!Fail) Sent.Add((string)call.Args[0]);
+                return new ReturnMessage(telemetry ? (object)!Fail : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private class Adapter : ICoreRuntimeContextAdapter
+        {
+            public readonly Guid Session = Guid.NewGuid();
+            public bool DoesUserAcceptPrivacyStatement() => true;
+            public DeviceType GetDeviceType() => DeviceType.Client;
+            public Guid GetCurrentSessionId() => Session;
+            public Guid GetUserId() => new Guid("11111111-2222-3333-4444-555555555555");
+            public string GetDeviceName() => "room";
+            public Guid GetCoreModuleId() => ModuleId;
+            public Guid GetOrganizationId() => new Guid("66666666-7777-8888-9999-000000000000");
+            public Version GetAlrovelVersion() => new Version(3, 1);
+        }
+
+        private class Log : ILoggingManager
+        {
+            public void LogMessage(LogLevel severity, string source, string message, DateTime timestamp) { }
+            public void LogMessage(LogLevel severity, string source, string message) { }
+            public void LogException(string source, string message, Exception ex) => throw ex;
+        }
+
+        private static List<string[]> Rows(SqLitePlugin store, string table, params string[] columns)
+        {
+            var sql = $"SELECT {string.Join(", ", columns)} FROM {table}";
+            var reader = store.CreateSqlCommandWrapper(sql, new List<KeyValuePair<string, object>>()).ExecuteReaderWrapper();
+            var rows = new List<string[]>();
+            while (reader.Read())
+            {
+                rows.Add(columns.Select(c => reader[c]?.ToString()).ToArray());
+            }
+            return rows;
+        }
+
+        private SqLitePlugin Store(ICoreRuntimeContextAdapter adapter) =>
+            new SqLitePlugin(_io, new SqliteConnectionWrapperProvider(), "test.db", adapter);
+
+        [Fact]
+        public void ModuleLogEntryIsStoredInSqliteTheJsonLogTheTextLogAndTheUploadCache()
+        {
+            var adapter = new NullCoreRuntimeContextAdapter();
+            var store = Store(adapter);
+            using (var pipeline = new LoggingPipeline(_io, store, adapter, () => null))
+            {
+                pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Error, "Disk", "disk full");
+                pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Debug, "Disk", "checked");
+            }
+
+            var rows = Rows(store, "Logging ORDER BY Severity", "Severity", "Source", "Message", "Module", "Status");
+            Assert.Equal(new[] { "2", "Disk", "disk full", ModuleId.ToString(), "1" }, rows[0]);
+            Assert.Equal("checked", rows[1][2]);
+
+            var logFolder = Path.Combine(_temp, "AlrovelLog");
+            var jsonLines = File.ReadAllLines(Path.Combine(logFolder, DateTime.Now.ToString("yyyyMMdd") + "_log.txt")).Select(JObject.Parse).ToList();
+            Assert.Equal(new[] { "checked", "disk full" }, jsonLines.Select(j => (string)j["Message"]).OrderBy(m => m));
+
+            // The text log keeps Info and above; the upload cache keeps errors and warnings.
+            var text = File.ReadAllText(Path.Combine(logFolder, "Logging.txt"));
+            Assert.Contains("[Disk] disk full", text);
+            Assert.DoesNotContain("checked", text);
+            var cached = Directory.GetFiles(Path.Combine(_temp, "AlrovelRangerLogCache", "Client", Guid.Empty.ToString()), "*.json");
+            Assert.Equal("disk full", (string)JObject.Parse(File.ReadAllText(cached.Single()))["Message"]);
+        }
+
+        [Fact]
+        public void CachedLogsAreSentInOneBatchAndKeptOnlyWhileTheSendFails()
+        {
+            var adapter = new NullCoreRuntimeContextAdapter();
+            var ranger = new Ranger { Fail = true };
+            using (var pipeline = new LoggingPipeline(_io, Store(adapter), adapter, () => null))
+            {
+                pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Warning, "Net", "slow link");
+                pipeline.ModuleLoggingManager.LogException(ModuleId, "Net", "send", new IOException("reset"));
+
+                pipeline.RangerUploader.UploadLogs(ranger.Service);
+                ranger.Fail = false;
+                pipeline.RangerUploader.UploadLogs(ranger.Service);
+                pipeline.RangerUploader.UploadLogs(ranger.Service);
+            }
+
+            var logs = (JArray)JObject.Parse(ranger.Sent.Single())["Logs"];
+            Assert.Equal(new[] { 2, 3 }, logs.Select(l => (int)l["Severity"]).OrderBy(s => s));
+            Assert.All(logs, l => Assert.Equal("Log Entry", (string)l["Event"]));
+            Assert.Contains(logs, l => ((string)l["Message"]).Contains("EXCEPTION: send - reset"));
+        }
+
+        [Fact]
+        public void SessionTelemetryIsStoredThenSentAndMarkedUploadedWhenTheServerAccepts()
+        {
+            var adapter = new Adapter();
+            var store = Store(adapter);
+            var ranger = new Ranger();
+            var context = new ClientCoreRuntimeContext { RangerService = ranger.Service };
+            var telemetry = new TelemetryManager(new TelemetryRangerPlugin(store, context), adapter, new Log(), new TelemetryEntityRepositoryForSqlite(store));
+
+            telemetry.StartSession(this, EventArgs.Empty);
+            telemetry.LogTelemetryEvent(ModuleId, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("Step", "Open") });
+            Assert.Equal(new[] { "Step", "Open", "1" }, Rows(store, "Metadata", "Key", "Value", "Status").Single());
+
+            ranger.Fail = true;
+            telemetry.EndSession(this, EventArgs.Empty);
+            Assert.DoesNotContain(Rows(store, "Telemetry", "Status"), r => r[0] == "2");
+
+            ranger.Fail = false;
+            telemetry.EndSession(this, EventArgs.Empty);
+            var events = (JArray)JObject.Parse(ranger.Sent.Single())["Events"];
+            var pluginDefined = events.Single(e => (int)e["Id"] == (int)TelemetryEvent.PluginDefined);
+            Assert.Equal(new[] { "Step", "Open" }, new[] { (string)pluginDefined["Metadata"][0]["Key"], (string)pluginDefined["Metadata"][0]["Value"] });
+            Assert.All(Rows(store, $"Telemetry WHERE EventId = {(int)TelemetryEvent.PluginDefined}", "Status"), r => Assert.Equal("2", r[0]));
+            Assert.All(Rows(store, "Metadata", "Status"), r => Assert.Equal("2", r[0]));
+        }
+
+        [Fact]
+        public void KpiEventsOfALaunchAreStoredUnderOneGuidWhenKpiIsEnabled()
+        {
+            const string key = @"SOFTWARE\Intel\Intel Alrovel";
+            using (var settings = Registry.CurrentUser.CreateSubKey(key))
+            {
+                settings.SetValue("EnableKpi", "1");
+                settings.SetValue("KpiServer", "http://localhost/kpi");
+            }
+            try
+            {
+                KpiManager.Instance.LogEvent(KpiEvent.ApplicationLaunch, KpiType.Start);
+                KpiManager.Instance.LogEvent(KpiEvent.ApplicationLaunch, KpiType.End);
+            }
+            finally
+            {
+                using (var settings = Registry.CurrentUser.OpenSubKey(key, true))
+                {
+                    settings.DeleteValue("EnableKpi");
+                    settings.DeleteValue("KpiServer");
+                }
+            }
+
+            var guid = SqLitePlugin.Instance.GetLatestAppLaunchStart();
+            var launch = $"Kpi WHERE EventId = 'ApplicationLaunch' AND Guid = '{guid}' AND EventType = ";
+            var starts = Rows(SqLitePlugin.Instance, launch + "'Start'", "Guid").Count;
+            var ends = Rows(SqLitePlugin.Instance, launch + "'End'", "Guid").Count;
+            File.Delete(Path.Combine(Path.GetTempPath(), SqLitePlugin.DatabaseFileName));
+            Assert.NotEqual(Guid.Empty, guid);
+            Assert.Equal(new[] { 1, 1 }, new[] { starts, ends });
+        }
+    }
+}
