@@ -84,7 +84,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
             {
                 // Falls back to the WPF application dispatcher when StartPluginLoader was not
                 // used.
-                if (_dispatcher == null) _dispatcher = Application.Current.Dispatcher;
+                if (_dispatcher == null) _dispatcher = ApplicationDispatcher();
 
                 _dispatcher.ShutdownStarted += _dispatcher_ShutdownStarted;
 
@@ -141,6 +141,9 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
         {
         }
 
+
+        // Apart from LoadModule, so that LoadModule compiles where WPF's Application is absent (Mono).
+        private static Dispatcher ApplicationDispatcher() => Application.Current.Dispatcher;
 
         private void RegisterObject()
         {
