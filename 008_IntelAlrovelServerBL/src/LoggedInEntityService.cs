@@ -12,9 +12,9 @@ namespace Intel.Alrovel.Server.BL
    /// </summary>
    public class LoggedInEntityService
    {
-      private readonly IDataAccess _dataAccess;
+      private readonly IData _dataAccess;
 
-      public LoggedInEntityService(IDataAccess dataAccess)
+      public LoggedInEntityService(IData dataAccess)
       {
          _dataAccess = dataAccess;
       }

@@ -30,7 +30,10 @@ if [ -n "${fresh:-}" ]; then
   sql "$db" < "$root/009_IntelAlrovelServerDA/sql/01_schema.sql"
   sql "$db" < "$root/009_IntelAlrovelServerDA/sql/02_seed.sql"
 fi
-sql "$(get Database)" < "$root/009_IntelAlrovelServerDA/sql/03_procedures.sql"
+# The procedures (03_procedures.sql and the files after it, which load again over an existing database).
+for f in "$root"/009_IntelAlrovelServerDA/sql/*.sql; do
+  case "$(basename "$f")" in 01_*|02_*) ;; *) sql "$(get Database)" < "$f" ;; esac
+done
 port=$(echo "$url" | sed -n 's|.*:\([0-9][0-9]*\)/.*|\1|p')
 if [[ "$url" == https* && ! -f "$HOME/.config/.mono/httplistener/$port.cer" ]]; then
   tmp=$(mktemp -d)

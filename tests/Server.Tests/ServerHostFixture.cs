@@ -24,6 +24,8 @@ namespace Server.Tests
 
         public MariaDbFixture Db { get; } = new MariaDbFixture();
         public HttpClient Client { get; }
+        /// <summary>The maildir (new/ holds one file per message) of the e-mails that the server sent.</summary>
+        public string MailDir => Path.Combine(_dir, "mail");
 
         public ServerHostFixture()
         {
@@ -52,8 +54,8 @@ namespace Server.Tests
             var smtpPort = MariaDbFixture.FreePort();
             config.Descendants("network").Single().SetAttributeValue("port", smtpPort);
             config.Save(Path.Combine(_dir, "OwinHost.exe.config"));
-            // Debian's python3-aiosmtpd takes the e-mails that the server sends.
-            _smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -c aiosmtpd.handlers.Sink -l 127.0.0.1:{smtpPort}") { UseShellExecute = false });
+            // Debian's python3-aiosmtpd takes the e-mails that the server sends, into MailDir.
+            _smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -l 127.0.0.1:{smtpPort} -c aiosmtpd.handlers.Mailbox {MailDir}") { UseShellExecute = false });
 
             Run("makecert", $"-r -n CN=localhost -sv {_dir}/key.pvk {_dir}/cert.cer");
             Run("httpcfg", $"-add -port {_port} -pvk {_dir}/key.pvk -cert {_dir}/cert.cer");

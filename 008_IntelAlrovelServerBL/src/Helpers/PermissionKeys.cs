@@ -18,4 +18,17 @@ namespace Intel.Alrovel.Server.BL.Helpers
    {
       public const string DeviceManagement = "DeviceManagement";
    }
+
+   /// <summary>
+   /// Controllers name these keys APIConstants.Roles.*, a class, beside the namespace BL.Models.BLConstants.APIConstants
+   /// (HubType) that they import.
+   /// </summary>
+   public static class APIConstants
+   {
+      public static class Roles
+      {
+         public const string DevicePairingManagement = "DevicePairingManagement";
+         public const string ServerManagement = "ServerManagement";
+      }
+   }
 }
