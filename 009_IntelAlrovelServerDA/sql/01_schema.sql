@@ -144,7 +144,8 @@ CREATE TABLE version (
   org_id VARCHAR(36) NOT NULL,
   version_name VARCHAR(256) NOT NULL,
   is_hub TINYINT NOT NULL DEFAULT 0,
-  last_update_datetime BIGINT NULL
+  last_update_datetime BIGINT NULL,
+  UNIQUE KEY (org_id, version_name)
 );
 
 CREATE TABLE version_module (
@@ -188,11 +189,12 @@ CREATE TABLE strings (
   PRIMARY KEY (owner_id, string_type, language, string_index)
 );
 
+-- data_type_id is a byte, as the configuration lists read it.
 CREATE TABLE module_property (
   property_id VARCHAR(36) NOT NULL PRIMARY KEY,
   module_id VARCHAR(36) NOT NULL,
   property_key_name VARCHAR(256) NOT NULL,
-  data_type_id INT NOT NULL DEFAULT 0,
+  data_type_id TINYINT UNSIGNED NOT NULL DEFAULT 0,
   property_default_value TEXT NULL,
   property_regex VARCHAR(1024) NULL,
   property_allow_empty TINYINT(1) NOT NULL DEFAULT 1,

@@ -10,7 +10,7 @@ namespace Intel.Alrovel.Server.BL.Helpers
 
       HttpResponseMessage CreateMultipleMessageResponse(HttpRequestMessage request, ApiError message, IEnumerable<IBulkMessage> messageList, bool success);
 
-      HttpResponseMessage CreateResponseWithMessage(HttpRequestMessage request, ApiError message, bool success);
+      HttpResponseMessage CreateResponseWithMessage(HttpRequestMessage request, ApiError message, bool success = false);
 
       HttpResponseMessage CreateSuccessfulResponse(HttpRequestMessage request, object data);
    }
