@@ -33,7 +33,26 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
         ServerConnectionError,
 
         /// <summary>   Hub version to be compared is missing. </summary>
-        ErrorDownloadHubVersion
+        ErrorDownloadHubVersion,
 
+        // The results the hub launcher's screens tell apart (PairCodeWindow.SetErrorResult); the
+        // launcher's other names are aliases of the one whose screen carries their meaning.
+        PrivateKeyMissing,
+        KeyNotFound = PrivateKeyMissing,
+        HubMissingCacheVersion,
+        NoInstallerPackagesFound = HubMissingCacheVersion,
+        InvalidRequest = HubMissingCacheVersion,
+        BadRequest,
+        FailedToConnectToRangerServer,
+        CommunicationError = FailedToConnectToRangerServer,
+        ServerCommunicationError = FailedToConnectToRangerServer,
+        ConnectionTimeout = FailedToConnectToRangerServer,
+        UnableToDownloadHubVersion,
+        ErrorDownloadingPackage = UnableToDownloadHubVersion,
+        AlrovelInternalIssue,
+        // Pairing failures: InternalError's screen is titled "Pairing failed".
+        TokenInvalid = InternalError,
+        Error5xx = InternalError,
+        HubNotPaired = InternalError
     }
 }

@@ -67,5 +67,19 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
         /// <summary>   Hub paired to a cloud with expired subscription (hosted only) </summary>
         [Description("Subscription has expired")]
         SubscriptionExpired,
+
+        // The launchers' names (PairingManager); the first ones are aliases of the members above.
+        Successful = TokenValid,
+        InvalidToken = TokenInValid,
+        HubWaitingForCode = TokenNotVerified,
+        NoResponse = Null,
+        ExceededSeatLimit = SubscriptionManagementMaximumActivationLimitCapReached,
+        LicenseExpired = SubscriptionExpired,
+        UnknownError = SubscriptionExpired + 1,
+        HubValidationFailed,
+        ServiceNotAvailable,
+        WaitingForServices,
+        TokenExpired,
+        HubRevoked,
     }
 }

@@ -18,6 +18,15 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
         LoadingView,
 
         /// <summary>   Shows none window (no window change) </summary>
-        None
+        None,
+
+        // The hub launcher's names for the same views.
+        PairCode = PairCodeView,
+        PinCode = PairCodeView,
+        DownloadingManifest = DownloadingManifestView,
+        DownloadPackage = DownloadingManifestView,
+        Error = ErrorView,
+        Loading = LoadingView,
+        Empty = None
     }
 }
