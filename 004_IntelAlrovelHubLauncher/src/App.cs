@@ -12,6 +12,7 @@ using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.HubLauncher.Core;
 using Intel.Alrovel.UiControls.Common.PopUps;
+using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context;
 using Intel.Alrovel.Windows.Core.Context.Hub;
@@ -91,6 +92,8 @@ namespace Intel.Alrovel.HubLauncher
         // launcher exits.
         ReloadDeviceInfo();
         var main = new MainWindow();
+        // Platform and vPro checks, then the pairing and version managers that StartLauncher uses.
+        _launcherRunningContext.Initialize(_hubCoreRuntimeContext);
         StartLauncher();
       }
       catch (Exception ex)
@@ -283,8 +286,8 @@ namespace Intel.Alrovel.HubLauncher
 
     private bool ValidateHttpsUri(string uri)
     {
-      Uri uriResult;
-      return Uri.TryCreate(uri, UriKind.Absolute, out uriResult) && uriResult.Scheme == Uri.UriSchemeHttps;
+      System.Uri uriResult;
+      return System.Uri.TryCreate(uri, UriKind.Absolute, out uriResult) && uriResult.Scheme == System.Uri.UriSchemeHttps;
     }
 
     /// <summary>
@@ -368,6 +371,12 @@ namespace Intel.Alrovel.HubLauncher
       _hubCoreRuntimeContext.KpiManager = KpiManager.Instance;
       var version = Assembly.GetEntryAssembly()?.GetName().Version;
       _hubCoreRuntimeContext.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Hub Launcher Version: {version}");
+      // The hub device info, the ranger service and the server configuration's polling timer take
+      // these from the context.
+      _hubCoreRuntimeContext.RegistryKeyHelper = new RegistryHelper();
+      _hubCoreRuntimeContext.DpapiHelper = new DpapiHelper();
+      _hubCoreRuntimeContext.DnsRecordHelper = new DnsRecordHelper(_hubCoreRuntimeContext.LogManager);
+      _hubCoreRuntimeContext.TimerHelperFactory = new TimerHelperFactory();
 
       _hubCoreRuntimeContext.DeviceInfo = new HubDeviceInfo(_hubCoreRuntimeContext);
       // With no current connection, the first one stored in the registry is used.
@@ -453,7 +462,7 @@ namespace Intel.Alrovel.HubLauncher
     {
       // This runs on a thread-pool task, so on success StartLauncher is marshalled back to the UI
       // dispatcher.
-      if (serverReconnect.RetryConnectToServer(Intel.Alrovel.Windows.Core.Context.Hub.HubCoreRuntimeContext.Instance.RangerService, 1800000, 10000))
+      if (serverReconnect.RetryConnectToServerWithTimeout(Intel.Alrovel.Windows.Core.Context.Hub.HubCoreRuntimeContext.Instance.RangerService, 1800000, 10000))
       {
         Dispatcher?.BeginInvoke((Action)StartLauncher);
       }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.Manifest;
-using Intel.Alrovel.Windows.Core.Manifest.Serialize;
+using Intel.Alrovel.Server.Manifest;
 
 namespace Intel.Alrovel.HubLauncher.Core
 {

@@ -99,7 +99,7 @@ namespace Intel.Alrovel.HubLauncher.Core
             // If the platform and vPro managers fail to launch, the process exits with code -1 and
             // no pairing or version manager is created.
             if (!VproAndPlatformManagersLauncher.LaunchManagers(
-                out var platformCheckManager, out var vproCheckManager, coreRuntimeContext, "", true, checkVpro))
+                out var platformCheckManager, out var vproCheckManager, coreRuntimeContext, "", true, !checkVpro))
             {
                 Environment.Exit(-1);
             }

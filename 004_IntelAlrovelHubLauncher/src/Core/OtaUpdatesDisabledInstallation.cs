@@ -6,12 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
-using Intel.Alrovel.Common.Manifest;
-using Intel.Alrovel.HubLauncher.Contexts;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.Manifest;
-using Intel.Alrovel.Windows.Core.Manifest.Serialize;
 using Intel.Alrovel.Windows.Core.Utils;
 using Newtonsoft.Json;
 
@@ -52,7 +50,7 @@ namespace Intel.Alrovel.HubLauncher.Core
 
                 // Validate Signature
                 string thumbprint;
-                ICollection<string> expectedCertificates = new Collection<string>() { Sha2CertificateName, Sha2CertificateNameQ42018};
+                Collection<string> expectedCertificates = new Collection<string>() { Sha2CertificateName, Sha2CertificateNameQ42018};
                 // The executable runs only if it is signed with one of the two listed certificate
                 // thumbprints; otherwise it is logged and not started.
                 if(!SignatureValidation.IsCertificateValid(coreBinariesPath, expectedCertificates, out thumbprint))

@@ -266,7 +266,7 @@ namespace Intel.Alrovel.HubLauncher.Core
 
                 // The download is asynchronous, so the rest of the core install continues in
                 // Client_DownloadCoreCompleted.
-                client.DownloadDataAsync(new Uri(url));
+                client.DownloadDataAsync(new System.Uri(url));
             }
 
             // The core entry is removed as soon as its download starts, leaving only modules for
@@ -420,7 +420,7 @@ namespace Intel.Alrovel.HubLauncher.Core
 
                 client.QueryString["ModuleId"] = module.ManifestId;
 
-                client.DownloadDataAsync(new Uri(url));
+                client.DownloadDataAsync(new System.Uri(url));
             }
         }
 

@@ -18,7 +18,7 @@ namespace Intel.Alrovel.HubLauncher.LauncherUI
         public void OpenSystemTrayMenu()
         {
             _taskTray = new NotifyIcon();
-            StreamResourceInfo icon = Application.GetResourceStream(new Uri("pack://application:,,,/;component/Images/logo.ico"));
+            StreamResourceInfo icon = Application.GetResourceStream(new System.Uri("pack://application:,,,/Images/logo.ico"));
             if (icon != null)
             {
                 // The stream is disposed after the Icon is created from it.

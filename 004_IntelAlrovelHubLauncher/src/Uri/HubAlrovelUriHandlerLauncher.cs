@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Intel.Alrovel.HubLauncher.Core;
+using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context;
 using Intel.Alrovel.Windows.Core.Context.Hub;
@@ -16,6 +17,14 @@ namespace Intel.Alrovel.HubLauncher.Uri
     public class HubAlrovelUriHandlerLauncher : AlrovelUriHandlerLauncher
     {
         private const string OrgSettingsPath = @"SOFTWARE\Intel\Intel Alrovel\Hub";
+
+        /// <summary>
+        /// Logs through the hub context's log manager, which App sets before the launcher context
+        /// creates this handler.
+        /// </summary>
+        public HubAlrovelUriHandlerLauncher() : base(HubCoreRuntimeContext.Instance.LogManager)
+        {
+        }
 
         public override void ProcessAlrovelUriParameters()
         {
@@ -90,7 +99,7 @@ namespace Intel.Alrovel.HubLauncher.Uri
             var otp = Empty;
             var orgGuid = Empty;
 
-            foreach (var key in AlrovelUri.Parameters)
+            foreach (string key in AlrovelUri.Parameters)
             {
                 try
                 {
@@ -207,7 +216,7 @@ namespace Intel.Alrovel.HubLauncher.Uri
                     return;
                 }
 
-                var existingKeyPath = RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + value);
+                var existingKeyPath = RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + value, RegistryKeyType.LocalMachine);
 
                 if (existingKeyPath)
                 {
@@ -226,7 +235,7 @@ namespace Intel.Alrovel.HubLauncher.Uri
         {
             if (!LauncherRunningContext.Instance.IsHubAppRunning)
             {
-                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId);
+                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId, RegistryKeyType.LocalMachine);
 
                 if (!existingKeyPath)
                 {
@@ -255,7 +264,7 @@ namespace Intel.Alrovel.HubLauncher.Uri
         {
             if (!LauncherRunningContext.Instance.IsHubAppRunning)
             {
-                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId);
+                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId, RegistryKeyType.LocalMachine);
 
                 if (!existingKeyPath)
                 {
@@ -284,7 +293,7 @@ namespace Intel.Alrovel.HubLauncher.Uri
         {
             if (!LauncherRunningContext.Instance.IsHubAppRunning)
             {
-                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId);
+                var existingKeyPath = !string.IsNullOrWhiteSpace(OrgId) && RegistryHelper.DoesKeyExist(OrgSettingsPath + @"\" + OrgId, RegistryKeyType.LocalMachine);
 
                 if (!existingKeyPath)
                 {

@@ -90,12 +90,13 @@ namespace Intel.Alrovel.Windows.Core.Registry
         }
 
         /// <summary>
-        /// Only the current user's hive is checked; a key that exists solely under the machine hive
-        /// reports false.
+        /// Only the given hive is checked, the current user's by default; the hub's URI handler,
+        /// which writes under the machine hive, looks there.
         /// </summary>
-        public static bool DoesKeyExist(string keyName)
+        public static bool DoesKeyExist(string keyName, RegistryKeyType type = RegistryKeyType.CurrentUser)
         {
-            var parameters = new RegistryWrapperPathKeyParameters(RegistryHive.CurrentUser, RegistryView.Default, keyName);
+            var registryHive = type == RegistryKeyType.LocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser;
+            var parameters = new RegistryWrapperPathKeyParameters(registryHive, RegistryView.Default, keyName);
             return _registryWrapper.DoesKeyExist(parameters);
         }
 
@@ -129,12 +130,21 @@ namespace Intel.Alrovel.Windows.Core.Registry
             _registryWrapper.SetValue(parameters, value, kind);
         }
 
-        public void SaveRegistry(string keyName, string valueName, object value, RegistryKeyType type, RegistryValueKind kind)
+        void IRegistryKeyHelper.SaveRegistry(string keyName, string valueName, object value, RegistryKeyType type, RegistryValueKind kind)
         {
             SaveRegistryStatic(keyName, valueName, value, type, kind);
         }
 
-        public static void DeleteValue(string keyName, string valueName, RegistryKeyType type)
+        /// <summary>
+        /// The static form the launchers call; without a hive and kind it writes a string under
+        /// the current user.
+        /// </summary>
+        public static void SaveRegistry(string keyName, string valueName, object value, RegistryKeyType type = RegistryKeyType.DefaultRegistry, RegistryValueKind kind = RegistryValueKind.String)
+        {
+            SaveRegistryStatic(keyName, valueName, value, type, kind);
+        }
+
+        public static void DeleteValue(string keyName, string valueName, RegistryKeyType type = RegistryKeyType.DefaultRegistry)
         {
             var registryHive = type == RegistryKeyType.LocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser;
             var parameters = new RegistryWrapperPathKeyValueParameters(registryHive, RegistryView.Default, keyName, valueName);

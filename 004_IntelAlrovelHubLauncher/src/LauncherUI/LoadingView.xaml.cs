@@ -1,0 +1,10 @@
+namespace Intel.Alrovel.HubLauncher.LauncherUI
+{
+    public partial class LoadingView
+    {
+        public LoadingView()
+        {
+            InitializeComponent();
+        }
+    }
+}
