@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Intel.Alrovel.Server.BL.Utils;
 using Intel.Alrovel.Server.DA;
 using Intel.Alrovel.Server.Model;
@@ -29,6 +30,30 @@ namespace Intel.Alrovel.Server.BL
             throw new ApiException(ApiError.AlreadyValidatedShortCode);
          var hub = _dataAccess.InsertHubDevice(new Device { OrgId = orgId, ShortCode = shortCode, LongToken = _secureIdentifier.CreateToken() });
          return new VerifiedHubModel { IsPaired = hub.DeviceId != null };
+      }
+
+      /// <summary>
+      /// The hub's poll with the code it shows: "Inactive" until an administrator has entered the code; then the hub
+      /// is paired under its FQDN and friendly name and gets its long token ("Active").
+      /// </summary>
+      public Dictionary<string, string> CollectShortCode(string orgId, string shortCode, string fqdn, string friendlyName)
+      {
+         var hub = _dataAccess.SetDevicePairingInfo(new Device { OrgId = orgId, ShortCode = shortCode.Replace(" ", string.Empty), Fqdn = fqdn, FriendlyName = friendlyName });
+         return hub.DeviceId == null
+            ? new Dictionary<string, string> { { "tokenStatus", "Inactive" } }
+            : new Dictionary<string, string> { { "tokenStatus", "Active" }, { "longToken", hub.LongToken } };
+      }
+
+      /// <summary>
+      /// The status of a hub's long token: "Active" (paired), "Inactive" (its code not collected yet) or "Disabled"
+      /// (by an administrator).
+      /// </summary>
+      public Dictionary<string, string> GetTokenStatus(string orgId, string longToken)
+      {
+         var hub = _dataAccess.GetDeviceByLongToken(orgId, longToken);
+         if (hub.DeviceId == null)
+            throw new ApiException(ApiError.DeviceLongTokenDoesNotExist);
+         return new Dictionary<string, string> { { "tokenStatus", hub.IsEnabled == false ? "Disabled" : hub.IsPaired == 1 ? "Active" : "Inactive" } };
       }
    }
 }

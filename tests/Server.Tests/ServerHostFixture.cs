@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
 using System.Xml.Linq;
 using Xunit;
 
@@ -20,6 +21,7 @@ namespace Server.Tests
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "alrovel-host-" + Guid.NewGuid().ToString("N"));
         private Process _host, _smtp;
+        private X509Certificate2 _certificate;
         private readonly int _port = MariaDbFixture.FreePort();
 
         public MariaDbFixture Db { get; } = new MariaDbFixture();
@@ -57,8 +59,12 @@ namespace Server.Tests
             // Debian's python3-aiosmtpd takes the e-mails that the server sends, into MailDir.
             _smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -l 127.0.0.1:{smtpPort} -c aiosmtpd.handlers.Mailbox {MailDir}") { UseShellExecute = false });
 
-            Run("makecert", $"-r -n CN=localhost -sv {_dir}/key.pvk {_dir}/cert.cer");
+            Run("makecert", $"-r -n CN=127.0.0.1 -sv {_dir}/key.pvk {_dir}/cert.cer");
             Run("httpcfg", $"-add -port {_port} -pvk {_dir}/key.pvk -cert {_dir}/cert.cer");
+            // The clients of 016 check the server's certificate (SslCertificateValidator): this user's Mono trusts it.
+            _certificate = new X509Certificate2(Path.Combine(_dir, "cert.cer"));
+            File.WriteAllText(Path.Combine(_dir, "cert.pem"), "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(_certificate.RawData) + "\n-----END CERTIFICATE-----\n");
+            Run("cert-sync", $"--quiet --user {_dir}/cert.pem");
             var start = new ProcessStartInfo("mono", Path.Combine(_dir, "OwinHost.exe")) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = _dir };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             _host = Process.Start(start);
@@ -83,6 +89,19 @@ namespace Server.Tests
             if (_host != null && !_host.HasExited) _host.Kill();
             if (_smtp != null && !_smtp.HasExited) _smtp.Kill();
             Run("httpcfg", $"-del -port {_port}");
+            if (_certificate != null)
+            {
+                // cert-sync's two stores: the legacy one, and BTLS's files named by subject hash.
+                using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    store.Remove(_certificate);
+                }
+                var trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
+                foreach (var file in Directory.Exists(trust) ? Directory.GetFiles(trust) : new string[0])
+                    if (new X509Certificate2(file).Thumbprint == _certificate.Thumbprint)
+                        File.Delete(file);
+            }
             if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
             Db.Dispose();
         }

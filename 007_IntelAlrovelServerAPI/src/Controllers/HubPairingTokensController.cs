@@ -144,5 +144,92 @@ namespace Intel.Alrovel.Server.API.Controllers
                 _logger.LogTrans(entry, Request, RequestContext, body);
             }
         }
+
+        /// <summary>
+        /// The hub's poll with the short code it shows (body "shortCode", "fqdn", "friendlyName"): tokenStatus
+        /// "Inactive" until an administrator has entered the code, then "Active" with the hub's longToken.
+        /// </summary>
+        [HttpPut]
+        [Route("{version:apiVersion}/{orgId}/hub-pairing-tokens/short-code")]
+        [Authorization(authLevel: AuthLevel.Anonymous)]
+        public object ShortCodePut(string orgId, [FromBody] Dictionary<string, string> body)
+        {
+            LogEntry entry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.Anonymous);
+
+            try
+            {
+                var bodyMap = new Dictionary<string, string>(body ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
+                bodyMap.TryGetValue("shortCode", out var shortCode);
+                bodyMap.TryGetValue("fqdn", out var fqdn);
+                bodyMap.TryGetValue("friendlyName", out var friendlyName);
+                if (string.IsNullOrWhiteSpace(shortCode) || string.IsNullOrWhiteSpace(fqdn))
+                {
+                    throw new ApiException(ApiError.MissingParameter);
+                }
+
+                if (!HelperMethods.ValidateOrgId(_dataAccess, orgId))
+                {
+                    throw new ApiException(ApiError.WrongOrgId);
+                }
+
+                if (!BLConstants.HelpersConstants.ShortCodeRegex.IsMatch(shortCode.Replace(" ", string.Empty)))
+                {
+                    throw new ApiException(ApiError.DevicePairingTokenInvalid);
+                }
+
+                var hubPairingTokensService = new HubPairingTokensService(_dataAccess, SecureIdentifier.Instance);
+                return ResponseHelper.CreateSuccessfulResponse(Request, hubPairingTokensService.CollectShortCode(orgId, shortCode, fqdn, string.IsNullOrWhiteSpace(friendlyName) ? fqdn : friendlyName));
+            }
+            catch (ApiException e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, e.Error, false);
+            }
+            catch (Exception e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, ApiError.Internal, false);
+            }
+            finally
+            {
+                _logger.LogTrans(entry, Request, RequestContext, body);
+            }
+        }
+
+        /// <summary>
+        /// The status of a hub's long token: tokenStatus "Active", "Inactive" or "Disabled".
+        /// </summary>
+        [HttpGet]
+        [Route("{version:apiVersion}/{orgId}/hub-pairing-tokens/{longToken}")]
+        [Authorization(authLevel: AuthLevel.Anonymous)]
+        public object Get(string orgId, string longToken)
+        {
+            LogEntry entry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.Anonymous);
+
+            try
+            {
+                if (!HelperMethods.ValidateOrgId(_dataAccess, orgId))
+                {
+                    throw new ApiException(ApiError.WrongOrgId);
+                }
+
+                var hubPairingTokensService = new HubPairingTokensService(_dataAccess, SecureIdentifier.Instance);
+                return ResponseHelper.CreateSuccessfulResponse(Request, hubPairingTokensService.GetTokenStatus(orgId, longToken));
+            }
+            catch (ApiException e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, e.Error, false);
+            }
+            catch (Exception e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, ApiError.Internal, false);
+            }
+            finally
+            {
+                _logger.LogTrans(entry, Request, RequestContext, "");
+            }
+        }
     }
 }

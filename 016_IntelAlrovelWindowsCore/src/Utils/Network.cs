@@ -86,10 +86,15 @@ namespace Intel.Alrovel.Windows.Core.Utils
             return GetCurrentIpAddress();
         }
 
+        string INetwork.GetLocalhostFqdn()
+        {
+            return GetLocalhostFqdn();
+        }
+
         /// <summary>
         /// Returns the Full Qualified Domain Nme (FQDN) of the host
         /// </summary>
-        public string GetLocalhostFqdn()
+        public static string GetLocalhostFqdn()
         {
             IPGlobalProperties properties = IPGlobalProperties.GetIPGlobalProperties();
 

@@ -12,6 +12,19 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
     /// </summary>
     public class HubDeviceInfo : DeviceInfoBase, IHubDeviceInfo
     {
+        /// <summary>
+        /// Uses the context's logger and its registry, DPAPI and DNS helpers.
+        /// </summary>
+        public HubDeviceInfo(ICoreRuntimeContext context)
+            : this(context, context.LogManager, context.RegistryKeyHelper, context.DpapiHelper, context.DnsRecordHelper)
+        {
+        }
+
+        public HubDeviceInfo(ICoreRuntimeContext context, Guid orgId)
+            : this(context, orgId, context.LogManager, context.RegistryKeyHelper, context.DpapiHelper, context.DnsRecordHelper)
+        {
+        }
+
         public HubDeviceInfo(
             ICoreRuntimeContext context,
             ILoggingManager loggingManager,

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.RegularExpressions;
+using Intel.Alrovel.Common.Core;
+using Intel.Alrovel.Common.Logging;
+using Intel.Alrovel.Utilities.Helper;
+using Intel.Alrovel.Utilities.Wrappers;
+using Intel.Alrovel.Windows.Core.Connection.Ranger;
+using Intel.Alrovel.Windows.Core.Context.Client;
+using Intel.Alrovel.Windows.Core.Context.Hub;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
+using Intel.Alrovel.Windows.Core.Registry;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Server.Tests
+{
+    /// <summary>
+    /// Step 17: the hub's and the client's connection to the server (016 WindowsRangerService over RangerHelper, with
+    /// SslCertificateValidator checking the host's certificate, which the fixture makes Mono trust) against the host.
+    /// </summary>
+    [Collection("server")]
+    public class RangerTests
+    {
+        private const string Org = "439a3faa-6a04-45a3-8207-a73f43ffef0c";
+        private readonly ServerHostFixture _server;
+
+        public RangerTests(ServerHostFixture server) { _server = server; }
+
+        private class Log : ILoggingManager
+        {
+            public void LogMessage(LogLevel severity, string source, string message, DateTime timestamp) { }
+            public void LogMessage(LogLevel severity, string source, string message) { }
+            public void LogException(string source, string message, Exception ex) { }
+        }
+
+        private string Url => _server.Client.BaseAddress + "1.0";
+
+        /// <summary>The hub's way (004): the context with its helpers, the service made from the org and the URL.</summary>
+        private IRangerService Hub()
+        {
+            var hub = HubCoreRuntimeContext.Instance;
+            hub.LogManager = new Log();
+            hub.RegistryKeyHelper = new RegistryHelper();
+            hub.TimerHelperFactory = new TimerHelperFactory();
+            return hub.RangerService = new WindowsRangerService(hub, Org, Url);
+        }
+
+        private string Admin(HttpMethod method, string path, object body = null)
+        {
+            var token = JObject.Parse(_server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
+                { ["grant_type"] = "password", ["username"] = "admin@alrovel.local", ["password"] = "Alrovel#Admin1" })).Result.Content.ReadAsStringAsync().Result)["access_token"];
+            var request = new HttpRequestMessage(method, $"1.0/{Org}/{path}");
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)token);
+            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            return _server.Client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        [Fact]
+        public void TheHubLoadsItsServerConfiguration()
+        {
+            Hub();
+            var hub = HubCoreRuntimeContext.Instance;
+
+            Assert.True(hub.LoadServerConfiguration());
+            Assert.Equal((string)JObject.Parse(_server.Client.GetStringAsync($"1.0/{Org}/server-configuration").Result)["Data"]["orgName"], hub.OrgName);
+            Assert.Equal(PrivacyMode.PromptUser, hub.PrivacyMode);
+            Assert.Equal(PairingMode.Enhanced, hub.PairingMode);
+            Assert.True(hub.OtaUpdateEnabled);
+            Assert.True(hub.VerifyPluginsBeforeLoading);
+        }
+
+        [Fact]
+        public void AnOrgThatIsNotThereGivesNoConfiguration()
+        {
+            var hub = HubCoreRuntimeContext.Instance;
+            hub.LogManager = new Log();
+            hub.RegistryKeyHelper = new RegistryHelper();
+
+            Assert.Null(new WindowsRangerService(hub, Guid.NewGuid().ToString(), Url).GetServerConfiguration());
+        }
+
+        [Fact]
+        public void AHubPairsItselfWithAOneTimeTokenOnce()
+        {
+            var ranger = Hub();
+            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+
+            Assert.Equal(AutoPairResult.Success, ranger.AutoPairHub(otp, "hub-otp.corp.local", "hub-otp.corp.local", out var token));
+            Assert.Equal(GetTokenPairingStatusResult.Successful, ranger.GetLongTokenStatus(token));
+            Assert.Equal(AutoPairResult.PairingFailed, ranger.AutoPairHub(otp, "hub-otp2.corp.local", "hub-otp2.corp.local", out var none));
+            Assert.Null(none);
+        }
+
+        [Fact]
+        public void AHubWaitsWithItsShortCodeUntilTheAdministratorEntersIt()
+        {
+            var ranger = Hub();
+
+            Assert.Equal(GetTokenPairingStatusResult.HubWaitingForCode, ranger.GetShortCodeStatus("271828", "hub-code.corp.local", "Room 12", out var early));
+            Admin(HttpMethod.Post, "hub-pairing-tokens", new { ShortPairingToken = "271 828" });
+            Assert.Equal(GetTokenPairingStatusResult.Successful, ranger.GetShortCodeStatus("271828", "hub-code.corp.local", "Room 12", out var token));
+            Assert.Equal(GetTokenPairingStatusResult.HubWaitingForCode, ranger.GetShortCodeStatus("271828", "hub-code.corp.local", "Room 12", out _));
+
+            Assert.Null(early);
+            Assert.Equal(GetTokenPairingStatusResult.Successful, ranger.GetLongTokenStatus(token));
+            Assert.Equal(GetTokenPairingStatusResult.InvalidToken, ranger.GetShortCodeStatus("27182x", "hub-code.corp.local", "Room 12", out _));
+            Assert.Contains("Room 12", Admin(HttpMethod.Get, "devices?deviceType=1&query=hub-code"));
+        }
+
+        [Fact]
+        public void AHubsTokenThatIsDisabledOrUnknownIsRefused()
+        {
+            var ranger = Hub();
+            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+            ranger.AutoPairHub(otp, "hub-off.corp.local", "hub-off.corp.local", out var token);
+            _server.Db.Sql($"UPDATE device SET is_enabled = 0 WHERE long_token = '{token}';", "alrovel");
+
+            Assert.Equal(GetTokenPairingStatusResult.HubRevoked, ranger.GetLongTokenStatus(token));
+            Assert.Equal(GetTokenPairingStatusResult.InvalidToken, ranger.GetLongTokenStatus("no-such-token"));
+        }
+
+        [Fact]
+        public void AClientPairsThroughTheEmailFlowAndItsTokenTurnsActive()
+        {
+            var client = ClientCoreRuntimeContext.Instance;
+            client.LogManager = new Log();
+            client.RegistryKeyHelper = new RegistryHelper();
+            var ranger = new WindowsRangerService(client, new RangerHelper(client.LogManager, new StreamReaderWrapperProvider(), new HttpWebRequestWrapperProvider(), Url, Guid.Parse(Org)));
+
+            var answer = ranger.GetAuthorizationToken(new List<KeyValuePair> { new KeyValuePair("email", "carl@corp.local"), new KeyValuePair("machineName", "PC-CARL") });
+            ranger.AuthorizationToken = (string)answer["Data"]["authorizationToken"];
+            var waiting = ranger.GetAuthorizationTokenStatus();
+            var mail = Directory.GetFiles(Path.Combine(_server.MailDir, "new")).Select(File.ReadAllText).Single(m => m.Contains("carl@corp.local"));
+            _server.Client.PutAsync($"1.0/{Org}/client-pairing-tokens", new StringContent(JsonConvert.SerializeObject(new
+                { authCode = Regex.Match(mail, @"authCode=(\d+)").Groups[1].Value, authToken = ranger.AuthorizationToken }), Encoding.UTF8, "application/json")).Wait();
+            var active = ranger.GetAuthorizationTokenStatus();
+
+            Assert.Equal(200, (int)answer["Code"]);
+            Assert.Equal("Inactive", (string)waiting["Data"]["tokenStatus"]);
+            Assert.Equal("Active", (string)active["Data"]["tokenStatus"]);
+            Assert.Equal(1, (int)ranger.GetAuthorizationToken(new List<KeyValuePair> { new KeyValuePair("email", "carl@corp.local") })["Code"]);
+        }
+
+        [Fact]
+        public void LogsReachTheServerAndARefusedSendThrows()
+        {
+            var ranger = Hub();
+            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+            ranger.AutoPairHub(otp, "hub-log.corp.local", "hub-log.corp.local", out var token);
+            var json = JsonConvert.SerializeObject(new LogJsonObject { Logs = new List<LogJson> { new LogJson { Event = "Log Entry", Severity = 2, Fqdn = "hub-log.corp.local", Source = "Core", TimeStamp = 1700000000002, Message = "projector lost" } } });
+
+            ranger.AuthorizationToken = token;
+            ranger.SendLoggingJson(json);
+            ranger.AuthorizationToken = "no-such-token";
+
+            Assert.Throws<InvalidOperationException>(() => ranger.SendLoggingJson(json));
+            Assert.Contains("projector lost", Admin(HttpMethod.Get, "logs?query=projector"));
+        }
+    }
+}
