@@ -121,9 +121,10 @@ namespace Intel.Alrovel.ClientLauncher.Core
             // present.
             _launcherUiProvider.LauncherUi.UpdateUi(ClientLauncherUiState.Loading);
 
-            // With no stored token, the device must pair first. In email mode, the loaded address
-            // only pre-fills the UI field. In passcode mode, the email screen is shown now and
-            // EmailLoaderOnEmailLoaded may then request the token itself.
+            // With no stored token, the device must pair first. In email mode, the email screen is
+            // shown once the address is loaded, which only pre-fills its field. In passcode mode,
+            // the email screen is shown now and EmailLoaderOnEmailLoaded may then request the
+            // token itself.
             if (string.IsNullOrEmpty(_coreRuntimeContext?.DeviceInfo?.OrgConnectionInfo?.PairingToken))
             {
                 _emailLoader.StartLoadingEmailAsync();
@@ -374,6 +375,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
                 {
                     _launcherUiProvider.LauncherUi.Email = email;
                 }
+                ShowAskEMail();
             }
         }
         private void VersionManagerOnVersionDownloaded(object sender, EventArgs eventArgs)

@@ -16,9 +16,8 @@ using Intel.Alrovel.Common.Notification;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Manifest;
-using Intel.Alrovel.Windows.Core.Manifest.Serialize;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Windows.Core.Registry;
-using Intel.Alrovel.Windows.Core.RangerService;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -151,7 +150,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
                 client.QueryString["ModuleType"] = module.Type.ToString();
                 client.QueryString["ModuleId"] = module.ManifestId;
 
-                client.DownloadDataAsync(new Uri(
+                client.DownloadDataAsync(new System.Uri(
                     $"{ClientCoreRuntimeContext.Instance.RangerService.RangerUrl}/{ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}/{module.ManifestUrl}"));
             }
         }
@@ -190,7 +189,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
                 client.DownloadDataCompleted += Client_DownloadCoreCompleted;
                 client.DownloadProgressChanged += Client_DownloadFilesProgressChanged;
                 client.Headers["token"] = ClientCoreRuntimeContext.Instance.RangerService.AuthorizationToken;
-                client.DownloadDataAsync(new Uri(
+                client.DownloadDataAsync(new System.Uri(
                     $"{ClientCoreRuntimeContext.Instance.RangerService.RangerUrl}/{ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}/{coreManifestJson.ManifestUrl}"));
             }
         }
@@ -884,7 +883,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
                     }
 
                     // Set time for first execution action
-                    ClientCoreRuntimeContext.Instance.KpiManager.LogEvent(KpiEvent.LauncherStart);
+                    ClientCoreRuntimeContext.Instance.KpiManager.LogEvent(KpiEvent.LauncherStart, KpiType.Start);
                 }
                 else
                 {

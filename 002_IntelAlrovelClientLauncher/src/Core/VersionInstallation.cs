@@ -4,7 +4,7 @@ using System.Windows;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Windows.Core.Extensions;
 using Intel.Alrovel.Windows.Core.Manifest;
-using Intel.Alrovel.Windows.Core.Manifest.Serialize;
+using Intel.Alrovel.Server.Manifest;
 using LogLevel = Intel.Alrovel.Common.Logging.LogLevel;
 
 namespace Intel.Alrovel.ClientLauncher.Core

@@ -320,7 +320,7 @@ namespace Intel.Alrovel.ClientLauncher.Uri
             LoadGuestParameters(AlrovelUri.Parameters, out var guestParameterFound);
             if (!guestParameterFound) return;
             var registryKeyType = default(RegistryKeyType);
-            var clientFilePath = RegistryHelper.GetRegistryWithLocalMachinePrecedence(ClientRegistryPath, "LastExePath", ref registryKeyType) as string;
+            var clientFilePath = RegistryHelper.GetRegistryWithLocalMachinePrecedence(ClientRegistryPath, "LastExePath", out registryKeyType) as string;
             try
             {
                 if (string.IsNullOrWhiteSpace(clientFilePath))

@@ -45,6 +45,23 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
 
         /// <summary> A configuration value is missing on server </summary>
         [Description("A configuration value is missing on server")]
-        ConfigMissingServer
+        ConfigMissingServer,
+
+        // The client launcher's names: PairingManager returns some, LauncherRunningContext shows
+        // others; a name whose meaning matches (same error code on screen) is an alias.
+        InvalidResponse = Null,
+        RangerException = Null,
+        OrgIdNotFound = UnknownOrgId,
+        PairingDeviceNotFound = UnknownOrgId,
+        InvalidOrganizationEmail = InvalidEmail,
+        Error = ServiceError,
+        TokenNotValid = ConfigMissingServer + 1,
+        AuthorizationServiceFailure,
+        OrgIsInactive,
+        ExpiredToken,
+        StoredKeyMissing,
+        DefaultException,
+        PairingDeviceTimedOut,
+        MissingRangerRoute
     }
 }
