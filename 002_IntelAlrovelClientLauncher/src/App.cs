@@ -98,8 +98,14 @@ namespace Intel.Alrovel.ClientLauncher
       catch (Exception ex)
       {
         _clientCoreRuntimeContext.LogManager?.LogException(GetType().Name, "At OnStartup", ex);
-        _launcherWindow?.Show();
-        _launcherRunningContext?.ShowContactIt(StringResources.U4_Error_InternalError, $"0x00000 - {StringResources.U4_Error_UnableToSetUpAppPleaseContactYourITDepartment}");
+        if (_launcherWindow == null)
+        {
+          Shutdown(1);
+          return;
+        }
+
+        _launcherWindow.Show();
+        _launcherRunningContext.ShowContactIt(StringResources.U4_Error_InternalError, $"0x00000 - {StringResources.U4_Error_UnableToSetUpAppPleaseContactYourITDepartment}");
       }
     }
 
