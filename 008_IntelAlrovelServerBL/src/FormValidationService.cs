@@ -4,7 +4,12 @@ using Intel.Alrovel.Server.DA;
 
 namespace Intel.Alrovel.Server.BL
 {
-   public class FormValidationService
+   public interface IFormValidationService
+   {
+      bool ValidateEmail(string email);
+   }
+
+   public class FormValidationService : IFormValidationService
    {
       private readonly IDataAccess _dataAccess;
 

@@ -113,13 +113,14 @@ CREATE TABLE device_pin (
   is_reserved TINYINT(1) NOT NULL DEFAULT 0
 );
 
+-- A key may repeat: a device's addresses are one "ip" row each.
 CREATE TABLE device_property (
   device_property_id VARCHAR(36) NOT NULL PRIMARY KEY,
   device_id VARCHAR(36) NOT NULL,
   device_property_key VARCHAR(256) NOT NULL,
   device_property_value TEXT NULL,
   is_public TINYINT(1) NOT NULL DEFAULT 0,
-  UNIQUE KEY (device_id, device_property_key)
+  KEY (device_id)
 );
 
 -- The tree: nodes with a parent; an OU name may be bound to a node.
@@ -324,11 +325,12 @@ CREATE TABLE device_metadata (
 
 CREATE TABLE notification (
   notification_id VARCHAR(36) NOT NULL PRIMARY KEY,
-  language VARCHAR(16) NOT NULL DEFAULT 'en',
-  title VARCHAR(256) NULL,
-  message TEXT NULL,
-  active TINYINT(1) NOT NULL DEFAULT 1,
-  creation_datetime BIGINT NULL
+  lang VARCHAR(16) NOT NULL DEFAULT 'en',
+  text TEXT NULL,
+  type INT NOT NULL DEFAULT 0,
+  start_date_time BIGINT NULL,
+  end_date_time BIGINT NULL,
+  active TINYINT(1) NOT NULL DEFAULT 1
 );
 
 CREATE TABLE health_check (

@@ -85,8 +85,12 @@ namespace Intel.Alrovel.Server.Model
         /// </summary>
         ModuleList = 0x0F,
 
+        /// <summary>
+        /// A user's device (its Token), apart from User: the meeting routes take it
+        /// </summary>
+        UserToken = 0x10,
+
         // Other spellings that callers use for the levels above.
-        UserToken = User,
         DeviceToken = Device,
         App = CloudApp,
         Cloud = CloudApp,

@@ -28,6 +28,8 @@ namespace Server.Tests
         public HttpClient Client { get; }
         /// <summary>The maildir (new/ holds one file per message) of the e-mails that the server sent.</summary>
         public string MailDir => Path.Combine(_dir, "mail");
+        /// <summary>The key that the host takes from services (appSettings apiKey, header ApiKey).</summary>
+        public const string ApiKey = "test-service-key";
 
         public ServerHostFixture()
         {
@@ -53,6 +55,7 @@ namespace Server.Tests
             var config = XDocument.Load(Path.Combine(_dir, "OwinHost.exe.config"));
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "hostUrl").SetAttributeValue("value", $"https://127.0.0.1:{_port}/");
             config.Descendants("add").Single(e => (string)e.Attribute("name") == "DBConnection").SetAttributeValue("connectionString", Db.ConnectionString);
+            config.Descendants("add").Single(e => (string)e.Attribute("key") == "apiKey").SetAttributeValue("value", ApiKey);
             var smtpPort = MariaDbFixture.FreePort();
             config.Descendants("network").Single().SetAttributeValue("port", smtpPort);
             config.Save(Path.Combine(_dir, "OwinHost.exe.config"));

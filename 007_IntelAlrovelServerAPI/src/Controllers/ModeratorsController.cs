@@ -173,12 +173,13 @@ namespace Intel.Alrovel.Server.API.Controllers
 
                 _authService.Validator.ValidateUserEmail(request.Email);
 
-                var requests = (LimitModerationRequest)HttpContext.Current.Application["LimitModerationRequest_" + request.Email] ?? new LimitModerationRequest();
+                // The counts are kept in the process's cache, which every host has (HttpContext.Current only an ASP.NET one).
+                var requests = (LimitModerationRequest)HttpRuntime.Cache["LimitModerationRequest_" + request.Email] ?? new LimitModerationRequest();
                 if (requests.ReachedMaxRequestOrCompleteDay())
                 {
                     return ResponseHelper.CreateResponseWithMessage(Request, ApiError.MaximumModerationRequestsSendReached);
                 }
-                HttpContext.Current.Application["LimitModerationRequest_" + request.Email] = requests;
+                HttpRuntime.Cache["LimitModerationRequest_" + request.Email] = requests;
 
                 var linkUrl = string.Format("{0}://{1}/intelunite/admin", Request.RequestUri.Scheme, Request.RequestUri.Authority);
                 var manager = new ModeratorsService(_dataAccess, _validationService);
@@ -242,18 +243,20 @@ namespace Intel.Alrovel.Server.API.Controllers
 
             try
             {
-                if (HttpContext.Current.Request.Files["UploadedFile"] == null)
+                // the uploaded file is the part "UploadedFile" of the request's multipart content
+                var uploadedFile = Request.Content.IsMimeMultipartContent() ? Request.Content.ReadAsMultipartAsync().Result.Contents.FirstOrDefault(c => c.Headers.ContentDisposition?.Name?.Trim('"') == "UploadedFile") : null;
+                if (uploadedFile == null)
                 {
                     throw new ApiException(ApiError.CheckModeratorInputIsNullOrEmpty);
                 }
 
-                if (HttpContext.Current.Request.Files["UploadedFile"].ContentType != "text/csv" && HttpContext.Current.Request.Files["UploadedFile"].ContentType != "application/vnd.ms-excel")
+                if (uploadedFile.Headers.ContentType?.MediaType != "text/csv" && uploadedFile.Headers.ContentType?.MediaType != "application/vnd.ms-excel")
                 {
                     throw new ApiException(ApiError.InvalidContentFile);
                 }
 
                 string csvData;
-                using (var reader = new System.IO.StreamReader(HttpContext.Current.Request.Files["UploadedFile"].InputStream))
+                using (var reader = new System.IO.StreamReader(uploadedFile.ReadAsStreamAsync().Result))
                 {
                     csvData = reader.ReadToEnd();
                 }
@@ -301,12 +304,12 @@ namespace Intel.Alrovel.Server.API.Controllers
 
             try
             {
-                var requests = (LimitModerationRequest)HttpContext.Current.Application["LimitModerationRequest_" + request?.Email] ?? new LimitModerationRequest();
+                var requests = (LimitModerationRequest)HttpRuntime.Cache["LimitModerationRequest_" + request?.Email] ?? new LimitModerationRequest();
                 if (requests.ReachedMaxRequestOrCompleteDay())
                 {
                     return ResponseHelper.CreateResponseWithMessage(Request, ApiError.MaximumModerationRequestsSendReached);
                 }
-                HttpContext.Current.Application["LimitModerationRequest_" + request?.Email] = requests;
+                HttpRuntime.Cache["LimitModerationRequest_" + request?.Email] = requests;
 
                 var manager = new ModeratorsService(_dataAccess, _validationService);
                 manager.RequestModeratorAccessLegacy(orgId, email);
@@ -351,12 +354,12 @@ namespace Intel.Alrovel.Server.API.Controllers
                     {
                         var email = moderator.Email.Replace(" ", string.Empty);
 
-                        var requests = (LimitModerationRequest)HttpContext.Current.Application["LimitModerationRequest_" + email] ?? new LimitModerationRequest();
+                        var requests = (LimitModerationRequest)HttpRuntime.Cache["LimitModerationRequest_" + email] ?? new LimitModerationRequest();
                         if (requests.ReachedMaxRequestOrCompleteDay())
                         {
                             return ResponseHelper.CreateResponseWithMessage(Request, ApiError.MaximumModerationRequestsSendReached);
                         }
-                        HttpContext.Current.Application["LimitModerationRequest_" + email] = requests;
+                        HttpRuntime.Cache["LimitModerationRequest_" + email] = requests;
 
                         manager.RequestModeratorAccessLegacy(orgId, email);
                     }

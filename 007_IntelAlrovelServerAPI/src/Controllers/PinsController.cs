@@ -209,22 +209,25 @@ namespace Intel.Alrovel.Server.API.Controllers
                     throw new ApiException(ApiError.No_such_org); // not valid org
                 }
 
+                // the uploaded file is the part "UploadedFile" of the request's multipart content
+                var uploadedFile = Request.Content.IsMimeMultipartContent() ? Request.Content.ReadAsMultipartAsync().Result.Contents.FirstOrDefault(c => c.Headers.ContentDisposition?.Name?.Trim('"') == "UploadedFile") : null;
+
                 // check if uploaded file is empty
-                if (HttpContext.Current.Request.Files["UploadedFile"] == null)
+                if (uploadedFile == null)
                 {
                     throw new ApiException(ApiError.Invalid_query);
                 }
 
                 // check if uploaded file is a csv
-                if (!HttpContext.Current.Request.Files["UploadedFile"].ContentType.Equals("text/csv") &&
-                    !HttpContext.Current.Request.Files["UploadedFile"].ContentType.Equals("application/vnd.ms-excel"))
+                if (!"text/csv".Equals(uploadedFile.Headers.ContentType?.MediaType) &&
+                    !"application/vnd.ms-excel".Equals(uploadedFile.Headers.ContentType?.MediaType))
                 {
                     throw new ApiException(ApiError.Invalid_CSV_Format);
                 }
 
                 // read the file
                 string csv;
-                using (System.IO.StreamReader reader = new System.IO.StreamReader(HttpContext.Current.Request.Files["UploadedFile"].InputStream))
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(uploadedFile.ReadAsStreamAsync().Result))
                 {
                     csv = reader.ReadToEnd();
                 }

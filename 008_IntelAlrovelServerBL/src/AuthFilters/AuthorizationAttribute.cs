@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Claims;
@@ -16,15 +17,16 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
 {
    /// <summary>
    /// Decides whether a call may reach its action. AuthLevel.None lets everyone through. The device levels (Device,
-   /// ComponentToken, ModuleList, ClientOrMod, Partner) need the "Token" header of an enabled device of the route's org. Every
+   /// UserToken, ModuleList, ClientOrMod, Partner) need the "Token" header of an enabled device of the route's org. Every
    /// other level needs a signed-in user (bearer token with an "id" claim) of the route's org; Composite also takes a
-   /// device. When modules are named, the user's roles must grant one of them at its level or above. A caller that is
-   /// not known answers 401 (Unauthorized), one without the right 403 (Forbidden).
+   /// device, APIKey also the "ApiKey" header with the appSettings "apiKey" value. When modules are named, the user's
+   /// roles must grant one of them at its level or above. A caller that is not known answers 401 (Unauthorized), one
+   /// without the right 403 (Forbidden).
    /// </summary>
    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
    public class AuthorizationAttribute : AuthorizationFilterAttribute
    {
-      private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.ComponentToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod, AuthLevel.Partner };
+      private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.UserToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod, AuthLevel.Partner };
 
       public AuthLevel[] AuthLevels { get; }
       public string[] Modules { get; }
@@ -54,9 +56,9 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
 
       public override Task OnAuthorizationAsync(HttpActionContext actionContext, CancellationToken cancellationToken)
       {
-         if (AuthLevels.Contains(AuthLevel.None))
-            return Task.FromResult(0);
          var request = actionContext.Request;
+         if (AuthLevels.Contains(AuthLevel.None) || AuthLevels.Contains(AuthLevel.APIKey) && HasApiKey(request))
+            return Task.FromResult(0);
          actionContext.ControllerContext.RouteData.Values.TryGetValue("orgId", out var routeOrg);
          var orgId = routeOrg as string;
          var error = ApiError.Unauthorized;
@@ -85,6 +87,12 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
          }
          actionContext.Response = ResponseHelper.CreateResponseWithMessage(request, error);
          return Task.FromResult(0);
+      }
+
+      private static bool HasApiKey(HttpRequestMessage request)
+      {
+         var key = ConfigurationManager.AppSettings["apiKey"];
+         return !string.IsNullOrEmpty(key) && request.Headers.TryGetValues("ApiKey", out var keys) && keys.First() == key;
       }
 
       /// <summary>
