@@ -10,11 +10,14 @@ using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Utilities.Wrappers;
+using Intel.Alrovel.Windows.Core.Connection.Hub;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Context.Hub;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.Registry;
+using Intel.Alrovel.Windows.Core.Utils;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -117,9 +120,8 @@ namespace Server.Tests
         [Fact]
         public void AHubsTokenThatIsDisabledOrUnknownIsRefused()
         {
+            var token = PairedDevice("hub-off.corp.local");
             var ranger = Hub();
-            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
-            ranger.AutoPairHub(otp, "hub-off.corp.local", "hub-off.corp.local", out var token);
             _server.Db.Sql($"UPDATE device SET is_enabled = 0 WHERE long_token = '{token}';", "alrovel");
 
             Assert.Equal(GetTokenPairingStatusResult.HubRevoked, ranger.GetLongTokenStatus(token));
@@ -148,12 +150,63 @@ namespace Server.Tests
             Assert.Equal(1, (int)ranger.GetAuthorizationToken(new List<KeyValuePair> { new KeyValuePair("email", "carl@corp.local") })["Code"]);
         }
 
+        private class RenewPin : IShouldPinChangeProvider
+        {
+            public bool ShouldRenewCurrentPin() => true;
+        }
+
+        private string PairedDevice(string fqdn, bool hub = true)
+        {
+            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+            string token;
+            if (hub) Hub().AutoPairHub(otp, fqdn, fqdn, out token);
+            else Hub().AutoPairClient(otp, fqdn, "dora@corp.local", out token);
+            return token;
+        }
+
+        [Fact]
+        public void AHubRequestsAPinThatAClientLooksUp()
+        {
+            var token = PairedDevice("hub-pin.corp.local");
+            var client = PairedDevice("PC-DORA", false);
+            // The hub as its launcher leaves it: the organization and its token in the registry, read by HubDeviceInfo.
+            const string hubKey = @"SOFTWARE\Intel\Intel Alrovel\Hub";
+            foreach (var value in new Dictionary<string, string> { ["ServerUrl"] = _server.Client.BaseAddress.ToString().TrimEnd('/'), ["OrganizationId"] = Org,
+                         ["OrganizationName"] = "Alrovel", ["PairingToken"] = DpapiHelper.Encrypt(token) })
+                RegistryHelper.SaveRegistryStatic($@"{hubKey}\{Org}", value.Key, value.Value, RegistryKeyType.CurrentUser, RegistryValueKind.String);
+            var hub = HubCoreRuntimeContext.Instance;
+            Hub();
+            hub.DpapiHelper = new DpapiHelper();
+            hub.SessionContext = new HubSessionContext(hub.LogManager);
+            hub.SessionContext.UpdateMyHubInfo(HubSessionContext.CreateMyHubInfo());
+            PinChangedArgs received = null;
+            try
+            {
+                hub.DeviceInfo = new HubDeviceInfo(hub, Guid.Parse(Org));
+                var ranger = new WindowsRangerService(hub, Org, hub.DeviceInfo.OrgConnectionInfo.ServerUrl);
+                var requester = new HubTcpRangerPinRequester(new HubTcpRangerConnectionBodyParameters(4242, "AB12", "Sha256"), hub.LogManager, ranger,
+                    new Network(), new RenewPin(), hub, hub.RegistryKeyHelper);
+                requester.PinReceived += (sender, args) => received = args;
+                requester.BeginRequestPin();
+
+                Assert.Matches(@"^\d+$", received.Pin);
+                Assert.Equal(PinLookUpResult.SuccessAtV4, ranger.PinLookUp(received.Pin, client, out var connection));
+                Assert.Contains(connection, p => p.Key == "listenPort" && p.Value == "4242");
+                Assert.Contains(connection, p => p.Key == "certificateHash" && p.Value == "AB12");
+                Assert.Equal(PinLookUpResult.InvalidPin, ranger.PinLookUp("1", client, out _));
+            }
+            finally
+            {
+                RegistryHelper.DeleteSubKey(hubKey, Org, RegistryKeyType.CurrentUser);
+                RegistryHelper.DeleteValue(hubKey, "Pin", RegistryKeyType.CurrentUser);
+            }
+        }
+
         [Fact]
         public void LogsReachTheServerAndARefusedSendThrows()
         {
+            var token = PairedDevice("hub-log.corp.local");
             var ranger = Hub();
-            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
-            ranger.AutoPairHub(otp, "hub-log.corp.local", "hub-log.corp.local", out var token);
             var json = JsonConvert.SerializeObject(new LogJsonObject { Logs = new List<LogJson> { new LogJson { Event = "Log Entry", Severity = 2, Fqdn = "hub-log.corp.local", Source = "Core", TimeStamp = 1700000000002, Message = "projector lost" } } });
 
             ranger.AuthorizationToken = token;

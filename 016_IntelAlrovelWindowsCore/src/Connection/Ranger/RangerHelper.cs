@@ -317,7 +317,14 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
 
         private MeetingJson Meeting(JObject response)
         {
-            return Code(response) == Success ? (response.GetValue("data", StringComparison.OrdinalIgnoreCase) as JObject)?.ToObject<MeetingJson>(Serializer) : null;
+            var meeting = Code(response) == Success ? response.GetValue("data", StringComparison.OrdinalIgnoreCase) as JObject : null;
+            // The server gives the meeting's time in epoch milliseconds.
+            if (meeting?.GetValue(nameof(MeetingJson.Timestamp), StringComparison.OrdinalIgnoreCase) is JValue time && time.Type == JTokenType.Integer)
+            {
+                time.Replace(DateTimeOffset.FromUnixTimeMilliseconds(time.Value<long>()).UtcDateTime);
+            }
+
+            return meeting?.ToObject<MeetingJson>(Serializer);
         }
 
         private static bool IsTrue(JObject response, string name)
@@ -378,7 +385,11 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
                 request.Headers["token"] = token;
             }
 
-            if (body != null)
+            if (body == null && method != "GET")
+            {
+                request.ContentLength = 0;
+            }
+            else if (body != null)
             {
                 var bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
                 request.ContentType = "application/json";
