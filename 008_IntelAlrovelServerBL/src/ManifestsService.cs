@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using Intel.Alrovel.Server.BL.Utils;
 using Intel.Alrovel.Server.DA;
 using Intel.Alrovel.Server.Manifest;
@@ -44,11 +45,12 @@ namespace Intel.Alrovel.Server.BL
          var installed = new List<ModulesModel>
          {
             Install(orgId, manifestId, skipApproval, isDefault, core.Id, core.Version, null, true, false, core.EntryPoint, null,
-               core.Name, core.Description, core.Settings)
+               core.Name, core.Description, core.Settings, data)
          };
          foreach (var module in core.ModuleManifests ?? Enumerable.Empty<ModuleManifest>())
             installed.Add(Install(orgId, manifestId, skipApproval, isDefault, module.ModuleId, module.ModuleVersion, module.MinimumAlrovelVersion,
-               false, module.Owner == AlrovelModuleOwner.Client, module.EntryPoint, module.ModuleType.ToString(), module.Name, module.Description, module.Settings));
+               false, module.Owner == AlrovelModuleOwner.Client, module.EntryPoint, module.ModuleType.ToString(), module.Name, module.Description, module.Settings,
+               new BsonManifestSerializer().SerializeModuleManifest(module)));
          if (isDefault)
             _dataAccess.UpdateDefaultModulesList(installed);
          return installed;
@@ -56,13 +58,18 @@ namespace Intel.Alrovel.Server.BL
 
       private ModulesModel Install(string orgId, string manifestId, bool approved, bool isDefault, Guid id, Version version, Version minVersion,
          bool isCore, bool isClient, string entryPoint, string type, MultiLanguageString name, MultiLanguageString description,
-         IEnumerable<ConfigurationSetting> settings)
+         IEnumerable<ConfigurationSetting> settings, byte[] package)
       {
          version = version ?? new Version();
          minVersion = minVersion ?? new Version();
+         var moduleId = SecureIdentifier.CreateSecureGuid().ToString();
+         string hash;
+         using (var sha = SHA256.Create())
+            hash = BitConverter.ToString(sha.ComputeHash(package));
          var module = _dataAccess.PostModuleInsert(orgId, new ModulesModel
          {
-            ModuleId = SecureIdentifier.CreateSecureGuid().ToString(),
+            ModuleId = moduleId,
+            Hash = hash,
             AlrovelModuleId = id.ToString(),
             Version = version.ToString(),
             IsCore = isCore,
@@ -78,7 +85,9 @@ namespace Intel.Alrovel.Server.BL
             ModuleVersionMinor = version.Minor,
             ModuleVersionBuild = Math.Max(version.Build, 0),
             ModuleVersionRevision = Math.Max(version.Revision, 0)
-         }, null, null, manifestId, isDefault).Single();
+         }, null, $"manifests/{moduleId}", manifestId, isDefault).Single();
+         Directory.CreateDirectory(Path.GetDirectoryName(PackagePath(moduleId)));
+         File.WriteAllBytes(PackagePath(moduleId), package);
 
          Strings(name, s => _dataAccess.PostModuleString(orgId, module.ModuleId, s, "name", isDefault));
          Strings(description, s => _dataAccess.PostModuleString(orgId, module.ModuleId, s, "description", isDefault));
@@ -103,6 +112,20 @@ namespace Intel.Alrovel.Server.BL
          }
          return module;
       }
+
+      /// <summary>
+      /// The package that devices download at a module's manifest URL: the installed core manifest, or the module's
+      /// own manifest, kept in the server's Manifests folder under the module's id.
+      /// </summary>
+      public static byte[] GetPackage(string moduleId)
+      {
+         var path = Guid.TryParse(moduleId, out var id) ? PackagePath(id.ToString()) : null;
+         if (path == null || !File.Exists(path))
+            throw new ApiException(ApiError.ManifestFileNotFound);
+         return File.ReadAllBytes(path);
+      }
+
+      private static string PackagePath(string moduleId) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Manifests", moduleId + ".bson");
 
       private static void Strings(MultiLanguageString text, Action<LocalizedString> post)
       {

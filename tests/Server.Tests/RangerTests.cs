@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Logging;
+using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Utilities.Wrappers;
 using Intel.Alrovel.Windows.Core.Connection.Hub;
@@ -200,6 +203,36 @@ namespace Server.Tests
                 RegistryHelper.DeleteSubKey(hubKey, Org, RegistryKeyType.CurrentUser);
                 RegistryHelper.DeleteValue(hubKey, "Pin", RegistryKeyType.CurrentUser);
             }
+        }
+
+        [Fact]
+        public void AHubChecksItsVersionAndDownloadsItsPackages()
+        {
+            var manifest = new AlrovelCoreManifest { Id = Guid.NewGuid(), Name = new MultiLanguageString("Hub core"), Version = new Version(5, 0, 1, 2),
+                ModuleManifests = new System.Collections.ObjectModel.Collection<ModuleManifest> { new ModuleManifest { ModuleId = Guid.NewGuid(), Name = new MultiLanguageString("Screen"), ModuleVersion = new Version(2, 0), Owner = AlrovelModuleOwner.Hub } } };
+            var install = new HttpRequestMessage(HttpMethod.Post, "1.0/default-manifests") { Content = new ByteArrayContent(new BsonManifestSerializer().SerializeAlrovelCoreManifest(manifest)) };
+            install.Headers.Add("ApiKey", ServerHostFixture.ApiKey);
+            var core = (string)JObject.Parse(_server.Client.SendAsync(install).Result.Content.ReadAsStringAsync().Result)["Data"]["ModuleId"];
+            var token = PairedDevice("hub-ota.corp.local");
+            _server.Db.Sql($@"INSERT INTO version VALUES ('v-ota', '{Org}', 'OTA', 1, 1700000000000);
+                INSERT INTO version_module SELECT 'v-ota', module_id FROM module WHERE manifest_id = (SELECT manifest_id FROM module WHERE module_id = '{core}');
+                INSERT INTO node VALUES ('n-ota', '{Org}', NULL, 'OTA rooms', 1, 1, 'v-ota');
+                UPDATE device SET node_id = 'n-ota' WHERE long_token = '{token}';", "alrovel");
+            var ranger = Hub();
+
+            var manifests = ranger.CheckVersion(token);
+            using (var client = new WebClient())
+            {
+                // As the launcher downloads: {RangerUrl}/{OrgId}/{ManifestUrl} with the hub's token, checked by SHA-256.
+                client.Headers["token"] = token;
+                foreach (var package in manifests)
+                    Assert.Equal(package.Hash, BitConverter.ToString(SHA256.Create().ComputeHash(client.DownloadData($"{ranger.RangerUrl}/{ranger.OrganizationId}/{package.ManifestUrl}"))));
+                var module = manifests.Single(m => !m.IsCore);
+                Assert.Equal(manifest.ModuleManifests[0].ModuleId, new BsonManifestSerializer().DeserializeModuleManifest(new MemoryStream(client.DownloadData($"{ranger.RangerUrl}/{ranger.OrganizationId}/{module.ManifestUrl}"))).ModuleId);
+            }
+
+            Assert.Equal(2, manifests.Count);
+            Assert.Contains("903", _server.Client.SendAsync(new HttpRequestMessage(HttpMethod.Get, $"1.0/{Org}/manifests/{Guid.NewGuid()}") { Headers = { { "Token", token } } }).Result.Content.ReadAsStringAsync().Result);
         }
 
         [Fact]

@@ -89,6 +89,39 @@ namespace Intel.Alrovel.Server.API.Controllers
             }
         }
 
+        /// <summary>
+        /// A module's package (BSON) at the module's manifest URL, for the devices' installs; code 903 when the server
+        /// holds none.
+        /// </summary>
+        [HttpGet]
+        [Route("{version:apiVersion}/{orgId}/manifests/{moduleId}")]
+        [Authorization(AuthLevel.Device)]
+        public HttpResponseMessage GetPackage(string orgId, string moduleId)
+        {
+            LogEntry logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetDeviceIdByToken(orgId, Request), AuthLevel.Device);
+            try
+            {
+                var response = Request.CreateResponse(HttpStatusCode.OK);
+                response.Content = new ByteArrayContent(ManifestsService.GetPackage(moduleId));
+                response.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/bson");
+                return response;
+            }
+            catch (ApiException ex)
+            {
+                _logger.LogException(logEntry.id, LogLevel.Error, ex);
+                return ResponseHelper.CreateResponseWithMessage(Request, ex.Error, false);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogException(logEntry.id, LogLevel.Error, ex);
+                return ResponseHelper.CreateResponseWithMessage(Request, ApiError.ServerError, false);
+            }
+            finally
+            {
+                _logger.LogTrans(logEntry, Request, RequestContext, moduleId);
+            }
+        }
+
         public void Options()
         {
         }
