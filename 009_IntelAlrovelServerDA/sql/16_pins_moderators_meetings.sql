@@ -240,10 +240,12 @@ BEGIN
   SELECT ROW_COUNT();
 END //
 
+-- The notifications in the language, else in English.
 CREATE OR REPLACE PROCEDURE usp_notifications_get_list_by_active(IN _lang VARCHAR(16), IN _active TINYINT(1))
 BEGIN
+  DECLARE _in VARCHAR(16) DEFAULT IF(EXISTS (SELECT 1 FROM notification WHERE lang = _lang), _lang, 'en');
   SELECT notification_id, start_date_time, end_date_time, text, lang, type, active FROM notification
-  WHERE lang = _lang AND active = _active ORDER BY start_date_time;
+  WHERE lang = _in AND active = _active ORDER BY start_date_time;
 END //
 
 -- The health check writes the instance's time and reads it back.

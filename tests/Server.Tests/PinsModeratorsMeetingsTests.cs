@@ -186,6 +186,18 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task AnAdminReadsTheActiveNotificationsAndAnyoneTheOrgsLandingUri()
+        {
+            _server.Db.Sql("INSERT INTO notification VALUES ('n-1', 'en', 'Maintenance tonight', 0, 1, 2, 1), ('n-2', 'en', 'Done', 0, 1, 2, 0);", "alrovel");
+
+            var (_, active) = await Send(HttpMethod.Get, "1.0/notifications", null, await AdminToken());
+            var (_, landing) = await Send(HttpMethod.Get, "landing/uri");
+
+            Assert.Equal(new[] { "Maintenance tonight" }, active["Data"].Select(n => (string)n["Text"]));
+            Assert.StartsWith($"intelunite-client:register?ORGID={Org}&SERVERURL=https://127.0.0.1:", (string)landing["Data"]);
+        }
+
+        [Fact]
         public async Task AServiceWithTheApiKeyInstallsADefaultManifestOnce()
         {
             var manifest = new AlrovelCoreManifest
