@@ -44,7 +44,7 @@ namespace Core.Tests
     /// </summary>
     public class HubTcpUserConnectionTests : IDisposable
     {
-        private class ListLog : ILoggingManager
+        internal class ListLog : ILoggingManager
         {
             public readonly List<string> Exceptions = new List<string>();
             public void LogMessage(LogLevel severity, string source, string message, DateTime timestamp) { }
@@ -65,7 +65,7 @@ namespace Core.Tests
             }
         }
 
-        private static readonly Lazy<X509Certificate2Helper> Certificate = new Lazy<X509Certificate2Helper>(CreateCertificate);
+        internal static readonly Lazy<X509Certificate2Helper> Certificate = new Lazy<X509Certificate2Helper>(CreateCertificate);
 
         private readonly ICommandSerializer _serializer = new JsonCommandSerializer();
         private readonly ListLog _log = new ListLog();
@@ -195,21 +195,7 @@ namespace Core.Tests
             return _serializer.Deserialize<AuthorizationResponse>(Receive((int)MessageIdentificationKeyCore.AuthorizationResponse).Data).AuthenticationStatus;
         }
 
-        private void Send(Message message)
-        {
-            var data = message.Data ?? new byte[0];
-            var frame = new List<byte>();
-            frame.AddRange(BitConverter.GetBytes((int)message.Priority));
-            frame.AddRange(message.SourceId.ToByteArray());
-            frame.AddRange(message.SourceModuleId.ToByteArray());
-            frame.AddRange(message.TargetId.ToByteArray());
-            frame.AddRange(message.TargetModuleId.ToByteArray());
-            frame.AddRange(BitConverter.GetBytes(message.DataType));
-            frame.AddRange(BitConverter.GetBytes(data.Length));
-            frame.AddRange(data);
-            _clientStream.Write(frame.ToArray(), 0, frame.Count);
-            _clientStream.Flush();
-        }
+        private void Send(Message message) => Frames.Write(_clientStream, message);
 
         /// <summary>
         /// Reads the next frame, skipping frames of other types when a type is given.
@@ -218,32 +204,10 @@ namespace Core.Tests
         {
             while (true)
             {
-                var header = ReadExactly(MessageConstants.HeaderSize);
-                var message = new Message
-                {
-                    Priority = (MessagePriority)BitConverter.ToInt32(header, 0),
-                    SourceId = new Guid(header.Skip(4).Take(16).ToArray()),
-                    SourceModuleId = new Guid(header.Skip(20).Take(16).ToArray()),
-                    TargetId = new Guid(header.Skip(36).Take(16).ToArray()),
-                    TargetModuleId = new Guid(header.Skip(52).Take(16).ToArray()),
-                    DataType = BitConverter.ToInt32(header, 68),
-                    Data = ReadExactly(BitConverter.ToInt32(header, 72))
-                };
+                var message = Frames.Read(_clientStream);
                 if (dataType == null || message.DataType == dataType)
                     return message;
             }
-        }
-
-        private byte[] ReadExactly(int count)
-        {
-            var buffer = new byte[count];
-            for (var read = 0; read < count;)
-            {
-                var n = _clientStream.Read(buffer, read, count - read);
-                if (n == 0) throw new EndOfStreamException();
-                read += n;
-            }
-            return buffer;
         }
 
         /// <summary>
