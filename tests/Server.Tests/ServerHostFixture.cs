@@ -12,7 +12,7 @@ namespace Server.Tests
     /// <summary>
     /// The server as the README starts it: the host program (stubs/OwinHost) under Mono, copied with its config to a
     /// temporary folder, serving HTTPS on a free loopback port (certificate through makecert + httpcfg) over a
-    /// throwaway MariaDB.
+    /// throwaway MariaDB, with a throwaway Redis (TLS) and directory (slapd) in its settings.
     /// </summary>
     [CollectionDefinition("server")]
     public class ServerCollection : ICollectionFixture<ServerHostFixture> { }
@@ -25,6 +25,8 @@ namespace Server.Tests
         private readonly int _port = MariaDbFixture.FreePort();
 
         public MariaDbFixture Db { get; } = new MariaDbFixture();
+        public RedisFixture Redis { get; } = new RedisFixture();
+        public DirectoryFixture DirectoryServer { get; } = new DirectoryFixture();
         public HttpClient Client { get; }
         /// <summary>The maildir (new/ holds one file per message) of the e-mails that the server sent.</summary>
         public string MailDir => Path.Combine(_dir, "mail");
@@ -55,6 +57,8 @@ namespace Server.Tests
             var config = XDocument.Load(Path.Combine(_dir, "OwinHost.exe.config"));
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "hostUrl").SetAttributeValue("value", $"https://127.0.0.1:{_port}/");
             config.Descendants("add").Single(e => (string)e.Attribute("name") == "DBConnection").SetAttributeValue("connectionString", Db.ConnectionString);
+            config.Descendants("add").Single(e => (string)e.Attribute("key") == "redisInstances").SetAttributeValue("value", Redis.Endpoint);
+            config.Descendants("add").Single(e => (string)e.Attribute("key") == "ActiveDirectoryServer").SetAttributeValue("value", DirectoryServer.Server);
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "apiKey").SetAttributeValue("value", ApiKey);
             var smtpPort = MariaDbFixture.FreePort();
             config.Descendants("network").Single().SetAttributeValue("port", smtpPort);
@@ -67,7 +71,7 @@ namespace Server.Tests
             // The clients of 016 check the server's certificate (SslCertificateValidator): this user's Mono trusts it.
             _certificate = new X509Certificate2(Path.Combine(_dir, "cert.cer"));
             File.WriteAllText(Path.Combine(_dir, "cert.pem"), "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(_certificate.RawData) + "\n-----END CERTIFICATE-----\n");
-            Run("cert-sync", $"--quiet --user {_dir}/cert.pem");
+            MonoTrust.Add(Path.Combine(_dir, "cert.pem"));
             var start = new ProcessStartInfo("mono", Path.Combine(_dir, "OwinHost.exe")) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = _dir };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             _host = Process.Start(start);
@@ -92,21 +96,11 @@ namespace Server.Tests
             if (_host != null && !_host.HasExited) _host.Kill();
             if (_smtp != null && !_smtp.HasExited) _smtp.Kill();
             Run("httpcfg", $"-del -port {_port}");
-            if (_certificate != null)
-            {
-                // cert-sync's two stores: the legacy one, and BTLS's files named by subject hash.
-                using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-                {
-                    store.Open(OpenFlags.ReadWrite);
-                    store.Remove(_certificate);
-                }
-                var trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
-                foreach (var file in Directory.Exists(trust) ? Directory.GetFiles(trust) : new string[0])
-                    if (new X509Certificate2(file).Thumbprint == _certificate.Thumbprint)
-                        File.Delete(file);
-            }
+            MonoTrust.Remove(_certificate);
             if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
             Db.Dispose();
+            Redis.Dispose();
+            DirectoryServer.Dispose();
         }
     }
 }

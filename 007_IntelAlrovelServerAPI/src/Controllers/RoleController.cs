@@ -1,13 +1,9 @@
-using Intel.Alrovel.Common.Utilities.Utils.Permissions;
-using Intel.Alrovel.Common.Utilities.Validation;
-using Intel.Alrovel.Server.API.Models;
 using Intel.Alrovel.Server.BL;
 using Intel.Alrovel.Server.BL.AuthFilters;
 using Intel.Alrovel.Server.BL.Helpers;
 using Intel.Alrovel.Server.BL.Providers;
 using Intel.Alrovel.Server.BL.Utils;
 using Intel.Alrovel.Server.DA;
-using Intel.Alrovel.Server.DA.EF;
 using Intel.Alrovel.Server.Globalization;
 using Intel.Alrovel.Server.LogManager;
 using Intel.Alrovel.Server.Model;

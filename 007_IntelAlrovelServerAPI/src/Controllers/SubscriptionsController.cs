@@ -1,4 +1,3 @@
-using Intel.Alrovel.Server.API.Helpers;
 using Intel.Alrovel.Server.BL;
 using Intel.Alrovel.Server.BL.AuthFilters;
 using Intel.Alrovel.Server.BL.Helpers;
