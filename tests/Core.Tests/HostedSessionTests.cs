@@ -267,6 +267,12 @@ namespace Core.Tests
             return participant;
         }
 
+        /// <summary>The users as they are now; the receivers change the list under its lock.</summary>
+        private static UserInfo[] Snapshot(Collection<UserInfo> users)
+        {
+            lock (users) return users.ToArray();
+        }
+
         private static void Eventually(Func<bool> condition)
         {
             for (var i = 0; i < 200 && !condition(); i++) Thread.Sleep(100);
@@ -279,12 +285,12 @@ namespace Core.Tests
             var ann = Join("Ann", withClientCore: true);
             // Ann's own UserAdded may come before the session context; the moderation mode comes only with the latter.
             Eventually(() => _client.SessionContext.ModerationMode == ModerationMode.FirstToPromote);
-            Assert.Contains(_client.SessionContext.Users, x => x.Id == ann.Id);
+            Assert.Contains(Snapshot(_client.SessionContext.Users), x => x.Id == ann.Id);
             Assert.Equal(LockStatus.Unlocked, _client.SessionContext.LockStatus);
             Assert.Equal("Ann", _client.SessionContext.MyUserInfo.Name);
 
             var bob = Join("Bob");
-            Eventually(() => _client.SessionContext.Users.Any(x => x.Id == bob.Id && x.Name == "Bob"));
+            Eventually(() => Snapshot(_client.SessionContext.Users).Any(x => x.Id == bob.Id && x.Name == "Bob"));
             Assert.Empty(Log.Exceptions);
         }
         [Fact]
@@ -292,7 +298,7 @@ namespace Core.Tests
         {
             var ann = Join("Ann", withClientCore: true);
             var bob = Join("Bob");
-            Eventually(() => _client.SessionContext.Users.Count == 2);
+            Eventually(() => Snapshot(_client.SessionContext.Users).Length == 2);
 
             ann.Send(new RequestLock(Serializer).ToMessage());
             Assert.Equal(LockStatus.Locked, bob.Next<LockStatusResponse>(CommandCoreTypes.LockStatusResponse, Serializer).LockStatusId);
@@ -308,7 +314,7 @@ namespace Core.Tests
             Assert.Equal(bob.Id, bob.Next<DropUserRequest>((int)MessageIdentificationKeyCore.DropUserRequest, Serializer).UserId);
             Assert.True(bob.Closed.Wait(TimeSpan.FromSeconds(20)));
             Assert.Equal(DropUserResponseStatus.Success, ann.Next<DropUserResponse>(CommandCoreTypes.DropUserResponse, Serializer).StatusId);
-            Eventually(() => _client.SessionContext.Users.All(x => x.Id != bob.Id) && _hub.SessionContext.Users.All(x => x.Id != bob.Id));
+            Eventually(() => Snapshot(_client.SessionContext.Users).All(x => x.Id != bob.Id) && Snapshot(_hub.SessionContext.Users).All(x => x.Id != bob.Id));
 
             ann.Send(new TakeOverTokenRequest(Serializer).ToMessage());
             var takeOver = ann.Next<TakeOverTokenResponse>(CommandCoreTypes.TakeOverTokenResponse, Serializer);
@@ -328,7 +334,7 @@ namespace Core.Tests
         {
             var ann = Join("Ann", withClientCore: true);
             var bob = Join("Bob");
-            Eventually(() => _client.SessionContext.ModerationMode == ModerationMode.FirstToPromote && _client.SessionContext.Users.Count == 2);
+            Eventually(() => _client.SessionContext.ModerationMode == ModerationMode.FirstToPromote && Snapshot(_client.SessionContext.Users).Length == 2);
             var moderation = _hub.ModerationManager;
             Assert.True(moderation.IsFeatureAuthorized(bob.Id, Features.LockSession));
 
@@ -340,7 +346,7 @@ namespace Core.Tests
             Assert.Equal(ModerationRole.Moderator, promoted.ModeratorRole);
             // The others are now attendees, and the participants learn the new roles.
             Eventually(() => _client.SessionContext.MyUserInfo.ModeratorRole == ModerationRole.Moderator
-                             && _client.SessionContext.Users.Single(x => x.Id == bob.Id).ModeratorRole == ModerationRole.Attendee);
+                             && Snapshot(_client.SessionContext.Users).Single(x => x.Id == bob.Id).ModeratorRole == ModerationRole.Attendee);
             Assert.False(moderation.PromoteMeToModerator(bob.Id, null, "bob@example.org", out _).Success);
             Assert.False(moderation.IsFeatureAuthorized(bob.Id, Features.DropUser));
             Assert.False(moderation.IsFeatureAuthorized(Guid.NewGuid(), Features.RemoteView));
