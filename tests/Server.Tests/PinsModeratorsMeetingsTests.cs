@@ -186,6 +186,32 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task TheServerIsHealthyWithItsDatabaseAndCacheAndUnhealthyWithoutTheCache()
+        {
+            async Task<JToken> Health() => (await Send(HttpMethod.Get, "1.0/health?detail=1")).Item2["Data"];
+
+            var up = await Health();
+            _server.Redis.Stop();
+            JToken down;
+            try
+            {
+                down = await Health();
+            }
+            finally
+            {
+                _server.Redis.Start();
+            }
+            // The cache connection comes back before the next test needs it.
+            for (var i = 0; i < 60 && (string)(await Health())["HealthStatus"] != "Healthy"; i++)
+                await Task.Delay(500);
+
+            Assert.Equal("Healthy", (string)up["HealthStatus"]);
+            Assert.Equal(new[] { "DB Write OK", "DB Read OK", "Cache Write OK", "Cache Read OK" }, up["Items"].Select(i => (string)i));
+            Assert.Equal("Unhealthy", (string)down["HealthStatus"]);
+            Assert.Equal(new[] { "DB Write OK", "DB Read OK", "Cache Write Error", "Cache Read Error" }, down["Items"].Select(i => (string)i));
+        }
+
+        [Fact]
         public async Task AnAdminReadsTheActiveNotificationsAndAnyoneTheOrgsLandingUri()
         {
             _server.Db.Sql("INSERT INTO notification VALUES ('n-1', 'en', 'Maintenance tonight', 0, 1, 2, 1), ('n-2', 'en', 'Done', 0, 1, 2, 0);", "alrovel");

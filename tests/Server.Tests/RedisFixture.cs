@@ -27,6 +27,12 @@ namespace Server.Tests
             Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=localhost/O=alrovel-test-{Port} -addext subjectAltName=DNS:localhost -keyout {_dir}/key.pem -out {_dir}/cert.pem");
             _certificate = new X509Certificate2(Path.Combine(_dir, "cert.pem"));
             MonoTrust.Add(Path.Combine(_dir, "cert.pem"));
+            Start();
+        }
+
+        /// <summary>Starts the server, also again after Stop, on the fixture's port.</summary>
+        public void Start()
+        {
             _server = Process.Start(new ProcessStartInfo("redis-server",
                 $"--port 0 --tls-port {Port} --bind 127.0.0.1 ::1 --tls-cert-file {_dir}/cert.pem --tls-key-file {_dir}/key.pem " +
                 $"--tls-ca-cert-file {_dir}/cert.pem --tls-auth-clients no --save \"\" --appendonly no --dir {_dir}")
@@ -34,6 +40,12 @@ namespace Server.Tests
             _server.OutputDataReceived += (s, e) => { };
             _server.BeginOutputReadLine();
             DirectoryFixture.WaitForPort(Port, "redis-server");
+        }
+
+        public void Stop()
+        {
+            _server.Kill();
+            _server.WaitForExit();
         }
 
         private static void Run(string file, string args)
