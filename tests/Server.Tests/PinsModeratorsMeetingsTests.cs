@@ -25,12 +25,7 @@ namespace Server.Tests
 
         public PinsModeratorsMeetingsTests(ServerHostFixture server) { _server = server; }
 
-        private async Task<string> AdminToken()
-        {
-            var response = await _server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["grant_type"] = "password", ["username"] = "admin@alrovel.local", ["password"] = "Alrovel#Admin1" }));
-            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["access_token"];
-        }
+        private Task<string> AdminToken() => _server.Token("admin@alrovel.local", "Alrovel#Admin1");
 
         /// <summary>Sends JSON (or the given content) as the admin (bearer), as a device (Token header) or anonymously.</summary>
         private async Task<(HttpStatusCode, JObject)> Send(HttpMethod method, string path, object body = null, string bearer = null, string device = null)
