@@ -1,7 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
 using System.Windows.Threading;
+using Intel.Alrovel.ClientLauncher.Core;
 using Intel.Alrovel.Common.Module.Common;
 using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Windows.Core;
@@ -77,6 +80,31 @@ namespace Core.Tests
             var moduleFolder = Path.Combine(_output, "cache", "Packaged");
             _manager.GenerateBinariesFromModuleManifest(new MemoryStream(module), moduleFolder);
             Assert.Equal(Beside("Core.Tests.SampleModule.dll"), File.ReadAllBytes(Path.Combine(moduleFolder, "bin", "SampleModule.dll")));
+        }
+
+        [Fact]
+        public async Task TheClientLauncherTakesACachedPackageOnlyWhenItsHashIsTheConfigurations()
+        {
+            var assembly = typeof(PackagedCore).Assembly.Location;
+            var core = _manager.GenerateCoreManifestFromBinaries(assembly);
+            var module = _manager.GenerateModuleManifestFromBinaries(assembly);
+            var tampered = (byte[])module.Clone();
+            tampered[tampered.Length / 2] ^= 1;
+            var folder = Path.Combine(CacheManager.Instance.ModulesCacheFolder, Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "core.bson"), core);
+            File.WriteAllBytes(Path.Combine(folder, "module.bson"), tampered);
+            try
+            {
+                // The configuration gives each package's SHA-256 as the server does (BitConverter form); case is ignored.
+                Assert.Equal(string.Empty, await CacheManager.Instance.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(module))));
+                var cached = await CacheManager.Instance.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(core)).ToLower());
+                Assert.Equal(core, File.ReadAllBytes(cached));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

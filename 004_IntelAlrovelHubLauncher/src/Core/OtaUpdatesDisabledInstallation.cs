@@ -96,9 +96,7 @@ namespace Intel.Alrovel.HubLauncher.Core
         protected override void InstallCore()
         {
             // The server configuration is read once here and reused by InstallModules for module
-            // hash checks. The call sends the service's token, which for the hub is its pairing
-            // token.
-            HubCoreRuntimeContext.Instance.RangerService.AuthorizationToken = HubCoreRuntimeContext.Instance.DeviceInfo.OrgConnectionInfo.PairingToken;
+            // hash checks.
             _configuration = HubCoreRuntimeContext.Instance.RangerService.GetClientVersionManifest();
 
             Dictionary<string, AlrovelCoreManifest> coreBsons = new Dictionary<string, AlrovelCoreManifest>();

@@ -228,6 +228,8 @@ namespace Intel.Alrovel.HubLauncher.Core
             CleanUi();
 
             IsPairingFinished = true;
+            // Every path to the install comes here with the active token: the service sends it (configuration, logs).
+            HubCoreRuntimeContext.Instance.RangerService.AuthorizationToken = HubCoreRuntimeContext.Instance.DeviceInfo.OrgConnectionInfo.PairingToken;
             // The timer is stopped again here because CheckLongPairingTokenStatus can reach this
             // point from InitializePairingProcess, not only from an elapsed event.
             _authTokenRequestingTimer?.Stop();

@@ -294,7 +294,8 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
                             return GetTokenPairingStatusResult.UnknownError;
                     }
                 case 2:
-                    return GetTokenPairingStatusResult.UnknownOrgId;
+                    // The organization is not known: the hub launcher's name for a hub the server cannot validate.
+                    return GetTokenPairingStatusResult.HubValidationFailed;
                 case 110:
                 case 806:
                     // Invalid short code, long token that does not exist.
