@@ -302,7 +302,7 @@ CREATE TABLE logging (
 );
 
 CREATE TABLE device_event (
-  device_event_id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  device_event_id VARCHAR(36) NOT NULL PRIMARY KEY,
   org_id VARCHAR(36) NOT NULL,
   device_id VARCHAR(36) NULL,
   session VARCHAR(64) NULL,
@@ -318,8 +318,9 @@ CREATE TABLE device_metadata (
   device_metadata_id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   org_id VARCHAR(36) NOT NULL,
   device_id VARCHAR(36) NULL,
-  timestamp BIGINT NOT NULL,
-  metadata TEXT NULL,
+  device_event_id VARCHAR(36) NOT NULL,
+  `key` VARCHAR(256) NULL,
+  value TEXT NULL,
   uploaded TINYINT(1) NOT NULL DEFAULT 0
 );
 

@@ -10,6 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Intel.Alrovel.Common.Core;
 using Intel.Alrovel.Common.Logging;
+using Intel.Alrovel.Common.Telemetry;
 using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Utilities.Wrappers;
@@ -17,6 +18,7 @@ using Intel.Alrovel.Windows.Core.Connection.Hub;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context.Client;
 using Intel.Alrovel.Windows.Core.Context.Hub;
+using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.Registry;
 using Intel.Alrovel.Windows.Core.Utils;
@@ -248,6 +250,24 @@ namespace Server.Tests
 
             Assert.Throws<InvalidOperationException>(() => ranger.SendLoggingJson(json));
             Assert.Contains("projector lost", Admin(HttpMethod.Get, "logs?query=projector"));
+        }
+
+        [Fact]
+        public void TelemetryReachesTheServerUnderTheDevice()
+        {
+            var token = PairedDevice("hub-tel.corp.local");
+            var ranger = Hub();
+            var json = JsonConvert.SerializeObject(new TelemetryJsonRoot { DeviceType = DeviceType.Hub, Events = new[] { new TelemetryJson { SessionId = "s-tel",
+                StartTimestamp = 1700000000000, EndTimestamp = 1700000060000, Source = "Core", Id = (int)TelemetryEvent.Pin,
+                Metadata = new List<Metadata> { new Metadata { Key = "pinUsed", Value = 3 } } } } });
+
+            ranger.AuthorizationToken = token;
+            Assert.True(ranger.SendTelemetryJson(json));
+            ranger.AuthorizationToken = "no-such-token";
+            Assert.False(ranger.SendTelemetryJson(json));
+
+            Assert.Equal($"{(int)TelemetryEvent.Pin} 2 pinUsed 3", MySql.Data.MySqlClient.MySqlHelper.ExecuteScalar(_server.Db.ConnectionString,
+                $"SELECT CONCAT_WS(' ', e.event_id, e.device_type, m.`key`, m.value) FROM device_event e JOIN device_metadata m USING (device_event_id) JOIN device d ON d.device_id = e.device_id WHERE d.long_token = '{token}'"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using Microsoft.Web.Http;
@@ -115,6 +116,38 @@ namespace Intel.Alrovel.Server.API.Controllers
                 // The submitted logging info is recorded with the transaction even when saving it
                 // failed.
                 _logger.LogTrans(entry, Request, RequestContext, loggingInfo);
+            }
+        }
+
+        /// <summary>
+        /// Adds the telemetry events that a device sends
+        /// </summary>
+        /// <param name="orgId"> Organization id</param>
+        /// <param name="metrics"> Events of one device type</param>
+        [Authorization(authLevel: AuthLevel.Device)]
+        [HttpPost]
+        [Route("{version:apiVersion}/{orgId}/telemetry")]
+        public object PostTelemetry(string orgId, MetricSessionModel metrics)
+        {
+            LogEntry entry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetDeviceIdByToken(orgId, Request), AuthLevel.Device);
+            try
+            {
+                var telemetryHelper = new TelemetryHelper(_dataAccess);
+                return ResponseHelper.CreateSuccessfulResponse(Request, telemetryHelper.SaveMetrics(orgId, Request.Headers.GetValues("Token").First(), metrics));
+            }
+            catch (ApiException e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, e.Error, false);
+            }
+            catch (Exception e)
+            {
+                _logger.LogException(entry.id, LogLevel.Error, e);
+                return ResponseHelper.CreateResponseWithMessage(Request, ApiError.Internal, false);
+            }
+            finally
+            {
+                _logger.LogTrans(entry, Request, RequestContext, metrics);
             }
         }
     }

@@ -1,4 +1,6 @@
+using System;
 using Intel.Alrovel.Server.DA;
+using Intel.Alrovel.Server.Model;
 
 namespace Intel.Alrovel.Server.BL.Helpers
 {
@@ -9,6 +11,16 @@ namespace Intel.Alrovel.Server.BL.Helpers
       public TelemetryHelper(IDataAccess dataAccess)
       {
          _dataAccess = dataAccess;
+      }
+
+      /// <summary>
+      /// Stores the events that the device of the token sends; each takes the batch's device type.
+      /// </summary>
+      public bool SaveMetrics(string orgId, string token, MetricSessionModel metrics)
+      {
+         foreach (var deviceEvent in metrics.Events)
+            deviceEvent.DeviceType = metrics.DeviceType;
+         return _dataAccess.InsertMetrics(Guid.Parse(orgId), token, metrics.Events);
       }
    }
 }
