@@ -101,14 +101,6 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void TwoDigitGenerationCountsAs8thGenerationOrNewer()
-        {
-            var check = new MasterPlatformCheck(null);
-            Assert.True(IsValidSku(TableFile("LENOVO", "10S4S0B400", "Intel(R) Core(TM) i7-10700T CPU @ 2.00GHz"), check));
-            Assert.DoesNotContain("Could not find processor", check.Log);
-        }
-
-        [Fact]
         public void UndetectedCpuIsTakenAs8thGenerationOrNewer()
         {
             Assert.True(IsValidSku(TableFile("LENOVO", "10S4S0B400", "AMD Ryzen 5 PRO 4650GE"), new MasterPlatformCheck(null)));

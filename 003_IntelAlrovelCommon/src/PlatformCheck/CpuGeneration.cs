@@ -12,9 +12,7 @@ namespace Intel.Alrovel.Common.PlatformCheck
         // Each alias is placed so that ToString still gives its member's own name. A second name
         // for 0 also shows in the flags ToString of other values ("NotApplicable, Generation7OrLess").
         NotApplicable = None,
-        Gen7OrLess = Generation7OrLess,
         Generation7OrLess = 0x1,
-        Gen8OrNewer = Generation8OrGreater,
         Generation8OrGreater = 0x2,
     }
 }
