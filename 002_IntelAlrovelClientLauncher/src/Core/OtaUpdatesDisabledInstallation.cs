@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.UiControls.Lang;
-using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Windows.Core.Context.Client;
-using Intel.Alrovel.Windows.Core.Registry;
-using Microsoft.Win32;
 using Newtonsoft.Json;
-using LogLevel = Intel.Alrovel.Common.Logging.LogLevel;
 
 namespace Intel.Alrovel.ClientLauncher.Core
 {
@@ -111,22 +106,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
         {
             try
             {
-                // The client learns its organization from the URI, as with the regular installation.
-                var strFile = Path.Combine(_coreBinariesFolder, _coreExeEntryPoint);
-                var organizationId = ClientCoreRuntimeContext.Instance.RangerService.OrganizationId;
-                if (string.IsNullOrWhiteSpace(uri))
-                {
-                    uri = $"intelunite4://localhost/userOrg?orgId={organizationId}";
-                }
-                else if (organizationId != Guid.Empty && !uri.ToUpper().Contains("ORGID"))
-                {
-                    uri += $"&orgId={organizationId}";
-                }
-
-                Process.Start(strFile, uri);
-                ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Launched {strFile} {uri}");
-                RegistryHelper.SaveRegistryStatic("SOFTWARE\\Intel\\Intel Alrovel\\Client", "LastExePath",
-                    strFile, RegistryKeyType.HKEY_LOCAL_MACHINE, RegistryValueKind.String);
+                StartClient(Path.Combine(_coreBinariesFolder, _coreExeEntryPoint), uri);
                 ClientLaunched?.Invoke(this, null);
             }
             catch (Exception exc)

@@ -717,34 +717,12 @@ namespace Intel.Alrovel.ClientLauncher.Core
                 if (IsInBackgroundDownload == false || CurrentVersion != _backupCurrentVersion)
                 {
                     var strFile = Path.Combine(_coreBinariesFolder, _coreManifestJson.EntryPoint);
-                    if (string.IsNullOrWhiteSpace(uri))
+                    //manifests list is stored for reference, when the case is in pin-pairing
+                    StartClient(strFile, uri, () =>
                     {
-                        uri = $"intelunite4://localhost/userOrg?orgId={ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}";
-                        Process.Start(strFile, uri);
-
-                        //manifests list is stored for reference, when the case is in pin-pairing
                         WriteManifestList(_manifestList, _coreBinariesFolder, CurrentVersion);
                         WriteGetProfile(_coreBinariesFolder);
-
-                        ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Launched {strFile}");
-                    }
-                    else
-                    {
-                        if (ClientCoreRuntimeContext.Instance.RangerService.OrganizationId != Guid.Empty && !uri.ToUpper().Contains("ORGID"))
-                            uri += $"&orgId={ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}";
-                        Process.Start(strFile, uri);
-
-                        //manifests list is stored for reference, when the case is in pin-pairing
-                        WriteManifestList(_manifestList, _coreBinariesFolder, CurrentVersion);
-                        WriteGetProfile(_coreBinariesFolder);
-                        ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Launched {strFile} with parameters {uri}");
-                    }
-                    RegistryHelper.SaveRegistryStatic("SOFTWARE\\Intel\\Intel Alrovel\\Client", "LastExePath",
-                        strFile, RegistryKeyType.HKEY_LOCAL_MACHINE, RegistryValueKind.String);
-
-                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name,
-                       $"Saved key {"LastExePath"} of type {RegistryValueKind.String} with value {strFile}"
-                       + $" in {RegistryKeyType.HKEY_LOCAL_MACHINE} at {"SOFTWARE\\Intel\\Intel Alrovel\\Client"}");
+                    });
 
                     if (IsInBackgroundDownload)
                         return;

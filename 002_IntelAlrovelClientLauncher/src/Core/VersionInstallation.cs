@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Windows;
@@ -5,6 +7,10 @@ using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Windows.Core.Extensions;
 using Intel.Alrovel.Windows.Core.Manifest;
 using Intel.Alrovel.Server.Manifest;
+using Intel.Alrovel.Utilities.Helper;
+using Intel.Alrovel.Windows.Core.Context.Client;
+using Intel.Alrovel.Windows.Core.Registry;
+using Microsoft.Win32;
 using LogLevel = Intel.Alrovel.Common.Logging.LogLevel;
 
 namespace Intel.Alrovel.ClientLauncher.Core
@@ -87,6 +93,37 @@ namespace Intel.Alrovel.ClientLauncher.Core
             var serializer = new BsonManifestSerializer();
             var manifestmanager = new ManifestManager(serializer);
             manifestmanager.GenerateBinariesFromModuleManifest(bsonContentStream, path);
+        }
+
+        /// <summary>
+        /// Starts the client at strFile with the uri, else one that names the organization; afterStart writes
+        /// what the client reads beside it. The path is stored as LastExePath.
+        /// </summary>
+        protected void StartClient(string strFile, string uri, Action afterStart = null)
+        {
+            if (string.IsNullOrWhiteSpace(uri))
+            {
+                uri = $"intelunite4://localhost/userOrg?orgId={ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}";
+                Process.Start(strFile, uri);
+
+                afterStart?.Invoke();
+                ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Launched {strFile}");
+            }
+            else
+            {
+                if (ClientCoreRuntimeContext.Instance.RangerService.OrganizationId != Guid.Empty && !uri.ToUpper().Contains("ORGID"))
+                    uri += $"&orgId={ClientCoreRuntimeContext.Instance.RangerService.OrganizationId}";
+                Process.Start(strFile, uri);
+
+                afterStart?.Invoke();
+                ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name, $"Launched {strFile} with parameters {uri}");
+            }
+            RegistryHelper.SaveRegistryStatic("SOFTWARE\\Intel\\Intel Alrovel\\Client", "LastExePath",
+                strFile, RegistryKeyType.HKEY_LOCAL_MACHINE, RegistryValueKind.String);
+
+            ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Info, GetType().Name,
+               $"Saved key {"LastExePath"} of type {RegistryValueKind.String} with value {strFile}"
+               + $" in {RegistryKeyType.HKEY_LOCAL_MACHINE} at {"SOFTWARE\\Intel\\Intel Alrovel\\Client"}");
         }
 
     }
