@@ -82,14 +82,14 @@ namespace Core.Tests
             public void LogException(string source, string message, Exception ex) => throw ex;
         }
 
-        private static List<string[]> Rows(SqLitePlugin store, string table, params string[] columns)
+        /// <summary>The rows of "SELECT {columns} FROM {table}", the table's @names taken from values.</summary>
+        private static List<string[]> Rows(SqLitePlugin store, string table, string columns, params KeyValuePair<string, object>[] values)
         {
-            var sql = $"SELECT {string.Join(", ", columns)} FROM {table}";
-            var reader = store.CreateSqlCommandWrapper(sql, new List<KeyValuePair<string, object>>()).ExecuteReaderWrapper();
+            var reader = store.CreateSqlCommandWrapper($"SELECT {columns} FROM {table}", values.ToList()).ExecuteReaderWrapper();
             var rows = new List<string[]>();
             while (reader.Read())
             {
-                rows.Add(columns.Select(c => reader[c]?.ToString()).ToArray());
+                rows.Add(columns.Split(new[] { ", " }, StringSplitOptions.None).Select(c => reader[c]?.ToString()).ToArray());
             }
             return rows;
         }
@@ -108,7 +108,7 @@ namespace Core.Tests
                 pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Debug, "Disk", "checked");
             }
 
-            var rows = Rows(store, "Logging ORDER BY Severity", "Severity", "Source", "Message", "Module", "Status");
+            var rows = Rows(store, "Logging ORDER BY Severity", "Severity, Source, Message, Module, Status");
             Assert.Equal(new[] { "2", "Disk", "disk full", ModuleId.ToString(), "1" }, rows[0]);
             Assert.Equal("checked", rows[1][2]);
 
@@ -157,7 +157,7 @@ namespace Core.Tests
 
             telemetry.StartSession(this, EventArgs.Empty);
             telemetry.LogTelemetryEvent(ModuleId, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("Step", "Open") });
-            Assert.Equal(new[] { "Step", "Open", "1" }, Rows(store, "Metadata", "Key", "Value", "Status").Single());
+            Assert.Equal(new[] { "Step", "Open", "1" }, Rows(store, "Metadata", "Key, Value, Status").Single());
 
             ranger.Fail = true;
             telemetry.EndSession(this, EventArgs.Empty);
@@ -168,7 +168,7 @@ namespace Core.Tests
             var events = (JArray)JObject.Parse(ranger.Sent.Single())["Events"];
             var pluginDefined = events.Single(e => (int)e["Id"] == (int)TelemetryEvent.PluginDefined);
             Assert.Equal(new[] { "Step", "Open" }, new[] { (string)pluginDefined["Metadata"][0]["Key"], (string)pluginDefined["Metadata"][0]["Value"] });
-            Assert.All(Rows(store, $"Telemetry WHERE EventId = {(int)TelemetryEvent.PluginDefined}", "Status"), r => Assert.Equal("2", r[0]));
+            Assert.All(Rows(store, "Telemetry WHERE EventId = @EventId", "Status", new KeyValuePair<string, object>("@EventId", (int)TelemetryEvent.PluginDefined)), r => Assert.Equal("2", r[0]));
             Assert.All(Rows(store, "Metadata", "Status"), r => Assert.Equal("2", r[0]));
         }
 
@@ -196,9 +196,11 @@ namespace Core.Tests
             }
 
             var guid = SqLitePlugin.Instance.GetLatestAppLaunchStart();
-            var launch = $"Kpi WHERE EventId = 'ApplicationLaunch' AND Guid = '{guid}' AND EventType = ";
-            var starts = Rows(SqLitePlugin.Instance, launch + "'Start'", "Guid").Count;
-            var ends = Rows(SqLitePlugin.Instance, launch + "'End'", "Guid").Count;
+            const string launch = "Kpi WHERE EventId = 'ApplicationLaunch' AND Guid = @Guid AND EventType = @EventType";
+            int Count(string type) => Rows(SqLitePlugin.Instance, launch, "Guid",
+                new KeyValuePair<string, object>("@Guid", guid.ToString()), new KeyValuePair<string, object>("@EventType", type)).Count;
+            var starts = Count("Start");
+            var ends = Count("End");
             File.Delete(Path.Combine(Path.GetTempPath(), SqLitePlugin.DatabaseFileName));
             Assert.NotEqual(Guid.Empty, guid);
             Assert.Equal(new[] { 1, 1 }, new[] { starts, ends });

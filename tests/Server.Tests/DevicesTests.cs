@@ -1,14 +1,11 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -23,23 +20,11 @@ namespace Server.Tests
 
         public DevicesTests(ServerHostFixture server) { _server = server; }
 
-        private async Task<string> AdminToken()
-        {
-            var response = await _server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["grant_type"] = "password", ["username"] = "admin@alrovel.local", ["password"] = "Alrovel#Admin1" }));
-            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["access_token"];
-        }
+        private Task<string> AdminToken() => _server.Token("admin@alrovel.local", "Alrovel#Admin1");
 
         /// <summary>Sends as the admin (bearer) or as a device (Token header) or anonymously.</summary>
-        private async Task<(HttpStatusCode, JObject)> Send(HttpMethod method, string path, object body = null, string bearer = null, string device = null)
-        {
-            var request = new HttpRequestMessage(method, $"1.0/{Org}/{path}");
-            if (bearer != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearer);
-            if (device != null) request.Headers.Add("Token", device);
-            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            var response = await _server.Client.SendAsync(request);
-            return (response.StatusCode, JObject.Parse(await response.Content.ReadAsStringAsync()));
-        }
+        private Task<(HttpStatusCode, JObject)> Send(HttpMethod method, string path, object body = null, string bearer = null, string device = null) =>
+            _server.Send(method, $"1.0/{Org}/{path}", bearer, body, device == null ? new (string, string)[0] : new[] { ("Token", device) });
 
         private async Task<string> NewOtp(string admin)
         {
@@ -66,7 +51,7 @@ namespace Server.Tests
             var (paired, hub) = await Send(HttpMethod.Put, "hub-pairing-tokens/otp", new { otp, fqdn = "hub1.corp.local", friendlyName = "Hub 1" });
             var (_, reused) = await Send(HttpMethod.Put, "hub-pairing-tokens/otp", new { otp, fqdn = "hub2.corp.local" });
             var expired = await NewOtp(admin);
-            _server.Db.Sql($"UPDATE otp_token SET expire_datetime_utc = 0 WHERE otp = '{expired}';", "alrovel");
+            _server.Db.Execute("UPDATE otp_token SET expire_datetime_utc = 0 WHERE otp = @otp;", ("@otp", expired));
             var (_, late) = await Send(HttpMethod.Put, "hub-pairing-tokens/otp", new { otp = expired, fqdn = "hub3.corp.local" });
 
             Assert.Equal(2002, (int)byCode["Code"]);                         // DevicePairingSuccessful
@@ -88,7 +73,7 @@ namespace Server.Tests
             var (redeemed, _) = await Send(HttpMethod.Put, "client-pairing-tokens", new { authCode = code, authToken = token });
             var (_, active) = await Send(HttpMethod.Get, $"client-pairing-tokens/{token}");
             var (lateToken, lateCode) = await RequestClientPairing("bob@corp.local", "PC-BOB");
-            _server.Db.Sql($"UPDATE device SET expire_datetime_utc = 0 WHERE long_token = '{lateToken}';", "alrovel");
+            _server.Db.Execute("UPDATE device SET expire_datetime_utc = 0 WHERE long_token = @token;", ("@token", lateToken));
             var (_, late) = await Send(HttpMethod.Put, "client-pairing-tokens", new { authCode = lateCode, authToken = lateToken });
             var (_, expired) = await Send(HttpMethod.Get, $"client-pairing-tokens/{lateToken}");
 
@@ -108,13 +93,13 @@ namespace Server.Tests
             var (_, hub) = await Send(HttpMethod.Put, "hub-pairing-tokens/otp", new { otp, fqdn = "room7.corp.local" });
             var device = (string)hub["Data"]["longToken"];
             var id = (string)hub["Data"]["deviceId"];
-            _server.Db.Sql($@"INSERT INTO version VALUES ('v-hub', '{Org}', 'Hubs', 1, 1700000000000);
-                INSERT INTO node VALUES ('n-rooms', '{Org}', NULL, 'Rooms', 1, 1, 'v-hub');
-                UPDATE device SET node_id = 'n-rooms' WHERE device_id = '{id}';
-                INSERT INTO module (module_id, org_id, alrovel_module_id, version) VALUES ('m-core', '{Org}', 'core', '2.1');
+            _server.Db.Execute(@"INSERT INTO version VALUES ('v-hub', @org, 'Hubs', 1, 1700000000000);
+                INSERT INTO node VALUES ('n-rooms', @org, NULL, 'Rooms', 1, 1, 'v-hub');
+                UPDATE device SET node_id = 'n-rooms' WHERE device_id = @id;
+                INSERT INTO module (module_id, org_id, alrovel_module_id, version) VALUES ('m-core', @org, 'core', '2.1');
                 INSERT INTO version_module VALUES ('v-hub', 'm-core');
                 INSERT INTO module_property (property_id, module_id, property_key_name, property_default_value) VALUES ('p-color', 'm-core', 'Color', 'red');
-                INSERT INTO module_property_value VALUES ('pv-1', 'p-color', '{id}', 1, 'blue', 'admin');", "alrovel");
+                INSERT INTO module_property_value VALUES ('pv-1', 'p-color', @id, 1, 'blue', 'admin');", ("@org", Org), ("@id", id));
 
             var (_, modules) = await Send(HttpMethod.Get, "device-configurations", null, null, device);
             var (_, profile) = await Send(HttpMethod.Get, "devices-profiles", null, null, device);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using MySql.Data.MySqlClient;
 
 namespace Server.Tests
 {
@@ -75,6 +76,10 @@ namespace Server.Tests
                 if (p.ExitCode != 0) throw new InvalidOperationException("SQL failed: " + error);
             }
         }
+
+        /// <summary>Runs statements on the alrovel database as its user, their values as parameters (@name).</summary>
+        public void Execute(string sql, params (string Name, object Value)[] values) =>
+            MySqlHelper.ExecuteNonQuery(ConnectionString, sql, values.Select(v => new MySqlParameter(v.Name, v.Value)).ToArray());
 
         public static int FreePort()
         {

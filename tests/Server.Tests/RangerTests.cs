@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -60,15 +59,8 @@ namespace Server.Tests
             return hub.RangerService = new WindowsRangerService(hub, Org, Url);
         }
 
-        private string Admin(HttpMethod method, string path, object body = null)
-        {
-            var token = JObject.Parse(_server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["grant_type"] = "password", ["username"] = "admin@alrovel.local", ["password"] = "Alrovel#Admin1" })).Result.Content.ReadAsStringAsync().Result)["access_token"];
-            var request = new HttpRequestMessage(method, $"1.0/{Org}/{path}");
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)token);
-            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            return _server.Client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
-        }
+        private JObject Admin(HttpMethod method, string path, object body = null) =>
+            _server.Send(method, $"1.0/{Org}/{path}", _server.Token("admin@alrovel.local", "Alrovel#Admin1").Result, body).Result.Item2;
 
         [Fact]
         public void TheHubLoadsItsServerConfiguration()
@@ -98,7 +90,7 @@ namespace Server.Tests
         public void AHubPairsItselfWithAOneTimeTokenOnce()
         {
             var ranger = Hub();
-            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+            var otp = ((JObject)Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 })["Data"]).Properties().Single().Name;
 
             Assert.Equal(AutoPairResult.Success, ranger.AutoPairHub(otp, "hub-otp.corp.local", "hub-otp.corp.local", out var token));
             Assert.Equal(GetTokenPairingStatusResult.Successful, ranger.GetLongTokenStatus(token));
@@ -119,7 +111,7 @@ namespace Server.Tests
             Assert.Null(early);
             Assert.Equal(GetTokenPairingStatusResult.Successful, ranger.GetLongTokenStatus(token));
             Assert.Equal(GetTokenPairingStatusResult.InvalidToken, ranger.GetShortCodeStatus("27182x", "hub-code.corp.local", "Room 12", out _));
-            Assert.Contains("Room 12", Admin(HttpMethod.Get, "devices?deviceType=1&query=hub-code"));
+            Assert.Contains("Room 12", Admin(HttpMethod.Get, "devices?deviceType=1&query=hub-code").ToString());
         }
 
         [Fact]
@@ -127,7 +119,7 @@ namespace Server.Tests
         {
             var token = PairedDevice("hub-off.corp.local");
             var ranger = Hub();
-            _server.Db.Sql($"UPDATE device SET is_enabled = 0 WHERE long_token = '{token}';", "alrovel");
+            _server.Db.Execute("UPDATE device SET is_enabled = 0 WHERE long_token = @token;", ("@token", token));
 
             Assert.Equal(GetTokenPairingStatusResult.HubRevoked, ranger.GetLongTokenStatus(token));
             Assert.Equal(GetTokenPairingStatusResult.InvalidToken, ranger.GetLongTokenStatus("no-such-token"));
@@ -162,7 +154,7 @@ namespace Server.Tests
 
         private string PairedDevice(string fqdn, bool hub = true)
         {
-            var otp = ((JObject)JObject.Parse(Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 }))["Data"]).Properties().Single().Name;
+            var otp = ((JObject)Admin(HttpMethod.Post, "otp-pairing-tokens", new { amount = 1, expireTimeInHours = 1 })["Data"]).Properties().Single().Name;
             string token;
             if (hub) Hub().AutoPairHub(otp, fqdn, fqdn, out token);
             else Hub().AutoPairClient(otp, fqdn, "dora@corp.local", out token);
@@ -216,10 +208,10 @@ namespace Server.Tests
             install.Headers.Add("ApiKey", ServerHostFixture.ApiKey);
             var core = (string)JObject.Parse(_server.Client.SendAsync(install).Result.Content.ReadAsStringAsync().Result)["Data"]["ModuleId"];
             var token = PairedDevice("hub-ota.corp.local");
-            _server.Db.Sql($@"INSERT INTO version VALUES ('v-ota', '{Org}', 'OTA', 1, 1700000000000);
-                INSERT INTO version_module SELECT 'v-ota', module_id FROM module WHERE manifest_id = (SELECT manifest_id FROM module WHERE module_id = '{core}');
-                INSERT INTO node VALUES ('n-ota', '{Org}', NULL, 'OTA rooms', 1, 1, 'v-ota');
-                UPDATE device SET node_id = 'n-ota' WHERE long_token = '{token}';", "alrovel");
+            _server.Db.Execute(@"INSERT INTO version VALUES ('v-ota', @org, 'OTA', 1, 1700000000000);
+                INSERT INTO version_module SELECT 'v-ota', module_id FROM module WHERE manifest_id = (SELECT manifest_id FROM module WHERE module_id = @core);
+                INSERT INTO node VALUES ('n-ota', @org, NULL, 'OTA rooms', 1, 1, 'v-ota');
+                UPDATE device SET node_id = 'n-ota' WHERE long_token = @token;", ("@org", Org), ("@core", core), ("@token", token));
             var ranger = Hub();
 
             var manifests = ranger.CheckVersion(token);
@@ -249,7 +241,7 @@ namespace Server.Tests
             ranger.AuthorizationToken = "no-such-token";
 
             Assert.Throws<InvalidOperationException>(() => ranger.SendLoggingJson(json));
-            Assert.Contains("projector lost", Admin(HttpMethod.Get, "logs?query=projector"));
+            Assert.Contains("projector lost", Admin(HttpMethod.Get, "logs?query=projector").ToString());
         }
 
         [Fact]
@@ -267,7 +259,7 @@ namespace Server.Tests
             Assert.False(ranger.SendTelemetryJson(json));
 
             Assert.Equal($"{(int)TelemetryEvent.Pin} 2 pinUsed 3", MySql.Data.MySqlClient.MySqlHelper.ExecuteScalar(_server.Db.ConnectionString,
-                $"SELECT CONCAT_WS(' ', e.event_id, e.device_type, m.`key`, m.value) FROM device_event e JOIN device_metadata m USING (device_event_id) JOIN device d ON d.device_id = e.device_id WHERE d.long_token = '{token}'"));
+                "SELECT CONCAT_WS(' ', e.event_id, e.device_type, m.`key`, m.value) FROM device_event e JOIN device_metadata m USING (device_event_id) JOIN device d ON d.device_id = e.device_id WHERE d.long_token = @token", new MySql.Data.MySqlClient.MySqlParameter("@token", token)));
         }
     }
 }

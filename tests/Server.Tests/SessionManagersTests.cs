@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -24,7 +23,6 @@ using Intel.Alrovel.Windows.Core.Module.Feature.Hub;
 using Intel.Alrovel.Windows.Core.Registry;
 using Intel.Alrovel.Windows.Core.Utils;
 using Microsoft.Win32;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -80,15 +78,8 @@ namespace Server.Tests
 
         private string Url => _server.Client.BaseAddress + "1.0";
 
-        private JObject Admin(HttpMethod method, string path, object body = null)
-        {
-            var token = JObject.Parse(_server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["grant_type"] = "password", ["username"] = "admin@alrovel.local", ["password"] = "Alrovel#Admin1" })).Result.Content.ReadAsStringAsync().Result)["access_token"];
-            var request = new HttpRequestMessage(method, $"1.0/{Org}/{path}");
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)token);
-            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            return JObject.Parse(_server.Client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
-        }
+        private JObject Admin(HttpMethod method, string path, object body = null) =>
+            _server.Send(method, $"1.0/{Org}/{path}", _server.Token("admin@alrovel.local", "Alrovel#Admin1").Result, body).Result.Item2;
 
         /// <summary>A device paired with an admin's one-time token: its long token.</summary>
         private string Paired(string name, string email = null)

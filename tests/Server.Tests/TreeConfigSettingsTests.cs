@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading.Tasks;
 using Intel.Alrovel.Server.Model;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -29,31 +26,20 @@ namespace Server.Tests
 
       private async Task<JObject> Send(HttpMethod method, string path, object body = null, HttpStatusCode expected = HttpStatusCode.OK)
       {
-         var token = await _server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new[]
-         {
-            new System.Collections.Generic.KeyValuePair<string, string>("grant_type", "password"),
-            new System.Collections.Generic.KeyValuePair<string, string>("username", "admin@alrovel.local"),
-            new System.Collections.Generic.KeyValuePair<string, string>("password", "Alrovel#Admin1")
-         }));
-         var request = new HttpRequestMessage(method, path);
-         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]);
-         if (body != null)
-            request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-         var response = await _server.Client.SendAsync(request);
-         var json = JObject.Parse(await response.Content.ReadAsStringAsync());
-         Assert.True(expected == response.StatusCode, json.ToString());
+         var (status, json) = await _server.Send(method, path, await _server.Token("admin@alrovel.local", "Alrovel#Admin1"), body);
+         Assert.True(expected == status, json.ToString());
          return json;
       }
 
       /// <summary>A client device and three client modules: A 1.0 and A 2.0 (each with "color"), B ("size", a number).</summary>
       private string InsertDeviceAndModules()
       {
-         _server.Db.Sql($@"INSERT INTO device (device_id, org_id, friendly_name, long_token, is_hub, is_paired) VALUES ('d{_id}', '{Org}', 'Laptop {_id}', 't{_id}', 0, 1);
+         _server.Db.Execute(@"INSERT INTO device (device_id, org_id, friendly_name, long_token, is_hub, is_paired) VALUES (CONCAT('d', @id), @org, CONCAT('Laptop ', @id), CONCAT('t', @id), 0, 1);
             INSERT INTO module (module_id, org_id, alrovel_module_id, version, is_client_module) VALUES
-              ('a1{_id}', '{Org}', 'A{_id}', '1.0', 1), ('a2{_id}', '{Org}', 'A{_id}', '2.0', 1), ('b{_id}', '{Org}', 'B{_id}', '1.0', 1);
+              (CONCAT('a1', @id), @org, CONCAT('A', @id), '1.0', 1), (CONCAT('a2', @id), @org, CONCAT('A', @id), '2.0', 1), (CONCAT('b', @id), @org, CONCAT('B', @id), '1.0', 1);
             INSERT INTO module_property (property_id, module_id, property_key_name, data_type_id, property_default_value) VALUES
-              ('c1{_id}', 'a1{_id}', 'color', 0, 'blue'), ('c2{_id}', 'a2{_id}', 'color', 0, 'blue'), ('s{_id}', 'b{_id}', 'size', 1, '1');
-            INSERT INTO strings VALUES ('c1{_id}', 'name', 'en', 0, 'Colour'), ('s{_id}', 'name', 'en', 0, 'Size');", "alrovel");
+              (CONCAT('c1', @id), CONCAT('a1', @id), 'color', 0, 'blue'), (CONCAT('c2', @id), CONCAT('a2', @id), 'color', 0, 'blue'), (CONCAT('s', @id), CONCAT('b', @id), 'size', 1, '1');
+            INSERT INTO strings VALUES (CONCAT('c1', @id), 'name', 'en', 0, 'Colour'), (CONCAT('s', @id), 'name', 'en', 0, 'Size');", ("@id", _id), ("@org", Org));
          return "d" + _id;
       }
 
@@ -127,7 +113,7 @@ namespace Server.Tests
       public async Task ServerAndGlobalPropertiesChangeAndDevicesReadTheServerConfiguration()
       {
          InsertDeviceAndModules();
-         _server.Db.Sql($"INSERT INTO global_property VALUES ('Retention{_id}', '30', '^[0-9]+$');", "alrovel");
+         _server.Db.Execute("INSERT INTO global_property VALUES (CONCAT('Retention', @id), '30', '^[0-9]+$');", ("@id", _id));
          var asDevice = new HttpRequestMessage(HttpMethod.Get, $"1.0/{Org}/server-configuration");
          asDevice.Headers.Add("Token", "t" + _id);
 

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -19,31 +16,13 @@ namespace Server.Tests
         private const string Org = "439a3faa-6a04-45a3-8207-a73f43ffef0c";
         private const string AdminRole = "c292d475-51af-4e13-bbf9-b8925f01cc16";
         private const string ModeratorRole = "181898f2-d4e1-4e32-9e75-f615df671031";
-        private readonly HttpClient _client;
+        private readonly ServerHostFixture _server;
 
-        public UsersTests(ServerHostFixture server) { _client = server.Client; }
+        public UsersTests(ServerHostFixture server) { _server = server; }
 
         private Task<HttpResponseMessage> RequestToken(string email, string password) =>
-            _client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
+            _server.Client.PostAsync("1.0/users/auth-tokens", new FormUrlEncodedContent(new Dictionary<string, string>
                 { ["grant_type"] = "password", ["username"] = email, ["password"] = password }));
-
-        private async Task<string> Token(string email, string password)
-        {
-            var response = await RequestToken(email, password);
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["access_token"];
-        }
-
-        private async Task<(HttpStatusCode, JObject)> Send(HttpMethod method, string path, string token, object body = null)
-        {
-            var request = new HttpRequestMessage(method, path);
-            if (token != null)
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            if (body != null)
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            var response = await _client.SendAsync(request);
-            return (response.StatusCode, JObject.Parse(await response.Content.ReadAsStringAsync()));
-        }
 
         [Fact]
         public async Task TheSeededAdminGetsATokenAndAWrongPasswordIsRefused()
@@ -61,10 +40,10 @@ namespace Server.Tests
         [Fact]
         public async Task TheSignedInUserReadsTheirProfileAndACallWithoutTokenIsRefused()
         {
-            var token = await Token("admin@alrovel.local", "Alrovel#Admin1");
+            var token = await _server.Token("admin@alrovel.local", "Alrovel#Admin1");
 
-            var (status, profile) = await Send(HttpMethod.Get, $"1.0/{Org}/users/profile/", token);
-            var (anonymous, _) = await Send(HttpMethod.Get, $"1.0/{Org}/users/profile/", null);
+            var (status, profile) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/profile/", token);
+            var (anonymous, _) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/profile/", null);
 
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Equal("admin@alrovel.local", (string)profile["Data"]["Email"]);
@@ -75,19 +54,19 @@ namespace Server.Tests
         [Fact]
         public async Task AnAdminCreatesListsFindsChangesTheRoleOfAndDeletesAUser()
         {
-            var token = await Token("admin@alrovel.local", "Alrovel#Admin1");
+            var token = await _server.Token("admin@alrovel.local", "Alrovel#Admin1");
 
-            var (created, body) = await Send(HttpMethod.Post, $"1.0/{Org}/users", token,
+            var (created, body) = await _server.Send(HttpMethod.Post, $"1.0/{Org}/users", token,
                 new { email = "ann@alrovel.local", password = "Ann#Pass1", roleId = AdminRole });
             Assert.Equal(HttpStatusCode.OK, created);
             var id = (string)body["Data"]["Id"];
 
-            var (_, list) = await Send(HttpMethod.Get, $"1.0/{Org}/users?query=ann", token);
-            var (_, found) = await Send(HttpMethod.Get, $"1.0/{Org}/users/find/ann@", token);
-            var (roleChanged, _) = await Send(HttpMethod.Put, $"1.0/{Org}/user-roles-bulk/{ModeratorRole}", token, new[] { new { Id = id } });
-            var (_, user) = await Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
-            var (deleted, _) = await Send(HttpMethod.Delete, $"1.0/{Org}/users/{id}", token);
-            var (_, gone) = await Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
+            var (_, list) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users?query=ann", token);
+            var (_, found) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/find/ann@", token);
+            var (roleChanged, _) = await _server.Send(HttpMethod.Put, $"1.0/{Org}/user-roles-bulk/{ModeratorRole}", token, new[] { new { Id = id } });
+            var (_, user) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
+            var (deleted, _) = await _server.Send(HttpMethod.Delete, $"1.0/{Org}/users/{id}", token);
+            var (_, gone) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
 
             Assert.Equal(id, (string)list["Data"]["Records"].Single()["Id"]);
             Assert.Equal("ann@alrovel.local", (string)found["Data"].Single()["Email"]);
@@ -100,17 +79,17 @@ namespace Server.Tests
         [Fact]
         public async Task AnUnverifiedUserGetsNoTokenOneWithoutUserManagementIsForbiddenAndNoAdminDeletesItself()
         {
-            var admin = await Token("admin@alrovel.local", "Alrovel#Admin1");
-            var (_, body) = await Send(HttpMethod.Post, $"1.0/{Org}/users", admin,
+            var admin = await _server.Token("admin@alrovel.local", "Alrovel#Admin1");
+            var (_, body) = await _server.Send(HttpMethod.Post, $"1.0/{Org}/users", admin,
                 new { email = "bob@alrovel.local", password = "Bob#Pass1", roleId = ModeratorRole });
             var id = (string)body["Data"]["Id"];
 
             var unverified = await RequestToken("bob@alrovel.local", "Bob#Pass1");
-            var (verified, _) = await Send(HttpMethod.Put, $"1.0/{Org}/users/verify/{id}", null);
-            var bob = await Token("bob@alrovel.local", "Bob#Pass1");
-            var (listing, _) = await Send(HttpMethod.Get, $"1.0/{Org}/users", bob);
-            var (selfDelete, _) = await Send(HttpMethod.Delete, $"1.0/{Org}/users/72c8e3bb-4f90-48f3-924d-e76f2dcf096c", admin);
-            var (deleted, _) = await Send(HttpMethod.Delete, $"1.0/{Org}/users/{id}", admin);
+            var (verified, _) = await _server.Send(HttpMethod.Put, $"1.0/{Org}/users/verify/{id}", null);
+            var bob = await _server.Token("bob@alrovel.local", "Bob#Pass1");
+            var (listing, _) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users", bob);
+            var (selfDelete, _) = await _server.Send(HttpMethod.Delete, $"1.0/{Org}/users/72c8e3bb-4f90-48f3-924d-e76f2dcf096c", admin);
+            var (deleted, _) = await _server.Send(HttpMethod.Delete, $"1.0/{Org}/users/{id}", admin);
 
             Assert.Equal(HttpStatusCode.BadRequest, unverified.StatusCode);
             Assert.Equal(HttpStatusCode.OK, verified);
