@@ -225,7 +225,7 @@ namespace Intel.Alrovel.Server.API.Controllers
             {
                 // Reads the application-wide cache: org id to group key to cached groups. A
                 // missing cache gives an empty map, and the request still succeeds.
-                var adGroups = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, CachedActiveDirectoryGroups>>)HttpContext.Current?.Application["CachedActiveDirectoryGroups"] ?? new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, CachedActiveDirectoryGroups>>();
+                var adGroups = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, CachedActiveDirectoryGroups>>)HttpRuntime.Cache["CachedActiveDirectoryGroups"] ?? new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, CachedActiveDirectoryGroups>>();
                 // Only orgs already cached are reset; the new empty map stands in for that org's
                 // entries, and other orgs are left alone.
                 if (adGroups.ContainsKey(orgId))
