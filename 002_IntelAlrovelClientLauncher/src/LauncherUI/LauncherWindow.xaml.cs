@@ -168,6 +168,9 @@ namespace Intel.Alrovel.ClientLauncher.LauncherUI
             {
                 child.Visibility = child == view ? Visibility.Visible : Visibility.Hidden;
             }
+
+            // Settings show the chosen organization: there is none on the configuration-needed and organization-list screens.
+            settingsIcon.Visibility = ClientCoreRuntimeContext.Instance.DeviceInfo?.OrgConnectionInfo == null ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void SettingsIcon_OnShowSettings(object sender, EventArgs e)
