@@ -1,23 +1,31 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using Intel.Alrovel.Server.Manifest;
 using Intel.Alrovel.UiControls.Lang;
 using Intel.Alrovel.Windows.Core.Context.Client;
+using Intel.Alrovel.Windows.Core.Manifest;
+using Intel.Alrovel.Windows.Core.Utils;
 using Newtonsoft.Json;
 
 namespace Intel.Alrovel.ClientLauncher.Core
 {
     /// <summary>
-    /// Installs from the local cache only, without downloading: the newest cached core and the
-    /// newest cached version of each module go to {CoreBsonFolder}\current, with the
-    /// OtaDisabledModules.json the client reads its modules from; then the client is launched.
+    /// Installs from the local cache only, without downloading: of the packages whose SHA-256 is in the
+    /// device's configuration, the newest core and the newest version of each module go to
+    /// {CoreBsonFolder}\current, with the OtaDisabledModules.json the client reads its modules from;
+    /// then the client is launched if it is signed with one of the two certificates.
     /// </summary>
     public class OtaUpdatesDisabledInstallation : VersionInstallation
     {
+        private const string Sha2CertificateName = "AC03A276AF1F750B758208BC254A2838D92E7D63";
+        private const string Sha2CertificateNameQ42018 = "CC0181AAEA9A49971280DA716D3DCDB30155A6C8";
         private string _coreBinariesFolder;
         private string _coreExeEntryPoint;
+        private List<ManifestJson> _configuration;
 
         public override void InstallVersion()
         {
@@ -26,8 +34,9 @@ namespace Intel.Alrovel.ClientLauncher.Core
 
         protected override void InstallCore()
         {
+            _configuration = ClientCoreRuntimeContext.Instance.RangerService.GetClientVersionManifest();
             var serializer = new BsonManifestSerializer();
-            var coreBsons = DeserializeCached(CacheManager.Instance.CoreBsonFolder, SearchOption.TopDirectoryOnly, serializer.DeserializeAlrovelCoreManifest);
+            var coreBsons = DeserializeCached(CacheManager.Instance.CoreBsonFolder, SearchOption.TopDirectoryOnly, serializer.DeserializeAlrovelCoreManifest, true);
             if (coreBsons.Count == 0)
             {
                 LauncherRunningContext.Instance.ShowContactIt(StringResources.U4_Error_InternalError,
@@ -49,7 +58,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
         protected override void InstallModules()
         {
             var serializer = new BsonManifestSerializer();
-            var modules = DeserializeCached(CacheManager.Instance.ModulesCacheFolder, SearchOption.AllDirectories, serializer.DeserializeModuleManifest);
+            var modules = DeserializeCached(CacheManager.Instance.ModulesCacheFolder, SearchOption.AllDirectories, serializer.DeserializeModuleManifest, false);
 
             // One version per module id, the newest; the JSON maps each id to its entry point,
             // relative to the client's folder.
@@ -66,10 +75,11 @@ namespace Intel.Alrovel.ClientLauncher.Core
         }
 
         /// <summary>
-        /// The manifests of the .bson packages in a folder, by file; a package that does not read is
-        /// logged and skipped.
+        /// The manifests of the .bson packages in a folder, by file, whose SHA-256 (BitConverter form, case
+        /// ignored) is a core's entry of the configuration, or a module's; a package that does not read
+        /// or is not in the configuration (none when it could not be fetched) is logged and skipped.
         /// </summary>
-        private Dictionary<string, T> DeserializeCached<T>(string folder, SearchOption searchOption, Func<Stream, T> deserialize)
+        private Dictionary<string, T> DeserializeCached<T>(string folder, SearchOption searchOption, Func<Stream, T> deserialize, bool isCore)
         {
             var manifests = new Dictionary<string, T>();
             if (!Directory.Exists(folder))
@@ -81,9 +91,19 @@ namespace Intel.Alrovel.ClientLauncher.Core
             {
                 try
                 {
+                    // The serializer closes its stream, so the hash reads the file again.
+                    var hash = BitConverter.ToString(new SHA256Managed().ComputeHash(File.ReadAllBytes(file)));
                     using (var stream = File.OpenRead(file))
                     {
-                        manifests.Add(file, deserialize(stream));
+                        var manifest = deserialize(stream);
+                        if (_configuration?.Any(x => x.IsCore == isCore && string.Equals(hash, x.Hash, StringComparison.OrdinalIgnoreCase)) == true)
+                        {
+                            manifests.Add(file, manifest);
+                        }
+                        else
+                        {
+                            ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Warning, GetType().Name, $"Package found in cache, but not found in the configuration from server. Failed to verify {file}");
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -106,7 +126,19 @@ namespace Intel.Alrovel.ClientLauncher.Core
         {
             try
             {
-                StartClient(Path.Combine(_coreBinariesFolder, _coreExeEntryPoint), uri);
+                var coreBinariesPath = Path.Combine(_coreBinariesFolder, _coreExeEntryPoint);
+                // The client runs only if it is signed with one of the two listed certificate
+                // thumbprints; otherwise it is logged and not started.
+                if (!SignatureValidation.IsCertificateValid(coreBinariesPath, new Collection<string> { Sha2CertificateName, Sha2CertificateNameQ42018 }, out _))
+                {
+                    ClientCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Info, GetType().Name,
+                        $"Invalid certificate for file. {coreBinariesPath}, valid certificate starts with {Sha2CertificateNameQ42018.Substring(0, 6)}");
+                    LauncherRunningContext.Instance.ShowContactIt(StringResources.U4_Error_InternalError,
+                        $"0x0053E - {StringResources.U4_Error_UnableToLaunchTheDownloadedVersionPleaseContactYourITDepartment}");
+                    return;
+                }
+
+                StartClient(coreBinariesPath, uri);
                 ClientLaunched?.Invoke(this, null);
             }
             catch (Exception exc)
