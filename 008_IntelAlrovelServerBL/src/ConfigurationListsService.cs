@@ -26,6 +26,8 @@ namespace Intel.Alrovel.Server.BL
       public PaginatedData<FullConfigurationsModel> RetrieveFullConfigurations(string orgId, string sort, bool? ascend, string query, int? page, int? limit)
       {
          var all = _dataAccess.GetFullVersions(orgId, HelperMethods.GetCurrentCultureString(), sort, ascend, query, page, limit);
+         // A configuration without modules comes as one row without a module, which the data access reads as a blank module.
+         all.ForEach(c => c.Modules.RemoveAll(m => m.ModuleId == ""));
          var records = page.HasValue && limit.HasValue ? all.Skip((page.Value - 1) * limit.Value).Take(limit.Value).ToList() : all;
          return new PaginatedData<FullConfigurationsModel> { TotalRecords = all.Count, Records = records };
       }
@@ -35,6 +37,7 @@ namespace Intel.Alrovel.Server.BL
          var configuration = _dataAccess.GetFullVersion(orgId, HelperMethods.GetCurrentCultureString(), id);
          if (configuration.VersionId == null)
             throw new ApiException(ApiError.ConfigurationDoesNotExist);
+         configuration.Modules.RemoveAll(m => m.ModuleId == "");
          return configuration;
       }
 
@@ -49,7 +52,7 @@ namespace Intel.Alrovel.Server.BL
       }
 
       /// <summary>
-      /// A new configuration with the given modules of the org.
+      /// A new configuration with the given modules of the org; none is left when one of them is not the org's.
       /// </summary>
       public ConfigurationListsModel CreateConfigurationAndModules(string orgId, FullConfigurationsModel fullConfigurations)
       {
@@ -57,7 +60,15 @@ namespace Intel.Alrovel.Server.BL
             .FirstOrDefault();
          if (created?.VersionId == null)
             throw new ApiException(ApiError.ConfigurationNotCreated);
-         LinkModules(orgId, created.VersionId, fullConfigurations.Modules);
+         try
+         {
+            LinkModules(orgId, created.VersionId, fullConfigurations.Modules);
+         }
+         catch (ApiException)
+         {
+            _dataAccess.DeleteConfiguration(orgId, created.VersionId);
+            throw;
+         }
          return new ConfigurationListsModel { ConfigurationId = created.VersionId, ConfigurationName = created.VersionName, ConfigurationType = created.IsHub };
       }
 

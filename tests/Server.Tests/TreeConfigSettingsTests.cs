@@ -101,12 +101,18 @@ namespace Server.Tests
             new[] { new { PropertyId = "s" + _id, PropertyValue = "big" } }, HttpStatusCode.Forbidden);
          var sameName = await Send(HttpMethod.Post, $"1.0/{Org}/trees/nodes", new { ParentId = ClientsRoot, NodeName = "Outer" + _id }, HttpStatusCode.BadRequest);
          var inUse = await Send(HttpMethod.Delete, $"1.0/{Org}/full-configuration-lists", new { ConfigurationId = first }, HttpStatusCode.BadRequest);
+         var notTheOrgs = await Send(HttpMethod.Post, $"1.0/{Org}/full-configuration-lists",
+            new { VersionName = "Refused" + _id, IsHub = 0, Modules = new[] { new { ModuleId = "b" + _id }, new { ModuleId = "none" } } }, HttpStatusCode.BadRequest);
+         await CreateConfiguration("Empty");
+         var configurations = await Send(HttpMethod.Get, $"1.0/{Org}/full-configuration-lists?query={_id}");
 
          Assert.Equal(ApiError.DestinationIsASubNode, (ApiError)(int)intoItself["Data"].Single()["Result"]);
          Assert.Equal(ApiError.NodeIsRoot, (ApiError)(int)root["Data"].Single()["Result"]);
          Assert.Equal(ApiError.PropertyValueIncorrect, (ApiError)(int)notANumber["Data"].Single()["Result"]);
          Assert.Equal(ApiError.NodeNameAlreadyExist, (ApiError)(int)sameName["Code"]);
          Assert.Equal(ApiError.ConfigurationUnableDelete, (ApiError)(int)inUse["Code"]);
+         Assert.Equal(ApiError.ModuleNotLinkedToConfiguration, (ApiError)(int)notTheOrgs["Code"]);
+         Assert.Equal(new[] { $"Empty{_id}:0", $"Rules{_id}:1" }, configurations["Data"]["Records"].Select(c => $"{c["VersionName"]}:{c["Modules"].Count()}"));
       }
 
       [Fact]
