@@ -74,12 +74,12 @@ BEGIN
   END IF;
 END //
 
--- Copies the default modules (org_id NULL) with their properties and texts into the org; returns the copies.
+-- Copies the default modules (org_id NULL, in the default list) with their properties and texts into the org; returns the copies.
 CREATE OR REPLACE PROCEDURE usp_default_module_initial_set(IN _org_id VARCHAR(36))
 BEGIN
   CREATE OR REPLACE TEMPORARY TABLE _module_map (old_id VARCHAR(36), new_id VARCHAR(36));
   CREATE OR REPLACE TEMPORARY TABLE _property_map (old_id VARCHAR(36), new_id VARCHAR(36));
-  INSERT INTO _module_map SELECT module_id, UUID() FROM module WHERE org_id IS NULL;
+  INSERT INTO _module_map SELECT module_id, UUID() FROM module WHERE org_id IS NULL AND is_default = 1;
   INSERT INTO _property_map SELECT p.property_id, UUID() FROM module_property p JOIN _module_map m ON m.old_id = p.module_id;
   INSERT INTO module (module_id, org_id, alrovel_module_id, manifest_id, version, is_core, is_client_module, is_default, approved, type,
                       entry_point, manifest_url, hash, min_version_major, min_version_minor, min_version_build, min_version_revision,

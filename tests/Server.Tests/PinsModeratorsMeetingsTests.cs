@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Intel.Alrovel.Server.Manifest;
+using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -226,7 +227,8 @@ namespace Server.Tests
                 Id = System.Guid.NewGuid(), Name = new MultiLanguageString("Core"), Version = new System.Version(3, 1, 0, 7),
                 ModuleManifests = new System.Collections.ObjectModel.Collection<ModuleManifest>
                 {
-                    new ModuleManifest { ModuleId = System.Guid.NewGuid(), Name = new MultiLanguageString("Whiteboard"), ModuleVersion = new System.Version(1, 2), Owner = AlrovelModuleOwner.Client }
+                    new ModuleManifest { ModuleId = System.Guid.NewGuid(), Name = new MultiLanguageString("Whiteboard"), ModuleVersion = new System.Version(1, 2), Owner = AlrovelModuleOwner.Client },
+                    new ModuleManifest { ModuleId = System.Guid.NewGuid(), Name = new MultiLanguageString("Pointer"), ModuleVersion = new System.Version(1, 2), Owner = AlrovelModuleOwner.Hub }
                 }
             };
             manifest.ModuleManifests[0].Settings.Add(new ConfigurationSetting { KeyName = "Color", Name = new MultiLanguageString("Color"), DefaultValue = "red" });
@@ -242,10 +244,21 @@ namespace Server.Tests
             var (_, installed) = await Post(ServerHostFixture.ApiKey);
             var (_, again) = await Post(ServerHostFixture.ApiKey);
             var (wrongKey, _) = await Post("guess");
+            manifest.Version = new System.Version(3, 1, 0, 9);
+            foreach (var module in manifest.ModuleManifests)
+                module.ModuleVersion = new System.Version(1, 3);
+            await Post(ServerHostFixture.ApiKey);
+            var admin = await AdminToken();
+            var (_, org) = await Send(HttpMethod.Post, "1.0/orgs", new { name = "After two installs", description = "Default modules" }, admin);
+            var held = MySqlHelper.ExecuteScalar(_server.Db.ConnectionString, "SELECT GROUP_CONCAT(v.is_hub, ' ', m.version ORDER BY v.is_hub, m.version) FROM version v " +
+                "JOIN version_module USING (version_id) JOIN module m USING (module_id) WHERE v.org_id = @org AND m.manifest_id IN (SELECT manifest_id FROM module WHERE alrovel_module_id = @core)",
+                new MySqlParameter("@org", (string)org["Data"]["id"]), new MySqlParameter("@core", manifest.Id.ToString()));
+            await Send(HttpMethod.Delete, $"1.0/orgs/{org["Data"]["id"]}", null, admin);
 
             Assert.Matches("^[0-9a-f-]{36}$", (string)installed["Data"]["ModuleId"]);
             Assert.Equal(820, (int)again["Code"]);                              // ModuleAlreadyExist
             Assert.Equal(HttpStatusCode.Unauthorized, wrongKey);
+            Assert.Equal("0 1.3,1 1.3,1 3.1.0.9", held);                      // the new org's default client and hub configurations: the newer versions only
         }
     }
 }
