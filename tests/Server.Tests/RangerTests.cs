@@ -257,6 +257,8 @@ namespace Server.Tests
             Assert.True(ranger.SendTelemetryJson(json));
             ranger.AuthorizationToken = "no-such-token";
             Assert.False(ranger.SendTelemetryJson(json));
+            var noEvents = new HttpRequestMessage(HttpMethod.Post, $"1.0/{Org}/telemetry") { Content = new StringContent("{\"DeviceType\":2}", Encoding.UTF8, "application/json"), Headers = { { "Token", token } } };
+            Assert.Equal(1, (int)JObject.Parse(_server.Client.SendAsync(noEvents).Result.Content.ReadAsStringAsync().Result)["Code"]);   // MissingParameter
 
             Assert.Equal($"{(int)TelemetryEvent.Pin} 2 pinUsed 3", MySql.Data.MySqlClient.MySqlHelper.ExecuteScalar(_server.Db.ConnectionString,
                 "SELECT CONCAT_WS(' ', e.event_id, e.device_type, m.`key`, m.value) FROM device_event e JOIN device_metadata m USING (device_event_id) JOIN device d ON d.device_id = e.device_id WHERE d.long_token = @token", new MySql.Data.MySqlClient.MySqlParameter("@token", token)));

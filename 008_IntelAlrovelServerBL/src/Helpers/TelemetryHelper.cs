@@ -18,6 +18,8 @@ namespace Intel.Alrovel.Server.BL.Helpers
       /// </summary>
       public bool SaveMetrics(string orgId, string token, MetricSessionModel metrics)
       {
+         if (metrics?.Events == null)
+            throw new ApiException(ApiError.MissingParameter);
          foreach (var deviceEvent in metrics.Events)
             deviceEvent.DeviceType = metrics.DeviceType;
          return _dataAccess.InsertMetrics(Guid.Parse(orgId), token, metrics.Events);
