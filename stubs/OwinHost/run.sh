@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
 # Starts the server under Mono: builds the host, brings up a MariaDB for it in $ALROVEL_DATA (default
 # ~/.alrovel-server; the first run creates the database and loads 009's schema and seed), loads the procedures,
-# makes this machine's certificate for the host's HTTPS port (makecert + httpcfg), then runs the host.
-# Ports, database and account come from the host's App.config (hostUrl, DBConnection).
+# brings up the Redis of the cache layer (TLS only, as RedisConnection asks; its certificate made there once for the
+# setting's host name, trusted by this user's Mono), makes this machine's certificate for the host's HTTPS port
+# (makecert + httpcfg), then runs the host.
+# Ports, database and account come from the host's App.config (hostUrl, DBConnection, the first of redisInstances).
 set -euo pipefail
 root="$(cd "$(dirname "$0")/../.." && pwd)"
 data="${ALROVEL_DATA:-$HOME/.alrovel-server}"
@@ -34,6 +36,19 @@ fi
 for f in "$root"/009_IntelAlrovelServerDA/sql/*.sql; do
   case "$(basename "$f")" in 01_*|02_*) ;; *) sql "$(get Database)" < "$f" ;; esac
 done
+redis=$(grep -o 'key="redisInstances" value="[^",]*' "$cfg" | sed 's/.*value="//')
+# A subject of its own: Mono's store names its files by subject hash, and cert-sync drops one whose subject it holds.
+if [ ! -f "$data/redis.pem" ]; then
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=${redis%:*}/O=alrovel-server-$(date +%s%N)" \
+    -addext "subjectAltName=DNS:${redis%:*}" -keyout "$data/redis.key" -out "$data/redis.pem" 2>/dev/null
+  cert-sync --quiet --user "$data/redis.pem" >/dev/null
+fi
+rping() { redis-cli --tls --cacert "$data/redis.pem" -h "${redis%:*}" -p "${redis##*:}" ping >/dev/null 2>&1; }
+if ! rping; then
+  redis-server --port 0 --tls-port "${redis##*:}" --bind 127.0.0.1 ::1 --tls-cert-file "$data/redis.pem" --tls-key-file "$data/redis.key" \
+    --tls-ca-cert-file "$data/redis.pem" --tls-auth-clients no --dir "$data" --logfile "$data/redis.log" &
+  for _ in $(seq 100); do rping && break; sleep 0.2; done
+fi
 port=$(echo "$url" | sed -n 's|.*:\([0-9][0-9]*\)/.*|\1|p')
 if [[ "$url" == https* && ! -f "$HOME/.config/.mono/httplistener/$port.cer" ]]; then
   tmp=$(mktemp -d)
