@@ -1,4 +1,4 @@
--- Seed data: the default org, the roles and permissions, an administrator, data types, server and global properties.
+-- Seed data: the default org, the roles and permissions, an administrator, data types and server properties.
 -- The administrator signs in as admin@alrovel.local with the first password Alrovel#Admin1 (need_reset = 1: the
 -- password is to be changed at first use). The hash is an ASP.NET Identity (v2) password hash of that password.
 
