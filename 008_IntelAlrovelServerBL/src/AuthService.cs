@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Mail;
 using System.Resources;
+using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
@@ -37,7 +38,7 @@ namespace Intel.Alrovel.Server.BL
 
       public List<User> FindUsersByPattern(string pattern)
       {
-         return ListUsers(_dataAccess.GetDefaultOrg().OrgId, pattern);
+         return ListUsers(CallerOrg(), pattern);
       }
 
       public User FindUserById(string orgId, string id)
@@ -45,10 +46,15 @@ namespace Intel.Alrovel.Server.BL
          return ListUsers(orgId, id).FirstOrDefault(u => string.Equals(u.Id, id, StringComparison.OrdinalIgnoreCase));
       }
 
+      /// <summary>
+      /// The user of the org with the e-mail; an anonymous call (the password reset, which names no org) finds the
+      /// user in their own org.
+      /// </summary>
       public async Task<User> FindUserByEmailAsync(string orgId, string email, bool throwIfNotFound)
       {
+         var anonymous = CallerOrg() == null;
          var user = await Task.Run(() => Stored(email));
-         if (user != null && user.OrgId == orgId)
+         if (user != null && (user.OrgId == orgId || anonymous))
             return WithoutPassword(user);
          if (throwIfNotFound)
             throw new ApiException(ApiError.UserDoesNotExists);
@@ -207,11 +213,11 @@ namespace Intel.Alrovel.Server.BL
       }
 
       /// <summary>
-      /// Marks the user's e-mail as verified; null when there is no such user.
+      /// Marks the user's e-mail as verified (the user of any org); null when there is no such user.
       /// </summary>
       public async Task<User> VerifyEmail(string id)
       {
-         var user = FindUserById(_dataAccess.GetDefaultOrg().OrgId, id);
+         var user = OwnUser(id);
          if (user == null)
             return null;
          if (user.EmailConfirmed)
@@ -226,7 +232,7 @@ namespace Intel.Alrovel.Server.BL
       /// </summary>
       public async Task<string> GeneratePasswordResetTokenAsync(string userId)
       {
-         var stored = await Task.Run(() => StoredById(userId));
+         var stored = await Task.Run(() => Stored(OwnUser(userId)?.Email));
          if (stored == null)
             throw new ApiException(ApiError.UserDoesNotExists);
          var expires = DateTimeOffset.UtcNow.Add(PasswordResetTokenLifespan).ToUnixTimeSeconds();
@@ -235,7 +241,7 @@ namespace Intel.Alrovel.Server.BL
 
       public bool ResetUserPassword(User user, string token, string newPassword)
       {
-         var stored = StoredById(user.Id);
+         var stored = Stored(user.Email);
          var parts = (token ?? "").Split('.');
          if (stored == null || parts.Length != 2 || !long.TryParse(parts[0], out var expires))
             throw new ApiException(ApiError.UserPasswordTokenInvalid);
@@ -310,6 +316,8 @@ namespace Intel.Alrovel.Server.BL
       {
          var org = await orgsService.GetOrgAsync(orgId);
          var user = await FindUserByEmailAsync(orgId, userId, true);
+         if (user.OrgId != orgId)
+            throw new ApiException(ApiError.UserDoesNotExists);
          var roles = await _dataAccess.GetUserRolesAsync(Guid.Parse(user.Id));
          return new { Org = org, User = user, Roles = roles, AdGroups = adGroups ?? new string[0] };
       }
@@ -343,11 +351,14 @@ namespace Intel.Alrovel.Server.BL
       /// <summary>The stored user with the password hash, by e-mail.</summary>
       private User Stored(string email) => string.IsNullOrEmpty(email) ? null : _dataAccess.GetUser(email);
 
-      private User StoredById(string userId)
-      {
-         var user = Guid.TryParse(userId, out _) ? FindUserById(_dataAccess.GetDefaultOrg().OrgId, userId) : null;
-         return user == null ? null : Stored(user.Email);
-      }
+      /// <summary>The stored user with the password hash, by id, of the signed-in caller's org.</summary>
+      private User StoredById(string userId) => Stored(FindUserById(CallerOrg(), userId)?.Email);
+
+      /// <summary>The user by id in their own org (among the orgs that the user sees), for an anonymous call.</summary>
+      private User OwnUser(string id) => _dataAccess.GetOrgs(id).Records.Select(o => FindUserById(o.OrgId, id)).FirstOrDefault(u => u != null);
+
+      /// <summary>The org that a call naming none is for: the signed-in caller's (null for a device or anonymous call).</summary>
+      private static string CallerOrg() => ClaimsPrincipal.Current?.FindFirst("orgId")?.Value;
 
       private static User WithoutPassword(User user)
       {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Security.Claims;
 using System.Threading.Tasks;
 using Intel.Alrovel.Server.BL.Helpers;
 using Intel.Alrovel.Server.BL.Utils;
@@ -34,17 +35,23 @@ namespace Intel.Alrovel.Server.BL
          return DataAccess.GetOrgsAsync(identity, sort, ascend, query, page, limit);
       }
 
+      /// <summary>
+      /// The org, with the signed-in caller's level of OrganizationManagement as GetOrgsAsync gives it.
+      /// </summary>
       public async Task<Org> GetOrgAsync(string id)
       {
          var org = await DataAccess.GetOrgDetailsByIdAsync(id);
          if (org?.OrgId == null)
             throw new ApiException(ApiError.OrgDoesNotExists);
+         var caller = ClaimsPrincipal.Current?.FindFirst("id")?.Value;
+         org.OrgManagementPermissionLevel = (await DataAccess.GetOrgsAsync(caller)).Records.FirstOrDefault(o => o.OrgId == id)?.OrgManagementPermissionLevel ?? 0;
          return org;
       }
 
       /// <summary>
       /// Creates the org named in the body ("name", "description") with its tree roots, default configurations and an
-      /// Administrator role that grants every permission; returns the new org's id.
+      /// Administrator role that grants every permission but OrganizationManagement (which sees every org); returns the
+      /// new org's id.
       /// </summary>
       public string CreateOrg(Dictionary<string, string> body, Dictionary<string, IEnumerable<string>> headers, RoleServices roleServices)
       {
@@ -67,7 +74,7 @@ namespace Intel.Alrovel.Server.BL
          var roleId = SecureIdentifier.CreateSecureGuid().ToString();
          roleServices.RegisterRole(orgId.ToString(), roleId, "Administrator");
          var permissions = roleServices.GetExistingPermissionList(orgId.ToString(), HelperMethods.GetCurrentCultureString(), null, null, null, null, null).Records
-            .Select(p => new Permission(p.Key, PermLevel.Write));
+            .Where(p => p.Key != "OrganizationManagement").Select(p => new Permission(p.Key, PermLevel.Write));
          roleServices.UpdateRole(orgId.ToString(), roleId, null, JArray.FromObject(permissions));
          return orgId.ToString();
       }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -42,6 +43,67 @@ namespace Server.Tests
             Assert.Equal((int)PermLevel.Write, (int)org["OrgManagementPermissionLevel"]);
             Assert.True((bool)deleted["Success"]);
             Assert.Equal((int)ApiError.OrgDoesNotExists, (int)gone["Code"]);
+        }
+
+        /// <summary>An org that the seeded admin creates, and its first user with its Administrator role, verified and signed in.</summary>
+        private async Task<(string Org, string UserId, string Email, string Token)> NewOrgWithAdmin(string name)
+        {
+            var admin = await Admin();
+            var (_, created) = await _server.Send(HttpMethod.Post, "1.0/orgs", admin, new { name, description = name + " school" });
+            var org = (string)created["Data"]["id"];
+            var (_, roles) = await _server.Send(HttpMethod.Get, $"1.0/{org}/roles", admin);
+            var roleId = (string)roles["Data"]["Records"].Single(r => (string)r["RoleName"] == "Administrator")["RoleId"];
+            var email = $"head@{name.ToLowerInvariant()}.local";
+            var (_, user) = await _server.Send(HttpMethod.Post, $"1.0/{org}/users", admin, new { email, password = "Head#Pass1", roleId });
+            var userId = (string)user["Data"]["Id"];
+            var (verified, _) = await _server.Send(HttpMethod.Put, $"1.0/{org}/users/verify/{userId}", null);
+            Assert.Equal(HttpStatusCode.OK, verified);
+            return (org, userId, email, await _server.Token(email, "Head#Pass1"));
+        }
+
+        [Fact]
+        public async Task ANewOrgGetsItsFirstUserThroughRoutesWhoManagesItAndTheirOwnAccount()
+        {
+            var (org, userId, email, head) = await NewOrgWithAdmin("Brook");
+
+            var (_, details) = await _server.Send(HttpMethod.Get, $"1.0/orgs/{org}", await Admin());
+            var (_, users) = await _server.Send(HttpMethod.Get, $"1.0/{org}/users", head);
+            var (_, found) = await _server.Send(HttpMethod.Get, $"1.0/{org}/users/find/head@", head);
+            var (devices, _) = await _server.Send(HttpMethod.Get, $"1.0/{org}/devices", head);
+            var (configurations, _) = await _server.Send(HttpMethod.Get, $"1.0/{org}/full-configuration-lists", head);
+            var (changed, _) = await _server.Send(HttpMethod.Put, $"1.0/{org}/users/change-password/", head,
+                new Dictionary<string, string> { ["current-password"] = "Head#Pass1", ["new-password"] = "Head#Pass2" });
+            var again = await _server.Token(email, "Head#Pass2");
+            var (loggedOut, _) = await _server.Send(HttpMethod.Post, $"1.0/{org}/users/logout", head);
+
+            Assert.Equal((int)PermLevel.Write, (int)details["Data"]["OrgManagementPermissionLevel"]);
+            Assert.Equal(userId, (string)users["Data"]["Records"].Single()["Id"]);
+            Assert.Equal(email, (string)found["Data"].Single()["Email"]);
+            Assert.Equal(HttpStatusCode.OK, devices);
+            Assert.Equal(HttpStatusCode.OK, configurations);
+            Assert.Equal(HttpStatusCode.OK, changed);
+            Assert.NotNull(again);
+            Assert.Equal(HttpStatusCode.OK, loggedOut);
+        }
+
+        [Fact]
+        public async Task AnOrgsAdminNeitherSeesNorChangesAnotherOrgAndAUserTokenIsNoApiKey()
+        {
+            var (org, _, email, head) = await NewOrgWithAdmin("Creek");
+
+            var (_, list) = await _server.Send(HttpMethod.Get, "1.0/orgs", head, null, ("identity", email));
+            var (read, _) = await _server.Send(HttpMethod.Get, $"1.0/orgs/{Org}", head);
+            var (update, _) = await _server.Send(HttpMethod.Put, $"1.0/orgs/{Org}", head, new { name = "Taken" });
+            var (users, _) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users", head);
+            var (global, _) = await _server.Send(HttpMethod.Put, "1.0/global-properties/", head, new { GlobalPropertyKey = "Retention", GlobalPropertyValue = "1" });
+            var (manifest, _) = await _server.Send(HttpMethod.Post, "1.0/default-manifests", await Admin());
+
+            Assert.Equal(org, (string)list["Data"]["Records"].Single()["OrgId"]);
+            Assert.Equal(HttpStatusCode.Forbidden, read);
+            Assert.Equal(HttpStatusCode.Forbidden, update);
+            Assert.Equal(HttpStatusCode.Forbidden, users);
+            Assert.Equal(HttpStatusCode.Unauthorized, global);
+            Assert.Equal(HttpStatusCode.Unauthorized, manifest);
         }
 
         [Fact]

@@ -127,8 +127,8 @@ namespace Server.Tests
          await Send(HttpMethod.Put, $"1.0/{Org}/server-properties", new { Key = "maxCapacityAllowed", Value = "80" });
          var refused = await Send(HttpMethod.Put, $"1.0/{Org}/server-properties", new { Key = "privacyMode", Value = "Sometimes" }, HttpStatusCode.BadRequest);
          var configuration = JObject.Parse(await (await _server.Client.SendAsync(asDevice)).Content.ReadAsStringAsync());
-         await Send(HttpMethod.Put, "1.0/global-properties/", new { GlobalPropertyKey = "Retention" + _id, GlobalPropertyValue = "60" });
-         var global = await Send(HttpMethod.Get, $"1.0/global-properties/Retention{_id}");
+         await _server.Send(HttpMethod.Put, "1.0/global-properties/", null, new { GlobalPropertyKey = "Retention" + _id, GlobalPropertyValue = "60" }, ("ApiKey", ServerHostFixture.ApiKey));
+         var (_, global) = await _server.Send(HttpMethod.Get, $"1.0/global-properties/Retention{_id}", null, null, ("ApiKey", ServerHostFixture.ApiKey));
          var dataTypes = await Send(HttpMethod.Get, $"1.0/{Org}/data-types");
 
          Assert.Equal("100", (string)list["Data"]["Records"].Single()["ServerPropertyValue"]);

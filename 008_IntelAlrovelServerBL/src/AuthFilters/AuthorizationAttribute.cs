@@ -17,16 +17,18 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
 {
    /// <summary>
    /// Decides whether a call may reach its action. AuthLevel.None lets everyone through. The device levels (Device,
-   /// UserToken, ModuleList, ClientOrMod, Partner) need the "Token" header of an enabled device of the route's org. Every
-   /// other level needs a signed-in user (bearer token with an "id" claim) of the route's org; Composite also takes a
-   /// device, APIKey also the "ApiKey" header with the appSettings "apiKey" value. When modules are named, the user's
-   /// roles must grant one of them at its level or above. A caller that is not known answers 401 (Unauthorized), one
-   /// without the right 403 (Forbidden).
+   /// UserToken, ModuleList, ClientOrMod, Partner) need the "Token" header of an enabled device of the route's org;
+   /// APIKey (ServiceLevel) needs the "ApiKey" header with the appSettings "apiKey" value. Every other level needs a
+   /// signed-in user (bearer token with an "id" claim) of the route's org, or one whose roles grant OrganizationManagement
+   /// (who sees every org); Composite also takes a device. When modules are named, the user's roles in the user's org
+   /// must grant one of them at its level or above. A caller that is not known answers 401 (Unauthorized), one without
+   /// the right 403 (Forbidden).
    /// </summary>
    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
    public class AuthorizationAttribute : AuthorizationFilterAttribute
    {
       private static readonly AuthLevel[] DeviceLevels = { AuthLevel.Device, AuthLevel.UserToken, AuthLevel.ModuleList, AuthLevel.ClientOrMod, AuthLevel.Partner };
+      private static readonly List<Permission> OrgManagement = new List<Permission> { new Permission("OrganizationManagement", PermLevel.Read) };
 
       public AuthLevel[] AuthLevels { get; }
       public string[] Modules { get; }
@@ -67,16 +69,14 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
             var user = actionContext.RequestContext.Principal as ClaimsPrincipal;
             var userId = user?.FindFirst("id")?.Value;
             var deviceAllowed = AuthLevels.Any(l => DeviceLevels.Contains(l) || l == AuthLevel.Composite);
-            var userAllowed = AuthLevels.Any(l => !DeviceLevels.Contains(l));
+            var userAllowed = AuthLevels.Any(l => !DeviceLevels.Contains(l) && l != AuthLevel.APIKey);
             if (userAllowed && userId != null)
             {
                var userOrg = user.FindFirst("orgId")?.Value;
-               if (orgId != null && userOrg != orgId)
-                  error = ApiError.Forbidden;
-               else if (Modules.Length == 0 || HasPermission(dataAccess, orgId ?? userOrg, userId))
+               if ((orgId == null || userOrg == orgId || HasPermission(dataAccess, userOrg, userId, OrgManagement))
+                   && (Modules.Length == 0 || HasPermission(dataAccess, userOrg, userId, Required())))
                   return Task.FromResult(0);
-               else
-                  error = ApiError.Forbidden;
+               error = ApiError.Forbidden;
             }
             else if (deviceAllowed && orgId != null && request.Headers.TryGetValues("Token", out var tokens))
             {
@@ -95,12 +95,14 @@ namespace Intel.Alrovel.Server.BL.AuthFilters
          return !string.IsNullOrEmpty(key) && request.Headers.TryGetValues("ApiKey", out var keys) && keys.First() == key;
       }
 
+      private List<Permission> Required() =>
+         Modules.Select((module, i) => new Permission(module, i < PermissionLevels.Length ? PermissionLevels[i] : PermLevel.None)).ToList();
+
       /// <summary>
-      /// Whether one of the user's roles grants one of the modules at (or above) the level named with it.
+      /// Whether one of the user's roles in the org grants one of the required modules at (or above) its level.
       /// </summary>
-      private bool HasPermission(IDataAccess dataAccess, string orgId, string userId)
+      private static bool HasPermission(IDataAccess dataAccess, string orgId, string userId, List<Permission> required)
       {
-         var required = Modules.Select((module, i) => new Permission(module, i < PermissionLevels.Length ? PermissionLevels[i] : PermLevel.None)).ToList();
          var language = HelperMethods.GetCurrentCultureString();
          var granted = new List<Permission>();
          foreach (var role in dataAccess.GetUserRoles(Guid.Parse(userId)))
