@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.Remoting;
 using System.Threading;
 using Intel.Alrovel.Common.Context;
 using Intel.Alrovel.Common.Module.Common;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.Module.Utils;
 
 namespace Intel.Alrovel.Windows.Core.Module.Common
@@ -15,8 +17,8 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
     public class ModuleProxy : ModuleProxyBase
     {
         /// <summary>
-        /// The module host program, beside this assembly; it takes the host name and the module's
-        /// assembly path.
+        /// The module host program, beside this assembly; it takes the host name, the module's
+        /// assembly path and the address of this process's logger.
         /// </summary>
         public const string HostExecutable = "Intel.Alrovel.Windows.ModuleHost.exe";
 
@@ -30,8 +32,11 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
         {
             var hostName = NewHostName();
 
-            // This side's channel lets the host call back into the runtime context it is handed.
-            IpcServices.RegisterChannel("AlrovelCore." + Process.GetCurrentProcess().Id);
+            // This side's channel lets the host call back into the runtime context it is handed, and
+            // into this process's logger, which the host logs to.
+            var port = "AlrovelCore." + Process.GetCurrentProcess().Id;
+            IpcServices.RegisterChannel(port);
+            RemotingServices.Marshal((MarshalByRefObject)LoggingManager.Instance, nameof(LoggingManager));
 
             // The host's ModuleLoader.SignalReady opens this event once its channel and object are
             // registered.
@@ -40,7 +45,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
                 var hostPath = Path.Combine(Path.GetDirectoryName(typeof(ModuleProxy).Assembly.Location), HostExecutable);
                 _process = new Process
                 {
-                    StartInfo = new ProcessStartInfo(hostPath, $"\"{hostName}\" \"{ModuleStartupInfo.FullAssemblyPath}\"")
+                    StartInfo = new ProcessStartInfo(hostPath, $"\"{hostName}\" \"{ModuleStartupInfo.FullAssemblyPath}\" ipc://{port}/{nameof(LoggingManager)}")
                     {
                         UseShellExecute = false
                     },
