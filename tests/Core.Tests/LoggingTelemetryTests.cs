@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Intel.Alrovel.Common.Kpi;
@@ -181,6 +182,10 @@ namespace Core.Tests
                 settings.SetValue("EnableKpi", "1");
                 settings.SetValue("KpiServer", "http://localhost/kpi");
             }
+            // The process's store, in the test's own folder (Mono reads the temp folder once per process).
+            var instance = typeof(SqLitePlugin).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            var store = Store(new NullCoreRuntimeContextAdapter());
+            instance.SetValue(null, store);
             try
             {
                 KpiManager.Instance.LogEvent(KpiEvent.ApplicationLaunch, KpiType.Start);
@@ -188,6 +193,7 @@ namespace Core.Tests
             }
             finally
             {
+                instance.SetValue(null, null);
                 using (var settings = Registry.CurrentUser.OpenSubKey(key, true))
                 {
                     settings.DeleteValue("EnableKpi");
@@ -195,15 +201,12 @@ namespace Core.Tests
                 }
             }
 
-            var guid = SqLitePlugin.Instance.GetLatestAppLaunchStart();
+            var guid = store.GetLatestAppLaunchStart();
             const string launch = "Kpi WHERE EventId = 'ApplicationLaunch' AND Guid = @Guid AND EventType = @EventType";
-            int Count(string type) => Rows(SqLitePlugin.Instance, launch, "Guid",
+            int Count(string type) => Rows(store, launch, "Guid",
                 new KeyValuePair<string, object>("@Guid", guid.ToString()), new KeyValuePair<string, object>("@EventType", type)).Count;
-            var starts = Count("Start");
-            var ends = Count("End");
-            File.Delete(Path.Combine(Path.GetTempPath(), SqLitePlugin.DatabaseFileName));
             Assert.NotEqual(Guid.Empty, guid);
-            Assert.Equal(new[] { 1, 1 }, new[] { starts, ends });
+            Assert.Equal(new[] { 1, 1 }, new[] { Count("Start"), Count("End") });
         }
     }
 }

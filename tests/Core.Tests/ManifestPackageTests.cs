@@ -90,21 +90,20 @@ namespace Core.Tests
             var module = _manager.GenerateModuleManifestFromBinaries(assembly);
             var tampered = (byte[])module.Clone();
             tampered[tampered.Length / 2] ^= 1;
-            var folder = Path.Combine(CacheManager.Instance.ModulesCacheFolder, Guid.NewGuid().ToString());
+            // The client's cache under the test's own folder (Mono's LocalApplicationData is XDG_DATA_HOME).
+            var dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _output);
+            var cache = (CacheManager)Activator.CreateInstance(typeof(CacheManager), true);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            var folder = Path.Combine(cache.ModulesCacheFolder, Guid.NewGuid().ToString());
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(Path.Combine(folder, "core.bson"), core);
             File.WriteAllBytes(Path.Combine(folder, "module.bson"), tampered);
-            try
-            {
-                // The configuration gives each package's SHA-256 as the server does (BitConverter form); case is ignored.
-                Assert.Equal(string.Empty, await CacheManager.Instance.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(module))));
-                var cached = await CacheManager.Instance.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(core)).ToLower());
-                Assert.Equal(core, File.ReadAllBytes(cached));
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+
+            // The configuration gives each package's SHA-256 as the server does (BitConverter form); case is ignored.
+            Assert.Equal(string.Empty, await cache.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(module))));
+            var cached = await cache.SearchModuleCached(BitConverter.ToString(SHA256.Create().ComputeHash(core)).ToLower());
+            Assert.Equal(core, File.ReadAllBytes(cached));
         }
 
         [Fact]
