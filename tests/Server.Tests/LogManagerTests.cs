@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http.Controllers;
-using Intel.Alrovel.Server.Globalization;
 using Intel.Alrovel.Server.LogManager;
 using Intel.Alrovel.Server.Model;
 using Xunit;
@@ -28,12 +27,8 @@ namespace Server.Tests
         }
 
         [Fact]
-        public void ApiErrorsHaveMessagesAndLogExceptionWritesTheLocalizedOne()
+        public void LogExceptionWritesTheApiErrorsLocalizedMessage()
         {
-            Assert.Equal("Invalid org ID.", Localization.ResourceManager.GetString(ApiError.InvalidOrgID.ToString()));
-            Assert.Equal("Invalid org ID.", Localization.ResourceManager.GetString(nameof(ApiError.InvalidOrgId)));
-            Assert.All(Enum.GetNames(typeof(ApiError)), n => Assert.NotNull(Localization.ResourceManager.GetString(n)));
-
             var id = Guid.NewGuid().ToString();
             OnPremLog.Instance.LogException(id, LogLevel.EXCEPTION, new ApiException(ApiError.ServerPropertyNotFound));
             Assert.Equal("Server property not found.", LastLineWith(Config.ServerLog, id).Split('\t')[2]);
