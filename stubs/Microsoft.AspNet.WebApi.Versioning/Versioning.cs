@@ -67,7 +67,7 @@ namespace Microsoft.Web.Http.Versioning
     public class ApiVersioningOptions
     {
         public bool ReportApiVersions { get; set; }
-        public ApiVersion DefaultApiVersion { get; set; } = new ApiVersion(1, 0);
+        public ApiVersion DefaultApiVersion { get; } = new ApiVersion(1, 0);
     }
 
     /// <summary>Checks the route's version against the controller that routing selected.</summary>

@@ -46,16 +46,10 @@ namespace Microsoft.Owin.Security
         public AuthenticationProperties Properties { get; }
     }
 
-    public interface ISecureDataFormat<TData>
-    {
-        string Protect(TData data);
-        TData Unprotect(string protectedText);
-    }
-
     /// <summary>Serializes a ticket, encrypts it with AES and signs it with HMAC-SHA256; Unprotect gives null for any altered text.</summary>
-    public class TicketDataFormat : ISecureDataFormat<AuthenticationTicket>
+    public class TicketDataFormat
     {
-        /// <summary>The format both middleware use when their options name none: one key per process.</summary>
+        /// <summary>The format both middleware use: one key per process.</summary>
         public static readonly TicketDataFormat Default = new TicketDataFormat();
 
         private readonly byte[] _encryptionKey = new byte[32];
@@ -157,12 +151,10 @@ namespace Microsoft.Owin.Security.OAuth
         public PathString TokenEndpointPath { get; set; }
         public TimeSpan AccessTokenExpireTimeSpan { get; set; } = TimeSpan.FromMinutes(20);
         public OAuthAuthorizationServerProvider Provider { get; set; } = new OAuthAuthorizationServerProvider();
-        public ISecureDataFormat<AuthenticationTicket> AccessTokenFormat { get; set; }
     }
 
     public class OAuthBearerAuthenticationOptions
     {
-        public ISecureDataFormat<AuthenticationTicket> AccessTokenFormat { get; set; }
     }
 
     /// <summary>Validates nothing by itself: a derived provider decides the client and the user.</summary>
@@ -170,32 +162,23 @@ namespace Microsoft.Owin.Security.OAuth
     {
         public virtual Task ValidateClientAuthentication(OAuthValidateClientAuthenticationContext context) => Task.FromResult(0);
         public virtual Task GrantResourceOwnerCredentials(OAuthGrantResourceOwnerCredentialsContext context) => Task.FromResult(0);
-        public virtual Task TokenEndpoint(OAuthTokenEndpointContext context) => Task.FromResult(0);
     }
 
     public abstract class BaseValidatingContext
     {
-        protected BaseValidatingContext(OwinContext context, OAuthAuthorizationServerOptions options, IDictionary<string, string> parameters)
+        protected BaseValidatingContext(IDictionary<string, string> parameters)
         {
-            OwinContext = context;
-            Options = options;
             Parameters = parameters;
         }
 
-        public OwinContext OwinContext { get; }
-        public OwinRequest Request => OwinContext.Request;
-        public OwinResponse Response => OwinContext.Response;
-        public OAuthAuthorizationServerOptions Options { get; }
         /// <summary>The form fields of the token request.</summary>
         public IDictionary<string, string> Parameters { get; }
         public bool IsValidated { get; protected set; }
-        public bool HasError => Error != null;
         public string Error { get; private set; }
         public string ErrorDescription { get; private set; }
 
         public virtual bool Validated() { IsValidated = true; Error = null; return true; }
         public void Rejected() { IsValidated = false; }
-        public void SetError(string error) => SetError(error, null);
         public void SetError(string error, string errorDescription)
         {
             Error = error;
@@ -208,27 +191,15 @@ namespace Microsoft.Owin.Security.OAuth
 
     public class OAuthValidateClientAuthenticationContext : BaseValidatingContext
     {
-        public OAuthValidateClientAuthenticationContext(OwinContext context, OAuthAuthorizationServerOptions options, IDictionary<string, string> parameters)
-            : base(context, options, parameters) { ClientId = Field("client_id"); }
-
-        public string ClientId { get; private set; }
-
-        public bool Validated(string clientId)
-        {
-            ClientId = clientId;
-            return Validated();
-        }
+        public OAuthValidateClientAuthenticationContext(IDictionary<string, string> parameters) : base(parameters) { }
     }
 
     public class OAuthGrantResourceOwnerCredentialsContext : BaseValidatingContext
     {
-        public OAuthGrantResourceOwnerCredentialsContext(OwinContext context, OAuthAuthorizationServerOptions options, string clientId, IDictionary<string, string> parameters)
-            : base(context, options, parameters) { ClientId = clientId; }
+        public OAuthGrantResourceOwnerCredentialsContext(IDictionary<string, string> parameters) : base(parameters) { }
 
-        public string ClientId { get; }
         public string UserName => Field("username");
         public string Password => Field("password");
-        public string Scope => Field("scope");
         public AuthenticationTicket Ticket { get; private set; }
 
         public bool Validated(AuthenticationTicket ticket)
@@ -239,23 +210,6 @@ namespace Microsoft.Owin.Security.OAuth
 
         public bool Validated(ClaimsIdentity identity) => Validated(new AuthenticationTicket(identity, new AuthenticationProperties()));
     }
-
-    public class OAuthTokenEndpointContext
-    {
-        public OAuthTokenEndpointContext(OwinContext context, OAuthAuthorizationServerOptions options, AuthenticationTicket ticket)
-        {
-            OwinContext = context;
-            Options = options;
-            Identity = ticket.Identity;
-            Properties = ticket.Properties;
-        }
-
-        public OwinContext OwinContext { get; }
-        public OAuthAuthorizationServerOptions Options { get; }
-        public ClaimsIdentity Identity { get; }
-        public AuthenticationProperties Properties { get; }
-        public IDictionary<string, object> AdditionalResponseParameters { get; } = new Dictionary<string, object>();
-    }
 }
 
 namespace Owin
@@ -265,7 +219,7 @@ namespace Owin
         /// <summary>Answers POSTs to the token endpoint (over HTTPS unless AllowInsecureHttp) for the password grant.</summary>
         public static IAppBuilder UseOAuthAuthorizationServer(this IAppBuilder app, OAuthAuthorizationServerOptions options)
         {
-            var format = options.AccessTokenFormat ?? TicketDataFormat.Default;
+            var format = TicketDataFormat.Default;
             return app.Use(next => async ctx =>
             {
                 if (ctx.Request.Path != options.TokenEndpointPath || ctx.Request.Method != "POST" || !(options.AllowInsecureHttp || ctx.Request.IsSecure))
@@ -274,7 +228,7 @@ namespace Owin
                     return;
                 }
                 var form = await ctx.Request.ReadFormAsync();
-                var client = new OAuthValidateClientAuthenticationContext(ctx, options, form);
+                var client = new OAuthValidateClientAuthenticationContext(form);
                 await options.Provider.ValidateClientAuthentication(client);
                 if (!client.IsValidated)
                 {
@@ -286,7 +240,7 @@ namespace Owin
                     await WriteJson(ctx, 400, Error("unsupported_grant_type", null));
                     return;
                 }
-                var grant = new OAuthGrantResourceOwnerCredentialsContext(ctx, options, client.ClientId, form);
+                var grant = new OAuthGrantResourceOwnerCredentialsContext(form);
                 await options.Provider.GrantResourceOwnerCredentials(grant);
                 if (!grant.IsValidated || grant.Ticket == null)
                 {
@@ -296,8 +250,6 @@ namespace Owin
                 var issued = DateTimeOffset.UtcNow;
                 grant.Ticket.Properties.IssuedUtc = issued;
                 grant.Ticket.Properties.ExpiresUtc = issued.Add(options.AccessTokenExpireTimeSpan);
-                var endpoint = new OAuthTokenEndpointContext(ctx, options, grant.Ticket);
-                await options.Provider.TokenEndpoint(endpoint);
                 var body = new JObject
                 {
                     ["access_token"] = format.Protect(grant.Ticket),
@@ -306,8 +258,6 @@ namespace Owin
                 };
                 foreach (var pair in grant.Ticket.Properties.Dictionary)
                     body[pair.Key] = pair.Value;
-                foreach (var pair in endpoint.AdditionalResponseParameters)
-                    body[pair.Key] = JToken.FromObject(pair.Value);
                 await WriteJson(ctx, 200, body);
             });
         }
@@ -337,7 +287,7 @@ namespace Owin
         /// <summary>Sets the request's user from a valid, unexpired "Authorization: Bearer" token; other requests pass anonymous.</summary>
         public static IAppBuilder UseOAuthBearerAuthentication(this IAppBuilder app, OAuthBearerAuthenticationOptions options)
         {
-            var format = options.AccessTokenFormat ?? TicketDataFormat.Default;
+            var format = TicketDataFormat.Default;
             return app.Use(next => ctx =>
             {
                 var authorization = ctx.Request.Headers.Get("Authorization");

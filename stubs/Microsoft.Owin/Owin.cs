@@ -134,7 +134,6 @@ namespace Microsoft.Owin
     {
         public PathString(string value) { Value = value; }
         public string Value { get; }
-        public bool HasValue => !string.IsNullOrEmpty(Value);
         public bool Equals(PathString other) => string.Equals(Value, other.Value, StringComparison.OrdinalIgnoreCase);
         public override bool Equals(object obj) => obj is PathString other && Equals(other);
         public override int GetHashCode() => (Value ?? "").ToUpperInvariant().GetHashCode();

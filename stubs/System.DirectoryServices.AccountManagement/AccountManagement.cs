@@ -96,20 +96,11 @@ namespace System.DirectoryServices.AccountManagement
 
     public abstract class Principal
     {
-        public PrincipalContext Context { get; private set; }
-        public string Name { get; private set; }
-        public string SamAccountName { get; private set; }
         public string DistinguishedName { get; private set; }
 
-        internal static T From<T>(PrincipalContext context, SearchResult result) where T : Principal, new()
+        internal static T From<T>(SearchResult result) where T : Principal, new()
         {
-            return result == null ? null : new T
-            {
-                Context = context,
-                Name = Value(result, "name"),
-                SamAccountName = Value(result, "sAMAccountName"),
-                DistinguishedName = Value(result, "distinguishedName")
-            };
+            return result == null ? null : new T { DistinguishedName = Value(result, "distinguishedName") };
         }
 
         internal static string Value(SearchResult result, string property)
@@ -123,7 +114,7 @@ namespace System.DirectoryServices.AccountManagement
     {
         public static UserPrincipal FindByIdentity(PrincipalContext context, string identityValue)
         {
-            return From<UserPrincipal>(context, context.Find("user", identityValue));
+            return From<UserPrincipal>(context.Find("user", identityValue));
         }
 
         /// <summary>Whether the group lists this user among its members.</summary>
@@ -140,7 +131,7 @@ namespace System.DirectoryServices.AccountManagement
         public static GroupPrincipal FindByIdentity(PrincipalContext context, string identityValue)
         {
             var result = context.Find("group", identityValue);
-            var group = From<GroupPrincipal>(context, result);
+            var group = From<GroupPrincipal>(result);
             if (group != null)
                 group.Members = result.Properties["member"].Cast<object>().Select(m => m.ToString()).ToArray();
             return group;
