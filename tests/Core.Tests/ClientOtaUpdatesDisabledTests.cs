@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Security.Cryptography;
@@ -15,7 +16,7 @@ using Xunit;
 
 namespace Core.Tests
 {
-    /// <summary>The client launcher's cache is the user's, as other tests' packages are: these run alone.</summary>
+    /// <summary>The client's cache and context are the process's single instances: these run alone.</summary>
     [CollectionDefinition(nameof(ClientOtaUpdatesDisabledTests), DisableParallelization = true), Collection(nameof(ClientOtaUpdatesDisabledTests))]
     public class ClientOtaUpdatesDisabledTests
     {
@@ -45,19 +46,25 @@ namespace Core.Tests
         [Fact]
         public void WithUpdatesOffOnlyTheCachedPackagesOfTheDevicesConfigurationAreInstalled()
         {
-            var run = Guid.NewGuid().ToString();
             var moduleId = Guid.NewGuid();
             var serializer = new BsonManifestSerializer();
             byte[] Core(string name, int version) => serializer.SerializeAlrovelCoreManifest(new AlrovelCoreManifest
-                { Id = Guid.NewGuid(), Name = new MultiLanguageString(name), Version = new Version(version, 0), EntryPoint = "Intel Alrovel Client.exe", ClientFiles = Files(run + name), HubFiles = Files(run + name) });
+                { Id = Guid.NewGuid(), Name = new MultiLanguageString(name), Version = new Version(version, 0), EntryPoint = "Intel Alrovel Client.exe", ClientFiles = Files(name), HubFiles = Files(name) });
             byte[] Module(string name, int version) => serializer.SerializeModuleManifest(new ModuleManifest
                 { ModuleId = moduleId, Name = new MultiLanguageString(name), ModuleType = ModuleType.Feature, ModuleVersion = new Version(version, 0), EntryPoint = name, Files = Files(name) });
 
-            var cache = CacheManager.Instance;
+            // The client's cache under the test's own folder (Mono's LocalApplicationData is XDG_DATA_HOME).
+            var folder = Path.Combine(Path.GetTempPath(), "alrovel-ota-" + Guid.NewGuid());
+            var dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            var cache = (CacheManager)Activator.CreateInstance(typeof(CacheManager), true);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            var instance = typeof(CacheManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            instance.SetValue(null, cache);
             var current = cache.CoreBsonFolder + @"\current";
-            var modules = Path.Combine(cache.ModulesCacheFolder, run);
-            var coreHash = Write(Path.Combine(cache.CoreBsonFolder, run + "configured.bson"), Core("configured", 4));
-            Write(Path.Combine(cache.CoreBsonFolder, run + "newer.bson"), Core("newer", 5));
+            var modules = Path.Combine(cache.ModulesCacheFolder, moduleId.ToString());
+            var coreHash = Write(Path.Combine(cache.CoreBsonFolder, "configured.bson"), Core("configured", 4));
+            Write(Path.Combine(cache.CoreBsonFolder, "newer.bson"), Core("newer", 5));
             var moduleHash = Write(Path.Combine(modules, "configured.bson"), Module("configured", 1));
             Write(Path.Combine(modules, "newer.bson"), Module("newer", 2));
             var context = ClientCoreRuntimeContext.Instance;
@@ -75,22 +82,16 @@ namespace Core.Tests
 
                 // The newer packages are not in the configuration: the configured ones are installed.
                 Assert.True(downloaded);
-                Assert.True(File.Exists(Path.Combine(current, run + "configured")));
-                Assert.False(File.Exists(Path.Combine(current, run + "newer")));
+                Assert.True(File.Exists(Path.Combine(current, "configured")));
+                Assert.False(File.Exists(Path.Combine(current, "newer")));
                 var entryPoints = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(current, "OtaDisabledModules.json")));
                 Assert.Equal($"FeatureModules\\{moduleId}\\configured", entryPoints[moduleId.ToString()]);
             }
             finally
             {
                 context.RangerService = null;
-                File.Delete(Path.Combine(cache.CoreBsonFolder, run + "configured.bson"));
-                File.Delete(Path.Combine(cache.CoreBsonFolder, run + "newer.bson"));
-                File.Delete(Path.Combine(current, run + "configured"));
-                File.Delete(Path.Combine(current, run + "newer"));
-                foreach (var folder in new[] { modules, Path.Combine(current, "FeatureModules", moduleId.ToString()) })
-                {
-                    if (Directory.Exists(folder)) Directory.Delete(folder, true);
-                }
+                instance.SetValue(null, null);
+                Directory.Delete(folder, true);
             }
         }
     }
