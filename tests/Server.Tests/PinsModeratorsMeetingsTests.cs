@@ -185,8 +185,19 @@ namespace Server.Tests
         public async Task TheServerIsHealthyWithItsDatabaseAndCacheAndUnhealthyWithoutTheCache()
         {
             async Task<JToken> Health() => (await Send(HttpMethod.Get, "1.0/health?detail=1")).Item2["Data"];
+            // The cache connection may still be coming up (under load, or after the stop below).
+            async Task<JToken> Settled()
+            {
+                var health = await Health();
+                for (var i = 0; i < 60 && (string)health["HealthStatus"] != "Healthy"; i++)
+                {
+                    await Task.Delay(500);
+                    health = await Health();
+                }
+                return health;
+            }
 
-            var up = await Health();
+            var up = await Settled();
             _server.Redis.Stop();
             JToken down;
             try
@@ -198,8 +209,7 @@ namespace Server.Tests
                 _server.Redis.Start();
             }
             // The cache connection comes back before the next test needs it.
-            for (var i = 0; i < 60 && (string)(await Health())["HealthStatus"] != "Healthy"; i++)
-                await Task.Delay(500);
+            await Settled();
 
             Assert.Equal("Healthy", (string)up["HealthStatus"]);
             Assert.Equal(new[] { "DB Write OK", "DB Read OK", "Cache Write OK", "Cache Read OK" }, up["Items"].Select(i => (string)i));
