@@ -47,14 +47,12 @@ namespace Intel.Alrovel.Server.BL
       }
 
       /// <summary>
-      /// The user of the org with the e-mail; an anonymous call (the password reset, which names no org) finds the
-      /// user in their own org.
+      /// The user of the org with the e-mail.
       /// </summary>
       public async Task<User> FindUserByEmailAsync(string orgId, string email, bool throwIfNotFound)
       {
-         var anonymous = CallerOrg() == null;
          var user = await Task.Run(() => Stored(email));
-         if (user != null && (user.OrgId == orgId || anonymous))
+         if (user != null && user.OrgId == orgId)
             return WithoutPassword(user);
          if (throwIfNotFound)
             throw new ApiException(ApiError.UserDoesNotExists);
@@ -168,9 +166,10 @@ namespace Intel.Alrovel.Server.BL
             user.PhoneNumber = phone;
       }
 
+      /// <summary>Deletes the user of the signed-in caller's org.</summary>
       public bool DeleteUserSync(string id)
       {
-         return _dataAccess.RemoveUser(Guid.Parse(id));
+         return FindUserById(CallerOrg(), id) != null && _dataAccess.RemoveUser(Guid.Parse(id));
       }
 
       /// <summary>
@@ -316,8 +315,6 @@ namespace Intel.Alrovel.Server.BL
       {
          var org = await orgsService.GetOrgAsync(orgId);
          var user = await FindUserByEmailAsync(orgId, userId, true);
-         if (user.OrgId != orgId)
-            throw new ApiException(ApiError.UserDoesNotExists);
          var roles = await _dataAccess.GetUserRolesAsync(Guid.Parse(user.Id));
          return new { Org = org, User = user, Roles = roles, AdGroups = adGroups ?? new string[0] };
       }

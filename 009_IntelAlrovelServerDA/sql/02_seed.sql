@@ -43,5 +43,5 @@ INSERT INTO data_type (data_type_id, data_type_name, data_type_category, data_ty
   (5, 'MultiSelect', 'Selection', NULL);
 
 INSERT INTO server_property (org_id, server_property_key, server_property_value, data_type_id, server_property_name, server_property_description, server_property_unity_type, server_property_allow_empty, is_setup) VALUES
-  (@org, 'AdminPortalPath', 'https://localhost/', 0, 'Admin portal path', 'Address of the admin portal, used in the links of the e-mails the server sends', NULL, 0, 1),
+  (@org, 'AdminPortalPath', 'https://localhost', 0, 'Admin portal path', 'Address of the admin portal, used in the links of the e-mails the server sends', NULL, 0, 1),
   (@org, 'PinExpirationTime', '5', 1, 'PIN expiration time', 'Minutes a device PIN stays valid', 'minutes', 0, 0);

@@ -50,9 +50,15 @@ if ! rping; then
   for _ in $(seq 100); do rping && break; sleep 0.2; done
 fi
 port=$(echo "$url" | sed -n 's|.*:\([0-9][0-9]*\)/.*|\1|p')
-if [[ "$url" == https* && ! -f "$HOME/.config/.mono/httplistener/$port.cer" ]]; then
+# Only a certificate that OpenSSL reads: makecert's random serial can start with a zero byte, which OpenSSL refuses.
+cer="$HOME/.config/.mono/httplistener/$port.cer"
+if [[ "$url" == https* ]] && ! openssl x509 -inform der -in "$cer" -noout 2>/dev/null; then
+  [ -f "$cer" ] && httpcfg -del -port "$port" >/dev/null
   tmp=$(mktemp -d)
-  makecert -r -n "CN=$(hostname -f)" -sv "$tmp/key.pvk" "$tmp/cert.cer" >/dev/null
+  for _ in $(seq 10); do
+    makecert -r -n "CN=$(hostname -f)" -sv "$tmp/key.pvk" "$tmp/cert.cer" >/dev/null &&
+      openssl x509 -inform der -in "$tmp/cert.cer" -noout 2>/dev/null && break
+  done
   httpcfg -add -port "$port" -pvk "$tmp/key.pvk" -cert "$tmp/cert.cer" >/dev/null
   rm -rf "$tmp"
 fi

@@ -87,9 +87,10 @@ namespace Server.Tests
         }
 
         [Fact]
-        public async Task AnOrgsAdminNeitherSeesNorChangesAnotherOrgAndAUserTokenIsNoApiKey()
+        public async Task AnOrgsAdminNeitherSeesNorChangesAnotherOrgOrItsUsersAndAUserTokenIsNoApiKey()
         {
             var (org, _, email, head) = await NewOrgWithAdmin("Creek");
+            var (_, otherId, otherEmail, _) = await NewOrgWithAdmin("Dale");
 
             var (_, list) = await _server.Send(HttpMethod.Get, "1.0/orgs", head, null, ("identity", email));
             var (read, _) = await _server.Send(HttpMethod.Get, $"1.0/orgs/{Org}", head);
@@ -97,6 +98,7 @@ namespace Server.Tests
             var (users, _) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users", head);
             var (global, _) = await _server.Send(HttpMethod.Put, "1.0/global-properties/", head, new { GlobalPropertyKey = "Retention", GlobalPropertyValue = "1" });
             var (manifest, _) = await _server.Send(HttpMethod.Post, "1.0/default-manifests", await Admin());
+            var (_, deleteOther) = await _server.Send(HttpMethod.Delete, $"1.0/{org}/users/{otherId}", head);
 
             Assert.Equal(org, (string)list["Data"]["Records"].Single()["OrgId"]);
             Assert.Equal(HttpStatusCode.Forbidden, read);
@@ -104,6 +106,8 @@ namespace Server.Tests
             Assert.Equal(HttpStatusCode.Forbidden, users);
             Assert.Equal(HttpStatusCode.Unauthorized, global);
             Assert.Equal(HttpStatusCode.Unauthorized, manifest);
+            Assert.Equal((int)ApiError.UserDeleteFailed, (int)deleteOther["Code"]);
+            Assert.NotNull(await _server.Token(otherEmail, "Head#Pass1"));
         }
 
         [Fact]
