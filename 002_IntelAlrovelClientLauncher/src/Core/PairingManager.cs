@@ -177,8 +177,10 @@ namespace Intel.Alrovel.ClientLauncher.Core
 							result = ClientPairingTokenStatus.Inactive;
 							break;
 						case "Expired":
-							// An expired token only sets the result and shows no screen; the
-							// caller has to handle it.
+							// An expired token sends the user back to the e-mail screen so a new
+							// token can be requested.
+							LogManager.LogMessage(LogLevel.Warning, GetType().Name, "The token has expired");
+							LauncherRunningContext.Instance.LauncherUi.UpdateUi(ClientLauncherUiState.Email);
 							result = ClientPairingTokenStatus.Expired;
 							break;
 						// An unrecognised status keeps the result at UnknownResponse.
