@@ -459,7 +459,7 @@ namespace Intel.Alrovel.ClientLauncher.Core
                 {
                     const string pattern = @"(.*)(current\\)";
                     const string pattern2 = @".*(current\\)";
-                    const string patternLatest = @"(.*)(\d+[.]\d+[.]\d+[.]\d+)(.json)";
+                    const string patternLatest = @"(.*?)(\d+[.]\d+[.]\d+[.]\d+)(.json)";
 
 
                     var rg = new Regex(pattern);
