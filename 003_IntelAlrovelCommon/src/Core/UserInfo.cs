@@ -14,6 +14,7 @@ namespace Intel.Alrovel.Common.Core
     [Serializable]
     public class UserInfo : IComparable
     {
+        [field: NonSerialized]
         public event EventHandler UserInfoUpdated;
 
         /// <summary>
