@@ -45,14 +45,17 @@ namespace Intel.Alrovel.Common.Display
                 return null;
             }
 
-            // The stream is disposed on return while the Bitmap still needs its source stream, so
-            // later use of the Bitmap can fail.
+            // The stream is disposed on return, so an independent copy of the decoded Bitmap is
+            // returned that does not need its source stream.
             using (var stream = new MemoryStream(bytes))
             {
                 // A new MemoryStream already starts at position 0.
                 stream.Seek(0, SeekOrigin.Begin);
 
-                return new Bitmap(stream);
+                using (var image = new Bitmap(stream))
+                {
+                    return new Bitmap(image);
+                }
             }
         }
 
