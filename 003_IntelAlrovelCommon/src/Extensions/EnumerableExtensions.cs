@@ -168,9 +168,9 @@ namespace Intel.Alrovel.Common.Extensions
                         System.Environment.NewLine, element.Value);
                 }
 
-                // The entries are then appended again in a second format that prints the whole
-                // pair in place of the key and ends each entry with a new line; e.g. {a: b} gives
-                // the first block followed by "Key: [a, b]." and "Value: b.".
+                // The second format is only reached when the loop wrote no entries, so each entry
+                // is printed once.
+                if (isFirst)
                 returnString = dictionary.Aggregate(returnString, (current, element) => current +
                                                                                         string.Format(
                                                                                             "Key: {0}.{1}Value: {2}.{3}",
@@ -217,8 +217,9 @@ namespace Intel.Alrovel.Common.Extensions
                     System.Environment.NewLine, element.Value);
             }
 
-            // Second pass appends every entry again, printing the full pair where the key goes and
-            // ending each with a new line.
+            // Second pass only runs when the first pass wrote no entries, so each entry is printed
+            // once.
+            if (isFirst)
             returnString = dictionary.Aggregate(returnString, (current, element) =>
                 current + string.Format("Key: {0}.{1}Value: {2}.{3}", element, System.Environment.NewLine,
                     element.Value,
