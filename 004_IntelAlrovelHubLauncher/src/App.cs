@@ -437,11 +437,11 @@ namespace Intel.Alrovel.HubLauncher
         var count = connections.Count;
         var orgId = _launcherRunningContext.AlrovelUriHandlerLauncher.OrgId;
         
-        if (count > 0)
+        if (count > 0 && connections.Any(c => string.Equals(orgId, c.OrgId.ToString(), StringComparison.OrdinalIgnoreCase)))
         {
-          // Matching is case-insensitive against the GUID string. Every stored connection whose id
-          // differs from the URI's OrgId has its registry subkey deleted. When the URI gives no
-          // OrgId, that is every stored connection.
+          // Matching is case-insensitive against the GUID string. Only when a stored connection
+          // matches the URI's OrgId, every other stored connection has its registry subkey deleted.
+          // Without a match, including when the URI gives no OrgId, nothing is deleted.
           foreach (var orgConnectionInfo in connections)
           {
             if (string.Equals(orgId, orgConnectionInfo.OrgId.ToString(), StringComparison.OrdinalIgnoreCase))
@@ -450,7 +450,7 @@ namespace Intel.Alrovel.HubLauncher
             }
             else
             {
-              // Delete corrupted org connections
+              // Delete connections of other organizations
               RegistryHelper.DeleteSubKey("SOFTWARE\\Intel\\Intel Alrovel\\Hub", orgConnectionInfo.OrgId.ToString(), RegistryKeyType.UserRoot);
             }
           }
