@@ -211,15 +211,17 @@ namespace Intel.Alrovel.HubLauncher.Core
                         if (manifest.Owner == AlrovelModuleOwner.Intel)
                         {
                             // Screen sharing and remote view are picked out by fixed module ids
-                            // and are never hash-checked against the configuration, unlike the
-                            // other Intel modules.
+                            // and are hash-checked against the configuration like the other
+                            // Intel modules.
                             if (manifest.ModuleId == new Guid("6E74DE91-1458-4793-9110-50DD087E6FCF"))
                             {
-                                screenSharingManifests.Add(cachedFile, manifest);
+                                if (IsModuleVerified(cachedFile, manifest))
+                                    screenSharingManifests.Add(cachedFile, manifest);
                             }
                             else if (manifest.ModuleId == new Guid("964767AA-99E7-42ff-BD0B-B2A030EB5658"))
                             {
-                                remoteViewManifests.Add(cachedFile, manifest);
+                                if (IsModuleVerified(cachedFile, manifest))
+                                    remoteViewManifests.Add(cachedFile, manifest);
                             }
                             else
                             {
@@ -301,6 +303,27 @@ namespace Intel.Alrovel.HubLauncher.Core
                 // result.
                 HubLaunched?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        private bool IsModuleVerified(string cachedFile, ModuleManifest manifest)
+        {
+            if (!HubCoreRuntimeContext.Instance.VerifyPluginsBeforeLoading)
+            {
+                return true;
+            }
+
+            using (var openFileStream = File.OpenRead(cachedFile))
+            {
+                var hash = new System.Security.Cryptography.SHA256Managed();
+                var computedHash = BitConverter.ToString(hash.ComputeHash(openFileStream));
+                if (_configuration?.FirstOrDefault(x => !x.IsCore && string.CompareOrdinal(computedHash.ToUpper(), x.Hash.ToUpper()) == 0) != null)
+                {
+                    return true;
+                }
+            }
+
+            HubCoreRuntimeContext.Instance.LogManager.LogMessage(Common.Logging.LogLevel.Warning, "HubOtaUpdatesDisabledInstallation", $"Module found in cache, but not found in the configuration from server. Failed to verify {manifest.Name}");
+            return false;
         }
 
         public override void InstallVersion()
