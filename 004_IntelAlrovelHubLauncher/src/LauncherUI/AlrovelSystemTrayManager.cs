@@ -36,12 +36,16 @@ namespace Intel.Alrovel.HubLauncher.LauncherUI
         }
 
         /// <summary>
-        /// Shows whatever balloon title and text ShowToolTip last stored; the timeout is 30000 ms.
+        /// Shows the balloon title and text ShowToolTip last stored, and no balloon before a text is
+        /// stored; the timeout is 30000 ms.
         /// </summary>
         private void TaskTrayOpenClick(object sender, EventArgs e)
         {
             _taskTray.Visible = true;
-            _taskTray.ShowBalloonTip(30000);
+            if (!string.IsNullOrEmpty(_taskTray.BalloonTipText))
+            {
+                _taskTray.ShowBalloonTip(30000);
+            }
         }
 
         /// <summary>
