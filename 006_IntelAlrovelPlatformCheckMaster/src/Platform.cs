@@ -91,13 +91,17 @@ namespace Intel.Alrovel.PlatformCheck.Master
                         {
                             // The byte at Offset is a 1-based string number, so 1 selects
                             // strings[0]; a zero byte or out-of-range index throws and is caught
-                            // below as a failed match.
-                            var smString = table.strings[(table.FormattedData[element.Offset] - 1)];
-                            if (StringsMatch(smString, element.ExpectedValue, element.CompareType))
+                            // here, so the next table is still checked.
+                            try
                             {
-                                element.Result = SmBiosElement.ElementTestResult.Pass;
-                                return true;
+                                var smString = table.strings[(table.FormattedData[element.Offset] - 1)];
+                                if (StringsMatch(smString, element.ExpectedValue, element.CompareType))
+                                {
+                                    element.Result = SmBiosElement.ElementTestResult.Pass;
+                                    return true;
+                                }
                             }
+                            catch (ArgumentOutOfRangeException) { }
                         }
                     }
 
