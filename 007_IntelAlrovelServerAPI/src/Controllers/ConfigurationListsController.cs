@@ -176,14 +176,16 @@ namespace Intel.Alrovel.Server.API.Controllers
         {
             LogEntry logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.OrganizationAdmin);
             // Unlike the read and delete endpoints, the org id is not validated here, so an
-            // unknown org reaches the service and fails there or in the database. The service
-            // result is ignored, and success is returned whenever no exception is thrown.
+            // unknown org reaches the service and fails there or in the database. A false service
+            // result is reported to the client as a failed request.
             try
             {
                 ConfigurationListsService configurationListsService = new ConfigurationListsService(_dataAccess);
                 bool LinkingSuccess = configurationListsService.AssignModulesToConfiguration(orgId, versionId, fullConfigurations);
 
-                return ResponseHelper.CreateResponseWithMessage(Request, ApiError.OkRequest, true);
+                return LinkingSuccess
+                    ? ResponseHelper.CreateResponseWithMessage(Request, ApiError.OkRequest, true)
+                    : ResponseHelper.CreateResponseWithMessage(Request, ApiError.SystemError, false);
             }
             catch (SqlException sqlEx)
             {
