@@ -80,7 +80,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                 }
                             
                 var hubPairingTokensService = new HubPairingTokensService(_dataAccess, SecureIdentifier.Instance);
-                VerifiedHubModel pairingResult = hubPairingTokensService.VerifyShortCode(orgId, pairInfo.ShortPairingToken);
+                VerifiedHubModel pairingResult = hubPairingTokensService.VerifyShortCode(orgId, pairingToken);
 
                 // A pairing that completes without an exception but is not marked as paired is
                 // reported with the internal error message.
