@@ -252,8 +252,10 @@ namespace Intel.Alrovel.Server.API.Controllers
                 //update role details
                 bool isUpdated = _roleServices.UpdateRole(orgId, roleId, roleName, permissions);
 
-                // The result of UpdateRole is only acted on when no group name was sent. When one
-                // was sent, the group mapping still runs even if the update returned false.
+                // A false result from UpdateRole stops the request before any group mapping runs.
+                if (!isUpdated)
+                    throw new ApiException(ApiError.RoleCouldNotBeUpdated);
+
                 if(activeDirectoryGroupName == null)
                 {
                     if (!isUpdated)
