@@ -544,13 +544,13 @@ namespace Intel.Alrovel.Server.API.Controllers
                 var user = await _authService.FindUserByEmailAsync(orgId, body["email"], false);
                 // we do not reveal whether the user was found for security reasons
                 if (user == null)
-                    return ResponseHelper.CreateResponseWithMessage(Request, ApiError.RequestProcessed);
+                    return ResponseHelper.CreateResponseWithMessage(Request, ApiError.RequestSuccessful, true);
 
                 var adminPortalPath = await _serverPropertiesService.GetServerPropertyAsync(orgId, "AdminPortalPath");
                 if (string.IsNullOrWhiteSpace(adminPortalPath))
                     adminPortalPath = $"{Request.RequestUri.Scheme}://{Request.RequestUri.Authority}/intelunite/admin";
                 var token = await _authService.GeneratePasswordResetTokenAsync(user.Id);
-                var passwordResetUrl = Uri.EscapeUriString($"{adminPortalPath}/reset-password/{user.Id}?token={token}");
+                var passwordResetUrl = Uri.EscapeUriString($"{adminPortalPath}/reset-password/{user.Id}") + $"?token={Uri.EscapeDataString(token)}";
 
                 var userService = new AuthService(_dataAccess);
                 // send email verification
@@ -725,7 +725,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                 if (string.IsNullOrEmpty(orgId.Trim()) || !_authService.Validator.ValidateOrgId(orgId))
                     throw new ApiException(ApiError.OrgIdMismatch);
 
-                if (body == null || body.Count <= 1 || body.Keys.All(k => "new-password".IndexOf(k, StringComparison.Ordinal) == -1))
+                if (body == null || body.Count < 1 || !body.ContainsKey("new-password"))
                     throw new ApiException(ApiError.ParameterIsNullOrEmpty);
 
                 Guid guid;
