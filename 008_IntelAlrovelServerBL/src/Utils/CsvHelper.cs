@@ -22,7 +22,11 @@ namespace Intel.Alrovel.Server.BL.Utils
       {
          string hdr = "";
          // The first item decides the mode: dynamic objects use their dictionary keys, others use
-         // the public properties of T. An empty list throws here.
+         // the public properties of T. An empty list gives an empty header.
+         if (!list.Any())
+         {
+            return hdr;
+         }
          if (list.First() is IDynamicMetaObjectProvider)
          {
             var test = list.First() as IDictionary<string, object>;
