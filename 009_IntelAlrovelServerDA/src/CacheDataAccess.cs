@@ -326,7 +326,7 @@ namespace Intel.Alrovel.Server.DA
 
             // The remaining time comes from the PIN key, not the device key. A reserved pin's PIN
             // key has no expiry, so it reports 0 minutes.
-            var pinExpiry = _redisConnection.StringGetWithExpiryWithRetry(_pinPrefix + "_" + device.OrgId + "_" + pin.ToString()).Expiry;
+            var pinExpiry = _redisConnection.StringGetWithExpiryWithRetry(_pinPrefix + "_" + orgId + "_" + pin.ToString()).Expiry;
             int remainingTime = pinExpiry == null ? 0 : Convert.ToInt32(pinExpiry.Value.TotalMinutes);
 
             DeviceProperties devProperties = new DeviceProperties {
@@ -602,28 +602,29 @@ namespace Intel.Alrovel.Server.DA
         public List<DeviceProperty> GetDevicePropertiesById(Device device,bool onlyPublic)
         {
             var ret = new List<DeviceProperty>();
+            string orgId = device.OrgId?.ToUpper();
 
             // Device pins are looked up in the order HUB, P2P, RESERVE. The first one that is not
             // empty wins.
-            string hubPin = _redisConnection.StringGetWithRetry(_hubPrefix + "_" + device.OrgId + "_" + device.DeviceId).ToString();
+            string hubPin = _redisConnection.StringGetWithRetry(_hubPrefix + "_" + orgId + "_" + device.DeviceId).ToString();
 
             if (String.IsNullOrEmpty(hubPin))
             {
-                hubPin = _redisConnection.StringGetWithRetry(_p2PPrefix + "_" + device.OrgId + "_" + device.DeviceId).ToString();
+                hubPin = _redisConnection.StringGetWithRetry(_p2PPrefix + "_" + orgId + "_" + device.DeviceId).ToString();
             }
 
             if (String.IsNullOrEmpty(hubPin))
             {
-                hubPin = _redisConnection.StringGetWithRetry(_reservePrefix + "_" + device.OrgId + "_" + device.DeviceId).ToString();
+                hubPin = _redisConnection.StringGetWithRetry(_reservePrefix + "_" + orgId + "_" + device.DeviceId).ToString();
             }                
 
-            var devProperties = _redisConnection.StringGetWithRetry(_pinPrefix + "_" + device.OrgId + "_" + hubPin);
+            var devProperties = _redisConnection.StringGetWithRetry(_pinPrefix + "_" + orgId + "_" + hubPin);
             if (!devProperties.IsNullOrEmpty)
             {
                 var remoteDevice = JsonConvert.DeserializeObject<DeviceProperties>(devProperties);
                 // Each IP address becomes its own "ip" entry. A value that is not a JSON array
                 // yields no entries.
-                foreach (string ip in (remoteDevice.Properties["ipAddresses"] as Newtonsoft.Json.Linq.JArray ?? new Newtonsoft.Json.Linq.JArray()).ToObject<string[]>().ToList())
+                foreach (string ip in ((remoteDevice.Properties.TryGetValue("ipAddresses", out object ipAddresses) ? ipAddresses : null) as Newtonsoft.Json.Linq.JArray ?? new Newtonsoft.Json.Linq.JArray()).ToObject<string[]>().ToList())
                 {
                     ret.Add(new DeviceProperty { DevicePropertyKey = "ip", DevicePropertyValue = ip });
                 }
@@ -697,23 +698,24 @@ namespace Intel.Alrovel.Server.DA
         /// <param name="device"></param>
         public List<Device> DeleteDevice(Device device)
         {
+            string orgId = device.OrgId.ToUpper();
             // Deleting pin
-            var pinValue = (string)RedisConnection.Instance.StringGetWithRetry(_reservePrefix + "_" + device.OrgId + "_" + device.DeviceId);
+            var pinValue = (string)RedisConnection.Instance.StringGetWithRetry(_reservePrefix + "_" + orgId + "_" + device.DeviceId);
             if (!string.IsNullOrEmpty(pinValue))
             {
                 // Only a reserved pin's PIN key is removed here. A hub or P2P pin's PIN key
                 // remains until its own expiry.
-                RedisConnection.Instance.KeyDeleteWithRetry(_pinPrefix + "_" + device.OrgId + "_" + pinValue);
+                RedisConnection.Instance.KeyDeleteWithRetry(_pinPrefix + "_" + orgId + "_" + pinValue);
             }
 
             // Deleting Pin Reserved;
-            RedisConnection.Instance.KeyDeleteWithRetry(_reservePrefix + "_" + device.OrgId + "_" + device.DeviceId);
+            RedisConnection.Instance.KeyDeleteWithRetry(_reservePrefix + "_" + orgId + "_" + device.DeviceId);
 
             // deleting Hub;
-            RedisConnection.Instance.KeyDeleteWithRetry(_hubPrefix + "_" + device.OrgId + "_" + device.DeviceId);
+            RedisConnection.Instance.KeyDeleteWithRetry(_hubPrefix + "_" + orgId + "_" + device.DeviceId);
 
             // deleting P2P
-            RedisConnection.Instance.KeyDeleteWithRetry(_p2PPrefix + "_" + device.OrgId + "_" + device.DeviceId);
+            RedisConnection.Instance.KeyDeleteWithRetry(_p2PPrefix + "_" + orgId + "_" + device.DeviceId);
             // Cache entries are cleared before the database delete, so they are gone even if the
             // delete fails.
             return _dataAccess.DeleteDevice(device);
