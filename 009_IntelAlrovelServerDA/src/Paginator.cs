@@ -71,11 +71,14 @@ namespace Intel.Alrovel.Server.DA
                 {
                     return 1;
                 }
-                // Non-string values become null through "as string", so sorting by a non-string
-                // column leaves those items compared as equal.
-                string xVal = xProperty.GetValue(x) as string;
-                string yVal = yProperty.GetValue(y) as string;
-                return string.Compare(xVal, yVal, StringComparison.OrdinalIgnoreCase);
+                // String values compare case-insensitively; other values use their default ordering.
+                object xObj = xProperty.GetValue(x);
+                object yObj = yProperty.GetValue(y);
+                if (xObj is string || yObj is string)
+                {
+                    return string.Compare(xObj as string, yObj as string, StringComparison.OrdinalIgnoreCase);
+                }
+                return System.Collections.Comparer.Default.Compare(xObj, yObj);
             });
             return data;
         }
@@ -141,11 +144,11 @@ namespace Intel.Alrovel.Server.DA
             int page = pageNullable ?? 1;
             int pageSize = pageSizeNullable ?? 20;
 
-            // A page past the last one returns the whole list unpaged. With 45 records and
-            // pageSize 20 the last page is (44 / 20) + 1 = 3, so page 4 returns all 45. An empty
+            // A page past the last one returns an empty list. With 45 records and
+            // pageSize 20 the last page is (44 / 20) + 1 = 3, so page 4 returns none. An empty
             // list gives (-1 / 20) + 1 = 1. A pageSize of 0 throws DivideByZeroException.
             if (page > ((data.Count - 1) / pageSize) + 1)
-                return data;
+                return new List<T>();
 
             int skip = (page - 1) * pageSize;
             return data.Skip(skip).ToList().Take(pageSize).ToList();
