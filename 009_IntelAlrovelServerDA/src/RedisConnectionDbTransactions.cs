@@ -156,7 +156,7 @@ namespace Intel.Alrovel.Server.DA
                 {
                     // This lists keys in the same database number as the injected handle, on the
                     // server passed in.
-                    result = server.Keys(_database.Database, pattern);
+                    result = server.Keys(_database.Database, pattern).ToList<RedisKey>();
                 }
                 catch (Exception)
                 {

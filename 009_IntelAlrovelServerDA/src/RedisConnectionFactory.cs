@@ -143,13 +143,13 @@ namespace Intel.Alrovel.Server.DA
             int tryCounter = 0;
             int maxAttempts = 5;
             IEnumerable<RedisKey> redisKeys = null;
-            // The loop stops as soon as Keys returns an enumerable. The scan itself, in pages of
-            // 10 keys, runs lazily during ToList, so errors raised there are not retried.
+            // The scan, in pages of 10 keys, is read into a list inside the loop, so errors
+            // raised while scanning are retried too.
             while ((redisKeys == null) && (tryCounter < maxAttempts))
             {
                 try
                 {
-                    redisKeys = this.Server.Keys(this.Db.Database, pattern, 10);
+                    redisKeys = this.Server.Keys(this.Db.Database, pattern, 10).ToList();
                 }
                 catch (Exception ex)
                 {
