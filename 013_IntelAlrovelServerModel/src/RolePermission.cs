@@ -13,14 +13,15 @@ namespace Intel.Alrovel.Server.Model
     public class RolePermission
     {
         /// <summary>
-        /// RoleId is the sole key, so each role can hold only one row here.
+        /// RoleId and PermissionId together form the key, so each role can hold many rows here.
         /// </summary>
-        [Key]
+        [Key, Column(Order = 0)]
         public string RoleId { get; set; }
 
         /// <summary>
         /// Role permission GUID
         /// </summary>
+        [Key, Column(Order = 1)]
         public string PermissionId { get; set; }
     }
 }
