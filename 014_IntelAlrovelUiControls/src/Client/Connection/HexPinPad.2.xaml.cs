@@ -286,9 +286,10 @@ namespace Intel.Alrovel.UiControls.Client.Connection
             } 
             else
             {
-                // The entry is read as hex into a 64-bit value; anything that does not parse,
-                // including an empty entry, leaves the pad unchanged.
-                if (!Int64.TryParse(_currentIp, NumberStyles.HexNumber, null, out long nonConvertedIp))
+                // The entry is read as hex into a 64-bit value; anything that does not parse or
+                // exceeds 32 bits, including an empty entry, leaves the pad unchanged.
+                if (!Int64.TryParse(_currentIp, NumberStyles.HexNumber, null, out long nonConvertedIp)
+                    || nonConvertedIp < 0 || nonConvertedIp > 0xFFFFFFFF)
                 {
                     // if it is not an ip, ignore 
                     return;
