@@ -191,9 +191,9 @@ namespace Intel.Alrovel.UiControls.Client.Connection
         {
             var clipBoardData = Clipboard.GetText().Trim().ToUpper();
             
-            // Keeps at most the first six characters. An empty clipboard leaves the current entry
+            // Keeps at most the first _maxIpChars characters. An empty clipboard leaves the current entry
             // unchanged. Pasted text bypasses the key filter.
-            _currentIp = clipBoardData.Length > 6 ? clipBoardData.Substring(0, 6) : (clipBoardData.Length == 0 ? _currentIp : clipBoardData);
+            _currentIp = clipBoardData.Length > _maxIpChars ? clipBoardData.Substring(0, _maxIpChars) : (clipBoardData.Length == 0 ? _currentIp : clipBoardData);
 
             ShowIp();
 
