@@ -154,6 +154,10 @@ namespace Intel.Alrovel.UiControls.Client.Display
                                     CmdBecomeModerator.Content = StringResources.U4_Participants_BecomeModerator;
                                     CmdBecomeModerator.IsEnabled = true;
                                 }
+                                else
+                                {
+                                    CmdBecomeModerator.IsEnabled = false;
+                                }
                                 break;
 
                         }

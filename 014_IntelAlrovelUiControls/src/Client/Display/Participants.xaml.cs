@@ -131,13 +131,17 @@ namespace Intel.Alrovel.UiControls.Client.Display
             break;
           }
 
-          // Once the request has been disabled, HandsDown leaves the button as it is instead of
-          // showing it again.
+          // Once the request has been disabled, HandsDown disables the button instead of
+          // enabling it again.
           if (!_becomeModeratorDisabled)
           {
             CmdBecomeModerator.Visibility = Visibility.Visible;
             CmdBecomeModerator.Content = StringResources.U4_Participants_BecomeModerator;
             CmdBecomeModerator.IsEnabled = true;
+          }
+          else
+          {
+            CmdBecomeModerator.IsEnabled = false;
           }
 
           break;
