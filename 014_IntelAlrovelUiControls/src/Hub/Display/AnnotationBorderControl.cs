@@ -115,10 +115,12 @@ namespace Intel.Alrovel.UiControls.Hub.Display
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                // The incoming stroke's color becomes _selectedColor, so later local strokes are
-                // drawn in it as well.
+                // The incoming stroke is drawn in its own color, and the local selection is put
+                // back afterwards.
+                var previousColor = _selectedColor;
                 ChangeSelectedColor((int)stroke.ArgbColor);
                 DrawStrokes(stroke, StrokeHolder);
+                _selectedColor = previousColor;
 
                 if (_fadeAnnotation)
                 {

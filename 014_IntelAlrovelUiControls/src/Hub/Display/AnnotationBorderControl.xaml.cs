@@ -93,8 +93,10 @@ namespace Intel.Alrovel.UiControls.Hub.Display
         {
             Dispatcher.BeginInvoke((Action) (() =>
             {
+                SolidColorBrush previousColor = _selectedColor;
                 ChangeSelectedColor((int)stroke.ArgbColor);
                 DrawStrokes(stroke, StrokeHolder);
+                _selectedColor = previousColor;
                 if (_fadeAnnotation)
                 {
                     foreach (Path p in StrokeHolder.Children)
