@@ -171,18 +171,18 @@ namespace Intel.Alrovel.UiControls.Hub.Display.Background
                 }
                 foreach (var s in phrases)
                 {
-                    // This check is case sensitive, so a {PIN} segment gets the normal colour and
-                    // is shown literally without the PIN.
-                    if (s.Contains("{pin}"))
+                    // This check ignores case, like the token matching, so a {PIN} segment also
+                    // gets the PIN colour and the PIN.
+                    if (Regex.IsMatch(s, @"{[Pp][Ii][Nn]}"))
                     {
                         var pinsent = "";
                         if (pin != null)
                         {
-                            // Splits the PIN into two equal halves. Example: "123456" becomes
-                            // "123-456"; for an odd length the last character is dropped, "12345"
-                            // giving "12-34". A null PIN leaves the run empty.
+                            // Splits the PIN into two halves. Example: "123456" becomes
+                            // "123-456"; for an odd length the second half takes the extra character,
+                            // "12345" giving "12-345". A null PIN leaves the run empty.
                             int len2 = pin.Length / 2;
-                            string pinformat = $"{pin.Substring(0, len2)}" + "-" + $"{pin.Substring(len2, len2)}";
+                            string pinformat = $"{pin.Substring(0, len2)}" + "-" + $"{pin.Substring(len2)}";
                             pinsent = Regex.Replace(s, @"{[Pp][Ii][Nn]}", $"{pinformat}");
                         }
                         Instructions.Inlines.Add(new Run(pinsent) { Foreground = pinColor, FontFamily = font });
