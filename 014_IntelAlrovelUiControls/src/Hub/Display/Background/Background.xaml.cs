@@ -175,10 +175,10 @@ namespace Intel.Alrovel.UiControls.Hub.Display.Background
                         if (!string.IsNullOrEmpty(pin))
                         {
                             // The PIN is split in half: "123456" shows as "123-456". For an odd
-                            // length the last character is left out: "12345" shows as "12-34".
+                            // length the second part gets the extra character: "12345" shows as "12-345".
                             var pinNum = pin.Length / 2;
                             var firstPin = pin.Substring(0, pinNum);
-                            var secondPin = pin.Substring(pinNum, pinNum);
+                            var secondPin = pin.Substring(pinNum);
                             var showPin = firstPin + "-" + secondPin;
                             pinText = Regex.Replace(item, @"{[Pp][Ii][Nn]}", showPin ?? "");
                         }
