@@ -7,7 +7,7 @@ using Intel.Alrovel.Windows.Core.Context.Client;
 namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver
 {
     /// <summary>
-    /// Applies the token before raising the event. A null response throws before either step
+    /// Applies the token before raising the event. A null response is ignored and neither step
     /// happens.
     /// </summary>
     class TakeOverTokenResponseReceiver : BaseCommandReceiver
@@ -17,6 +17,10 @@ namespace Intel.Alrovel.Windows.Core.Command.Client.CommandReceiver
         public override void ProcessCommand(Message messageReceived)
         {
             var takeOverTokenResponse = CommandSerializer.Deserialize<TakeOverTokenResponse>(messageReceived.Data);
+            if (takeOverTokenResponse == null)
+            {
+                return;
+            }
 
             var commandName = "TakeOverTokenResponse";
 
