@@ -57,6 +57,7 @@ namespace Intel.Alrovel.Windows.Core.Command
         public const int TakeOverTokenResponse = (int)CoreMessagesIdentifier.TakeOverTokenResponse;
         public const int UserInfoChangeRequest = (int)CoreMessagesIdentifier.UserInfoChangeRequest;
         public const int ModuleBlocked = (int)CoreMessagesIdentifier.ModuleStatusChanged;
+        public const int ExecuteCommandRequest = (int)CoreMessagesIdentifier.ExecuteCommandRequest;
         public const int ExecuteCommandResponse = (int)CoreMessagesIdentifier.ExecuteCommandResponse;
     }
 

@@ -155,7 +155,7 @@ namespace Intel.Alrovel.Windows.Core.Command.Core.Commands
                 Priority = MessagePriority.Medium,
                 SourceId = MessageConstants.CoreId,
                 Data = CommandSerializer.Serialize(this),
-                DataType = CommandCoreTypes.ConfigurationRequest,
+                DataType = CommandCoreTypes.ExecuteCommandRequest,
                 SourceModuleId = MessageConstants.CoreId,
                 TargetId = MessageConstants.TargetBroadcastId,
                 TargetModuleId = MessageConstants.CoreId
