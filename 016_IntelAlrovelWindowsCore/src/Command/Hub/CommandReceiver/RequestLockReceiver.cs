@@ -29,13 +29,13 @@ namespace Intel.Alrovel.Windows.Core.Command.Hub.CommandReceiver
 
             if (!HubCoreRuntimeContext.Instance.ModerationManager.IsFeatureAuthorized(messageReceived.SourceId, Common.Moderation.Features.LockSession))
             {
-                // An unauthorized request still broadcasts Locked, with no TargetId. It does not
-                // reply to the sender or report the real status.
+                // An unauthorized request is answered only to the sender, with the real status.
                 var responseLock = new LockStatusResponse(CommandSerializer)
                     {
-                        LockStatusId = Common.Context.LockStatus.Locked
+                        LockStatusId = HubCoreRuntimeContext.Instance.SessionContext.LockStatus
                     };
                 Message envelope = responseLock.ToMessage();
+                envelope.TargetId = messageReceived.SourceId;
                 HubCoreRuntimeContext.Instance.MessageRouter.TryEnqueueMessage(envelope);
                 return;
             }
