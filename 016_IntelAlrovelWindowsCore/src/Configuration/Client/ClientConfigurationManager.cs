@@ -193,20 +193,20 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
         }
 
         /// <summary>
-        /// The locks are taken in the order core, module, then all. GetProfileProperties takes them
-        /// as all, core, then module, so the two orders differ.
+        /// The locks are taken in the order all, core, then module, the same order that
+        /// GetProfileProperties uses.
         /// </summary>
         private void CleanUpConfigurationLists()
         {
-            lock (CorePropertiesList)
+            lock (PropertiesList)
             {
-                lock (ModulePropertiesList)
+                lock (CorePropertiesList)
                 {
-                    lock (PropertiesList)
+                    lock (ModulePropertiesList)
                     {
-                        CorePropertiesList = new List<ConfigurationProperty>();
-                        ModulePropertiesList = new List<ConfigurationProperty>();
-                        PropertiesList = new List<ConfigurationProperty>();
+                        CorePropertiesList.Clear();
+                        ModulePropertiesList.Clear();
+                        PropertiesList.Clear();
                     }
                 }
             }
@@ -406,7 +406,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
 
         /// <summary>
         /// This returns true only if profile.json exists next to the executable and parses as a
-        /// JSON array. Its entries are appended to _dataProfile, which the caller has not cleared.
+        /// JSON array. Its entries are appended to _dataProfile, which the caller clears first.
         /// </summary>
         private bool GetLocalProfile()
         {
@@ -444,7 +444,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
         /// <summary>
         /// The order is guest, then local file, then cloud. Guests succeed with an empty profile.
         /// The code 200, or a code that cannot be parsed, falls through to read "data". A missing
-        /// "data" leaves the profile null, which still returns Success with no properties.
+        /// or null "data" leaves the profile empty, which still returns Success with no properties.
         /// </summary>
         private GetProfileResult GetProfileProperties()
         {
@@ -467,6 +467,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
                         ModulePropertiesList = new List<ConfigurationProperty>();
                         PropertiesList = new List<ConfigurationProperty>();
 
+                        _dataProfile.Clear();
                         if (!GetLocalProfile())
                         {
                             _dataProfile.Clear();
@@ -507,7 +508,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Client
 
                             _dataProfile = profileResult
                                 .GetValue("data", StringComparison.OrdinalIgnoreCase)
-                                .Value<JArray>();
+                                .Value<JArray>() ?? new JArray();
                         }//Not local profile
 
                         //Data loaded from local profile.json or from Ranger
