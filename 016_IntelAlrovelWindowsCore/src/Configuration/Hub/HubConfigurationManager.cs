@@ -87,9 +87,9 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
         #region Public Methods and Operators
 
         /// <summary>
-        /// Returns a shallow copy of the list, but the items are shared, so writing the translated
-        /// value back changes the stored core property. Translated credentials then replace the raw
-        /// stored values. Unlike the other getters this one does not take the list lock.
+        /// Returns a copy of the list in which each item with a value is a clone holding the
+        /// translated value, so the stored core properties keep their raw values. Unlike the other
+        /// getters this one does not take the list lock.
         /// </summary>
         public override List<ConfigurationProperty> GetCoreProperties()
         {
@@ -97,12 +97,15 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
 
             var list = CorePropertiesList.ToList();
 
-            foreach (var configProp in list)
+            for (var i = 0; i < list.Count; i++)
             {
+                var configProp = list[i];
                 if (configProp?.Property?.Value == null) continue;
                 var value = GetPropertyValue(configProp);
 
-                configProp.Property.Value = value;
+                list[i] = new ConfigurationProperty(configProp.ModuleId,
+                        new KeyValuePair(configProp.Property.Key, value))
+                { CredentialsModuleId = configProp.CredentialsModuleId };
             }
             return list;
         }
@@ -134,7 +137,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
 
         /// <summary>
         /// Returns an empty list, not null, when nothing is loaded. As in GetCoreProperties, the
-        /// translated values are written back into the shared property objects.
+        /// translated values are returned in clones, so the stored property objects keep their raw values.
         /// </summary>
         public override List<ConfigurationProperty> GetModuleProperties(Guid moduleId)
         {
@@ -143,12 +146,15 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
             lock (ModulePropertiesList)
             {
                 var list = ModulePropertiesList.Where(x => x.ModuleId == moduleId).ToList();
-                foreach (var configProp in list)
+                for (var i = 0; i < list.Count; i++)
                 {
+                    var configProp = list[i];
                     if (configProp?.Property?.Value == null) continue;
                     var value = GetPropertyValue(configProp);
 
-                    configProp.Property.Value = value;
+                    list[i] = new ConfigurationProperty(configProp.ModuleId,
+                            new KeyValuePair(configProp.Property.Key, value))
+                    { CredentialsModuleId = configProp.CredentialsModuleId };
                 }
 
                 return list;
@@ -633,8 +639,9 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
                                     }
                                     else
                                     {
-                                        CorePropertiesList.Find(x => x.Property.Key == newConfigurationProperty.Property.Key)
-                                            .Property.Value = newConfigurationProperty.Property.Value;
+                                        var existingProperty = CorePropertiesList.Find(x => x.Property.Key == newConfigurationProperty.Property.Key);
+                                        existingProperty.Property.Value = newConfigurationProperty.Property.Value;
+                                        existingProperty.CredentialsModuleId = newConfigurationProperty.CredentialsModuleId;
                                     }
 
                                     // Some core properties are also written to the registry as
@@ -667,12 +674,13 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
             }
             catch (Exception ex)
             {
-                // On any failure all three lists, including the core defaults, are replaced with
-                // empty lists, and Null is returned. The startup path then shuts the app down
+                // On any failure all three lists are replaced with empty lists, the core defaults
+                // are restored, and Null is returned. The startup path then shuts the app down
                 // through the default branch. A timer reload only logs the failure, and the core
-                // getters then return no properties until the next successful load.
+                // getters then return the defaults until the next successful load.
                 PropertiesList = new List<ConfigurationProperty>();
                 CorePropertiesList = new List<ConfigurationProperty>();
+                InitializeCorePropertiesDefaultValue();
                 ModulePropertiesList = new List<ConfigurationProperty>();
                 LoggingManager.LogException(GetType().Name,
                     "Unable to GetProfile, properties-lists set as empty", ex);
@@ -814,6 +822,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
             {
                 lock (PropertiesList)
                 {
+                    var previousProfileUpdatedDateTime = _lastProfileUpdatedDateTime;
                     var getProfileUpdateDateResult = GetProfileUpdateDate();
                     if (getProfileUpdateDateResult == GetProfileUpdateDateResult.ProfileUpdated)
                     {
@@ -828,6 +837,7 @@ namespace Intel.Alrovel.Windows.Core.Configuration.Hub
                         }
                         else
                         {
+                            _lastProfileUpdatedDateTime = previousProfileUpdatedDateTime;
                             LoggingManager.LogMessage(LogLevel.Error, GetType().Name,
                                 "Unable to get profile. " + resultMessage);
                         }
