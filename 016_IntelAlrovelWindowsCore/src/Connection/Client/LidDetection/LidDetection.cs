@@ -48,7 +48,7 @@ namespace Intel.Alrovel.Windows.Core.Connection.Client.LidDetection
             // so this must be constructed after the WPF windows are shown.
             RegisterForPowerNotifications();
             // Throws when no window's ToString contains "ClientDisplay"; the hook goes on that
-            // window, which may differ from the window registered for notifications.
+            // window, which is also the window registered for notifications when it has a handle.
             var helper = new WindowInteropHelper(GetMainWindow() ?? throw new InvalidOperationException());
             var hwnd = helper.Handle;
             if (hwnd != IntPtr.Zero)
@@ -125,14 +125,15 @@ namespace Intel.Alrovel.Windows.Core.Connection.Client.LidDetection
         }
 
         /// <summary>
-        /// Registers the first window that has a native handle; the returned notification handle is
-        /// discarded, so the registration is never undone.
+        /// Registers the client display window, or the first window that has a native handle when
+        /// there is no client display window; throws when the chosen window has no handle. The
+        /// returned notification handle is discarded, so the registration is never undone.
         /// </summary>
         private IntPtr RegisterForPowerNotifications()
         {
             foreach (Window window in Application.Current.Windows)
             {
-                var helper = new WindowInteropHelper(window);
+                var helper = new WindowInteropHelper(GetMainWindow() ?? window);
                 var hwndHandle = helper.Handle;
                 if (hwndHandle.Equals(IntPtr.Zero) is false)
                 {
