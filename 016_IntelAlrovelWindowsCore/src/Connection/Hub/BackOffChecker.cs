@@ -69,13 +69,16 @@ namespace Intel.Alrovel.Windows.Core.Connection.Hub
         {
             IPAddress ipAddress = IPAddress.Parse(((IPEndPoint)endPoint).Address.ToString());
             string key = ipAddress.ToString();
-            if (SourceCounts.ContainsKey(key))
+            lock (SourceCounts)
             {
-                SourceCounts[key] += 1.0;
-            }
-            else
-            {
-                SourceCounts[key] = 1.0;
+                if (SourceCounts.ContainsKey(key))
+                {
+                    SourceCounts[key] += 1.0;
+                }
+                else
+                {
+                    SourceCounts[key] = 1.0;
+                }
             }
         }
 
