@@ -142,7 +142,7 @@ namespace Intel.Alrovel.Windows.Core.Utils
             {
                 // Runs on every path, including the early return and when no result list was
                 // produced.
-                DnsRecordListFree(pQueryResults, 0);
+                DnsRecordListFree(pQueryResults, 1);
             }
             return results;
         }

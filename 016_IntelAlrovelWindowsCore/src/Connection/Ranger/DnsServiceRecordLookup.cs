@@ -76,7 +76,7 @@ namespace Intel.Alrovel.Windows.Core.Connection.Ranger
             }
             finally
             {
-                DnsRecordListFree(dnsRecordListResult, 0);
+                DnsRecordListFree(dnsRecordListResult, 1);
             }
 
             return results;
