@@ -99,13 +99,20 @@ namespace Intel.Alrovel.Windows.Core.Connection
         private void UnlockSender()
         {
 
-            // Releases only while the worker is marked waiting, keeping the count at most one.
+            // Releases only while the worker is marked waiting; a release beyond the count of one is ignored.
             lock (_lockTcpMessageSender)
             {
                 if (_isLocked)
                 {
                     _isLocked = false;
-                    _execSemaphore.Release();
+                    try
+                    {
+                        _execSemaphore.Release();
+                    }
+                    catch (SemaphoreFullException)
+                    {
+                        // A release is already pending, so the worker will wake anyway.
+                    }
                 }
             }
         }
