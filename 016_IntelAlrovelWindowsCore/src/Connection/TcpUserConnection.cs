@@ -216,7 +216,14 @@ namespace Intel.Alrovel.Windows.Core.Connection
         {
             Sender.Stop();
 
-            SslStreamWrapper.Flush();
+            try
+            {
+                SslStreamWrapper.Flush();
+            }
+            catch (Exception exception)
+            {
+                LoggingManager?.LogException(nameof(TcpUserConnection), "At " + nameof(Dispose), exception);
+            }
             SslStreamWrapper.Close();
             ((IDisposable)SslStreamWrapper).Dispose();
 
