@@ -235,8 +235,8 @@ namespace Intel.Alrovel.Windows.Core.Context.Client
                 return;
             }
 
-            // The lock is on the current Users object. ReplaceUsers swaps that reference, so
-            // callers locking the old and new lists do not exclude each other.
+            // The lock is on Users, which ReplaceUsers refills in place, so every caller that
+            // locks Users locks the same object.
             lock (Users)
             {
                 if (Users.Any(x => x.Id == userToAdd.Id))
@@ -358,8 +358,8 @@ namespace Intel.Alrovel.Windows.Core.Context.Client
         }
 
         /// <summary>
-        /// Clear runs on the old list before the reference is swapped, so anyone still holding the
-        /// old collection sees it empty. MyUserInfo must be non-null here.
+        /// The list is emptied and refilled in place, so anyone holding Users sees the new users.
+        /// MyUserInfo must be non-null here.
         /// </summary>
         public void ReplaceUsers(Collection<UserInfo> newUsers)
         {
@@ -373,7 +373,8 @@ namespace Intel.Alrovel.Windows.Core.Context.Client
             {
                 ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Debug, GetType().Name, $"At {nameof(ReplaceUsers)}, {Users.Count} {nameof(Users)} will be replaced " + $"with {newUsers.Count} {nameof(newUsers)}");
                 Users.Clear();
-                Users = newUsers;
+                foreach (var user in newUsers)
+                    Users.Add(user);
                 // If this client's own user appears in the new list, that entry becomes
                 // MyUserInfo.
                 var myUserHubInfo = Users.FirstOrDefault(x => x.Id == MyUserInfo.Id);
@@ -394,7 +395,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Client
             lock (Hubs)
             {
                 ClientCoreRuntimeContext.Instance.LogManager.LogMessage(LogLevel.Debug, GetType().Name, $"At {nameof(ReplaceHubs)}, {Hubs.Count} {nameof(Hubs)} will be replaced " + $"with {newHubs.Count} {nameof(newHubs)}");
-                // As in ReplaceUsers, the old collection is emptied before being swapped out.
+                // The old collection is emptied before being swapped out.
                 Hubs.Clear();
                 Hubs = newHubs;
 
