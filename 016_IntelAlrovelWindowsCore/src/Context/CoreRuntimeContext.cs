@@ -138,7 +138,7 @@ namespace Intel.Alrovel.Windows.Core.Context
 
         private ITimerHelper LoadServerConfigurationCheckTimerHelper { get; set; }
 
-        private Dictionary<string, string> CurrentServerConfiguration { get; set; }
+        protected Dictionary<string, string> CurrentServerConfiguration { get; set; }
 
         /// <summary>
         /// Keys compared on each poll after the first; only these can produce an update later.
@@ -190,13 +190,22 @@ namespace Intel.Alrovel.Windows.Core.Context
                 //Print out the server configuration    
                 PrintServerConfiguration();
 
-                GetPrivacyModeProperty();
+                try
+                {
+                    GetPrivacyModeProperty();
 
-                GetPairingModeProperty();
+                    GetPairingModeProperty();
 
-                GetOrgNameProperty();
+                    GetOrgNameProperty();
 
-                GetOtaUpdatesEnabledProperty();
+                    GetOtaUpdatesEnabledProperty();
+                }
+                catch
+                {
+                    // Drop the baseline so the next load parses every property again.
+                    CurrentServerConfiguration = null;
+                    throw;
+                }
 		    }
 
 			return serverConfigurationUpdated;
@@ -225,7 +234,7 @@ namespace Intel.Alrovel.Windows.Core.Context
                 //First time
                 CurrentServerConfiguration = ServerConfiguration;
                 // On the first load the fetched dictionary becomes the baseline and counts as
-                // updated, so every property is parsed once.
+                // updated, so every property is parsed.
                 return true;
             }
 

@@ -115,8 +115,17 @@ namespace Intel.Alrovel.Windows.Core.Context.Client
 
 	        if (result)
 	        {
-		        GetSupportLinkProperty();
-		        GetAutoGenerateEmailAddressProperty();
+		        try
+		        {
+			        GetSupportLinkProperty();
+			        GetAutoGenerateEmailAddressProperty();
+		        }
+		        catch
+		        {
+			        // Drop the baseline so the next load parses every property again.
+			        CurrentServerConfiguration = null;
+			        throw;
+		        }
 				OnServerConfigurationUpdated();
 	        }
 	        

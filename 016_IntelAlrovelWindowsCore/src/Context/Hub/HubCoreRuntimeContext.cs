@@ -113,11 +113,20 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
 	        // change, including the first load.
 	        if (isConfigurationUpdated)
 	        {
-	            GetClientPairingModeProperty();
+	            try
+	            {
+	                GetClientPairingModeProperty();
 
-	            GetVerifyPluginsBeforeLoadingProperty();
+	                GetVerifyPluginsBeforeLoadingProperty();
 
-                GetMaxCapacityAllowed();
+                    GetMaxCapacityAllowed();
+                }
+                catch
+                {
+                    // Drop the baseline so the next load parses every property again.
+                    CurrentServerConfiguration = null;
+                    throw;
+                }
 
                 // Raised after all hub properties are set, so handlers see consistent values.
                 OnServerConfigurationUpdated();
