@@ -256,7 +256,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
         }
 
         /// <summary>
-        /// The caller's collection becomes Users itself, not a copy.
+        /// The caller's users are copied into Users, which stays the same object.
         /// </summary>
         public void ReplaceUsers(Collection<UserInfo> newUsers)
         {
@@ -270,10 +270,9 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
             {
                 _loggingManager.LogMessage(LogLevel.Verbose, GetType().Name, $"At {nameof(ReplaceUsers)}, {Users.Count} {nameof(Users)} " +
                                                                              $"will be replaced with {newUsers.Count} {nameof(newUsers)}");
-                // Clearing first empties the old collection for anyone still holding a reference
-                // to it.
+                // Refilled in place, so every caller that locks Users locks the same object.
                 Users.Clear();
-                Users = newUsers;
+                foreach (var user in newUsers) Users.Add(user);
             }
 
             NewUsersList?.Invoke(this, EventArgs.Empty);
@@ -292,7 +291,7 @@ namespace Intel.Alrovel.Windows.Core.Context.Hub
                 _loggingManager.LogMessage(LogLevel.Verbose, GetType().Name, $"At {nameof(ReplaceHubs)}, {Hubs.Count} {nameof(Hubs)} " +
                                                                              $"will be replaced with {newHubs.Count} {nameof(newHubs)}");
                 Hubs.Clear();
-                Hubs = newHubs;
+                foreach (var hub in newHubs) Hubs.Add(hub);
             }
 
             // Points MyHubInfo at the matching instance from the new list. This runs before
