@@ -369,9 +369,9 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
 
                 if (CustomBackgroundAssemblies.Count > 0)
                 {
-                    // Moves from -1 to the first entry. A later reread moves it on by one again
+                    // Moves from -1 to the first entry. A later reread keeps the current position
                     // and does not reset it.
-                    _indexCurrentAssembly++;
+                    _indexCurrentAssembly = Math.Max(_indexCurrentAssembly, 0);
                 }
 
             }
