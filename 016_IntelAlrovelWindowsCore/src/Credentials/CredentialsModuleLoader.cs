@@ -35,15 +35,15 @@ namespace Intel.Alrovel.Windows.Core.Credentials
         }
 
         /// <summary>
-        /// Returns an instance of the first type that can be assigned to CredentialsModuleBase, or
-        /// null if the assembly has none. Each type gets the runtime context as its only
-        /// constructor argument.
+        /// Returns an instance of the first concrete type that can be assigned to
+        /// CredentialsModuleBase, or null if the assembly has none. Each type gets the runtime
+        /// context as its only constructor argument.
         /// </summary>
         public CredentialsModuleBase CreateBaseCredentialsModule(_Assembly assembly)
         {
             object[] args = {_hubRuntimeContext};
             CredentialsModuleBase credentialsModule = assembly.GetTypes()
-                .Where(t => typeof(CredentialsModuleBase).IsAssignableFrom(t))
+                .Where(t => typeof(CredentialsModuleBase).IsAssignableFrom(t) && !t.IsAbstract)
                 .Select(t => (CredentialsModuleBase)assembly.CreateInstance(t.ToString(), true, BindingFlags.CreateInstance, null, args, null, null))
                 .FirstOrDefault();
             return credentialsModule;

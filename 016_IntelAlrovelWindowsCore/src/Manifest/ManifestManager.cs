@@ -533,7 +533,7 @@ namespace Intel.Alrovel.Windows.Core.Manifest
                 var types = myDll.GetTypes();
                 foreach (var type in types)
                 {
-                    if (typeof(ModuleBase).IsAssignableFrom(type))
+                    if (typeof(ModuleBase).IsAssignableFrom(type) && !type.IsAbstract)
                     {
                         result = (ModuleBase)myDll.CreateInstance(type.ToString());
                         break;

@@ -93,7 +93,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Common
                 {
                     // Types are tried in order; a later type can still succeed when an earlier one
                     // is rejected on version.
-                    if (typeof(ModuleBase).IsAssignableFrom(type))
+                    if (typeof(ModuleBase).IsAssignableFrom(type) && !type.IsAbstract)
                     {
                         Module = assembly.CreateInstance(type.ToString(), false,
                            System.Reflection.BindingFlags.CreateInstance, null, new object[] { host }, null, null) as ModuleBase;

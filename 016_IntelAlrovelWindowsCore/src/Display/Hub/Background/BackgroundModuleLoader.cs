@@ -66,7 +66,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
             // Search all the Assembly's types for a type that derives from BackgroundModuleBase
             return assembly.GetTypes()
                 .Where(t => typeof(BackgroundModuleBase)
-                .IsAssignableFrom(t))
+                .IsAssignableFrom(t) && !t.IsAbstract)
                 .Select(t => (BackgroundModuleBase)assembly
                 .CreateInstance(t.ToString(), true, BindingFlags.CreateInstance, null, args, null, null)).FirstOrDefault();
         }
