@@ -36,6 +36,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
         private const string AllowedRoomCapacityToken = "{maxoccupancy}";
         private const string NewLineToken = "{n}";
         private bool IsVisible { get; set; }
+        private bool IsBackgroundActive { get; set; }
         private Brush InstructionsColor { get; set; }
         private string InstructionsFont { get; set; }
         private Brush Color { get; set; }
@@ -89,6 +90,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
             Converter = new System.Windows.Media.BrushConverter();
 
             IsVisible = true;
+            IsBackgroundActive = true;
             InstructionsTitle = string.Empty;
             Instructions = string.Empty;
             // Defaults apply until core properties arrive: black instruction text, a blue
@@ -187,6 +189,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
                     {
                         lock (DefaultBackgroundUis)
                         {
+                            IsBackgroundActive = true;
                             foreach (var defaultBackgroundUi in DefaultBackgroundUis)
                             {
                                 defaultBackgroundUi.SetVisibility(true);
@@ -216,6 +219,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
                         {
                             lock (DefaultBackgroundUis)
                             {
+                                IsBackgroundActive = false;
                                 foreach (var defaultBackgroundUi in DefaultBackgroundUis)
                                 {
                                     defaultBackgroundUi.SetVisibility(false);
@@ -359,9 +363,9 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
                 Instructions = Instructions.ParseTokens(BackgroundParseableTokens);
                 InstructionsTitle = InstructionsTitle.ParseTokens(BackgroundParseableTokens);
 
-                // Visibility is reapplied from the Visibility property each time, which can undo
-                // an earlier BackgroundActive or BackgroundInactive call.
-                backgroundUi.SetVisibility(IsVisible);
+                // Visibility is reapplied from the Visibility property each time, but stays
+                // hidden while the background is inactive.
+                backgroundUi.SetVisibility(IsVisible && IsBackgroundActive);
                 backgroundUi.SetBackgroundUi(CreateBackgroundUiModel(), Pin);
             }
             catch (Exception exception)
@@ -448,7 +452,7 @@ namespace Intel.Alrovel.Windows.Core.Display.Hub.Background
 
                 foreach (var defaultBackgroundUi in DefaultBackgroundUis)
                 {
-                    defaultBackgroundUi.SetVisibility(IsVisible);
+                    defaultBackgroundUi.SetVisibility(IsVisible && IsBackgroundActive);
                     defaultBackgroundUi.SetBackgroundUi(CreateBackgroundUiModel(), Pin);
                 }
             }
