@@ -20,7 +20,7 @@ namespace Intel.Alrovel.Windows.Core.FileManager
 {
     /// <summary>
     /// Tracks files created for plugins by handle id; each file is written as a ".part" file in
-    /// Downloads and renamed on close.
+    /// the download folder and renamed on close.
     /// </summary>
     public class FileManager : IFileManager
     {
@@ -61,9 +61,8 @@ namespace Intel.Alrovel.Windows.Core.FileManager
                         infoModel.FileStream.Flush();
                         infoModel.FileStream.Close();
                         infoModel.FileStream = null;
-                        // Every occurrence of ".part" is removed, not only the trailing suffix, so
-                        // a name containing ".part" elsewhere is changed too.
-                        string targetFilePath = infoModel.FullPath.Replace(".part", "");
+                        // Only the trailing ".part" suffix is removed.
+                        string targetFilePath = infoModel.FullPath.EndsWith(".part") ? infoModel.FullPath.Substring(0, infoModel.FullPath.Length - ".part".Length) : infoModel.FullPath;
                         File.Move(infoModel.FullPath, targetFilePath);
                         infoModel.FullPath = targetFilePath;
                     }
@@ -107,8 +106,8 @@ namespace Intel.Alrovel.Windows.Core.FileManager
                     ResourceManager rm = new ResourceManager("Intel.Alrovel.UiControls.Lang.StringResources", assembly);
                     var messageDialogText = rm.GetString("U4_SDK_Save_File_Description", currentCulture);
                     var messageDialogCaption = rm.GetString("U4_SDK_Download_Complete", currentCulture);
-                    // The dialog shows the configured DownloadFolder when set, but GetFullPath
-                    // always writes to the Downloads known folder.
+                    // The dialog shows the configured DownloadFolder when set, which is also
+                    // where GetFullPath writes; otherwise the Downloads known folder.
                     string path = KnownFolders.Downloads.Path;
 
                     KeyValuePair downloadsFolder = _runtimeContext.ConfigurationManager.GetCoreProperty("DownloadFolder");
@@ -384,9 +383,14 @@ namespace Intel.Alrovel.Windows.Core.FileManager
         private string GetFullPath(string fileName)
         {
             string filesDirectory = KnownFolders.Downloads.Path;
+            KeyValuePair downloadsFolder = _runtimeContext.ConfigurationManager.GetCoreProperty("DownloadFolder");
+            if (downloadsFolder != null && !string.IsNullOrEmpty(downloadsFolder.Value))
+            {
+                filesDirectory = downloadsFolder.Value;
+            }
             string suffix = ".part";
             // GetFileName strips any directories from the plugin-supplied name, so the file always
-            // lands directly in Downloads.
+            // lands directly in the download folder.
             string totalPath = Path.Combine(filesDirectory, Path.GetFileName(fileName));
             if (File.Exists(totalPath))
             {
@@ -424,9 +428,9 @@ namespace Intel.Alrovel.Windows.Core.FileManager
         {
             string extension = Path.GetExtension(fileName);
             var blockExtensions = GetBlockExtensions();
-            // Matching is case-sensitive and exact against Path.GetExtension, e.g. ".exe" blocks
-            // "a.exe" but not "a.EXE".
-            if (blockExtensions == null || blockExtensions.Contains(extension))
+            // Matching is case-insensitive against Path.GetExtension, e.g. ".exe" blocks
+            // "a.exe" and "a.EXE".
+            if (blockExtensions == null || blockExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase))
             {
                 throw new BlockExtensionException("Invalid Extension");
             }
