@@ -60,7 +60,7 @@ namespace Intel.Alrovel.Windows.Core.Kpi
             var time = Get(_kpiServer);
             // The server reply is expected to be a quoted timestamp in TimeStampFormat; the quotes
             // are removed before parsing.
-            var dateTime = DateTime.ParseExact(time.Replace("\"",""), TimeStampFormat, null);
+            var dateTime = DateTime.ParseExact(time.Replace("\"",""), TimeStampFormat, CultureInfo.InvariantCulture);
             return dateTime;
         }
         
@@ -81,7 +81,7 @@ namespace Intel.Alrovel.Windows.Core.Kpi
             {
                 // On any request failure the local UTC time is returned in the same format, so the
                 // parse in GetCurrentTime still succeeds.
-                return DateTime.UtcNow.ToString(TimeStampFormat);
+                return DateTime.UtcNow.ToString(TimeStampFormat, CultureInfo.InvariantCulture);
             }
         }
 
