@@ -69,7 +69,15 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Logging.Concurrent
 
                     if(!_queue.IsEmpty)
                     {
-                        PartialDequeue(callback);
+                        try
+                        {
+                            PartialDequeue(callback);
+                        }
+                        catch(Exception)
+                        {
+                            // A failing callback loses only its own item; the loop goes on with
+                            // the rest of the queue.
+                        }
                     }
                     else
                     {
@@ -121,7 +129,15 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Logging.Concurrent
                     if (!_queue.IsEmpty)
                     {
                         var dequeued = _queue.Dequeue (_batchSize);
-                        callback?.Invoke (dequeued);
+                        try
+                        {
+                            callback?.Invoke (dequeued);
+                        }
+                        catch(Exception)
+                        {
+                            // A failing callback loses only its own batch; the loop goes on with
+                            // the rest of the queue.
+                        }
                     }
                     else
                     {                        
