@@ -45,18 +45,18 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Logging
             // Only NotUploaded rows with severity 1 or 2 are read, whose OrgId is empty or matches
             // the current organization.
             var sql = "SELECT rowid, * FROM " + SqLiteTables.Logging + 
-                      " WHERE Status = @Status AND OrgId IN(NULL,'',@OrgId) AND Severity IN (1,2)";
+                      " WHERE Status = @Status AND (OrgId IS NULL OR OrgId IN ('',@OrgId)) AND Severity IN (1,2)";
             var parameters = new List<KeyValuePair<string, object>>
             {
                 new KeyValuePair<string, object>("@Status", ((int) UploadStatus.NotUploaded)),
                 new KeyValuePair<string, object>("@OrgId", LoggingManager.OrganizationId)
             };
 
-            var selectCommand = SqLitePlugin.Instance.CreateSqlCommand(sql, parameters);
-            var reader = selectCommand.ExecuteReader();
             var logJsons = new List<LogJson>();
             var logRowIds = new List<int>();
             var jsonsToRowIds = new List<KeyValuePair<string, List<int>>>();
+            using (var selectCommand = SqLitePlugin.Instance.CreateSqlCommand(sql, parameters))
+            using (var reader = selectCommand.ExecuteReader())
             while (reader.Read())
             {
                 var timeStamp = ((DateTime) reader["Timestamp"]);
