@@ -247,8 +247,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
                     columnNameList.Add(dataReader.GetName(i).ToLower(CultureInfo.InvariantCulture));
                 }
                 // Telemetry gains OrgId as its tenth column, index 9. The readers below take OrgId
-                // with GetGuid(9) and place Metadata columns from index 10 in joins; adding
-                // another Telemetry column ahead of a join would shift those indexes.
+                // by name and place Metadata columns from index 10 in joins; adding another
+                // Telemetry column ahead of a join would shift those indexes.
                 if (!columnNameList.Contains("orgid"))
                 {
                     AddOrgIdToTelemetry();
@@ -907,15 +907,17 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
                 while (dataReader.Read())
                 {
                     // Column indexes follow Telemetry's physical order: 0 Id, 1 SessionId, 2
-                    // UserId, 3 EventId, 4 StartTimestamp, 5 EndTimestamp, 6 Source, 9 OrgId.
-                    // Status and UploadTimeStamp at 7 and 8 are not read.
+                    // UserId, 3 EventId, 4 StartTimestamp, 5 EndTimestamp, 6 Source; OrgId, at
+                    // 9, is read by name. Status and UploadTimeStamp at 7 and 8 are not read.
                     var startTimestamp = DateTimeOffset.FromUnixTimeMilliseconds(dataReader.GetInt64(4));
                     // DateTimeOffset from Unix milliseconds has offset zero, so .DateTime is the
                     // UTC clock time with Kind Unspecified.
                     var converterStartTimestamp = startTimestamp.DateTime;
                     var endTimestamp = DateTimeOffset.FromUnixTimeMilliseconds(dataReader.GetInt64(5));
                     var converterEndTimestamp = endTimestamp.DateTime;
-                    entities.Add(new TelemetryEntity(dataReader.GetInt32(0), dataReader.GetGuid(1), dataReader.GetGuid(2), (TelemetryEvent)dataReader.GetInt32(3), converterStartTimestamp, converterEndTimestamp, dataReader.GetGuid(6), dataReader.GetGuid(9), new List<Common.Telemetry.Metadata>()));
+                    // An empty or NULL OrgId is read as Guid.Empty.
+                    Guid.TryParse(dataReader["OrgId"]?.ToString(), out var organizationId);
+                    entities.Add(new TelemetryEntity(dataReader.GetInt32(0), dataReader.GetGuid(1), dataReader.GetGuid(2), (TelemetryEvent)dataReader.GetInt32(3), converterStartTimestamp, converterEndTimestamp, dataReader.GetGuid(6), organizationId, new List<Common.Telemetry.Metadata>()));
                 }
             }
             catch (Exception exception)
@@ -965,7 +967,9 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
                     var converterStartTimestamp = startTimestamp.DateTime;
                     var endTimestamp = DateTimeOffset.FromUnixTimeMilliseconds(dataReader.GetInt64(5));
                     var converterEndTimestamp = endTimestamp.DateTime;
-                    entities.Add(new TelemetryEntity(dataReader.GetInt32(0), dataReader.GetGuid(1), dataReader.GetGuid(2), (TelemetryEvent)dataReader.GetInt32(3), converterStartTimestamp, converterEndTimestamp, dataReader.GetGuid(6), dataReader.GetGuid(9), new List<Common.Telemetry.Metadata>()));
+                    // An empty or NULL OrgId is read as Guid.Empty.
+                    Guid.TryParse(dataReader["OrgId"]?.ToString(), out var organizationId);
+                    entities.Add(new TelemetryEntity(dataReader.GetInt32(0), dataReader.GetGuid(1), dataReader.GetGuid(2), (TelemetryEvent)dataReader.GetInt32(3), converterStartTimestamp, converterEndTimestamp, dataReader.GetGuid(6), organizationId, new List<Common.Telemetry.Metadata>()));
                 }
             }
             catch (Exception exception)
@@ -1339,8 +1343,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
    AND t.EventId = @EventId 
    AND t.SessionId = @SessionId
    AND m.CollectionDate > @StartTimestamp
-  AND t.StartTimestamp >= m.CollectionDate    
-    AND t.EndTimestamp <= m.CollectionDate
+  AND t.StartTimestamp <= m.CollectionDate    
+    AND t.EndTimestamp >= m.CollectionDate
 ORDER BY m.Key";
             var sqliteParameters = new List<KeyValuePair<string, object>>()
             {
@@ -1602,6 +1606,8 @@ ORDER BY t.StartTimestamp";
                 var converterStartTimestamp = startTimestamp.DateTime;
                 var endTimestamp = DateTimeOffset.FromUnixTimeMilliseconds(dataReader.GetInt64(5));
                 var converterEndTimestamp = endTimestamp.DateTime;
+                // An empty or NULL OrgId is read as Guid.Empty.
+                Guid.TryParse(dataReader["OrgId"]?.ToString(), out var organizationId);
                 // One reader row is one Telemetry and Metadata pair. Rows are grouped back into
                 // one entity per Telemetry row, with its metadata collected into a list in the
                 // query's order.
@@ -1614,7 +1620,7 @@ ORDER BY t.StartTimestamp";
                     StartTimestamp = converterStartTimestamp,
                     EndTimestamp = converterEndTimestamp,
                     Source = dataReader.GetGuid(6), 
-                    OrgId = dataReader.GetGuid(9),
+                    OrgId = organizationId,
                     MetadataKey = dataReader.GetString(14),
                     MetadataValue = dataReader.GetString(15),
                     MetadataId = dataReader.GetInt32(10)
