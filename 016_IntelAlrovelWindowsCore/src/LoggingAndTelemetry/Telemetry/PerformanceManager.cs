@@ -46,8 +46,9 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry
         private static double _minSentData;
         private static double _avgSentData;
         private static double _lastValueDataSent;
+        private static double _lastReadingDataSent;
         /// <summary>
-        /// Cumulative counter readings taken at earlier session ends, subtracted so each session's
+        /// Cumulative counter reading taken at the last session end, subtracted so each session's
         /// deltas start from zero.
         /// </summary>
         private static double _lastSessionTotalDataSent;
@@ -61,6 +62,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry
         private static double _minReceivedData;
         private static double _avgReceivedData;
         private static double _lastValueReceivedData;
+        private static double _lastReadingDataReceived;
         private static double _lastSessionTotalDataReceived;
 
         private static double _lastValuePacketDrops;
@@ -136,13 +138,15 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry
 
             _telemetryManager.LogPacketDrops(_lastValuePacketDrops);
 
-            // Baselines are advanced only while the network is not ready.
-            if (!IsNetworkReady())
+            // Baselines are advanced only while the network is ready.
+            if (IsNetworkReady())
             {
-                _lastSessionTotalDataReceived += GetBytesReceived();
-                _lastSessionTotalDataSent += GetBytesSent();
-                _lastSessionTotalPacketDrops = _lastSessionTotalPacketDrops + GetInboundPacketErrors() + GetOutboundPacketErrors();
+                _lastSessionTotalDataReceived = GetBytesReceived();
+                _lastSessionTotalDataSent = GetBytesSent();
+                _lastSessionTotalPacketDrops = GetInboundPacketErrors() + GetOutboundPacketErrors();
             }
+            _lastReadingDataSent = 0;
+            _lastReadingDataReceived = 0;
             _networkSampleSize = 0;
             _sampleSize = 0;
         }
@@ -351,10 +355,13 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry
                 {
                     _networkSampleSize++;
 
-                    // Reuses the previous delta as the baseline rather than the previous raw
-                    // reading.
-                    _lastValueDataSent = GetBytesSent() - _lastValueDataSent - _lastSessionTotalDataSent;
-                    _lastValueReceivedData = GetBytesReceived() - _lastValueReceivedData - _lastSessionTotalDataReceived;
+                    // The previous session-relative reading is the baseline for this delta.
+                    double readingSent = GetBytesSent() - _lastSessionTotalDataSent;
+                    double readingReceived = GetBytesReceived() - _lastSessionTotalDataReceived;
+                    _lastValueDataSent = readingSent - _lastReadingDataSent;
+                    _lastValueReceivedData = readingReceived - _lastReadingDataReceived;
+                    _lastReadingDataSent = readingSent;
+                    _lastReadingDataReceived = readingReceived;
                     // Bytes per interval divided by 10 s gives bytes per second.
                     double valueSentData = _lastValueDataSent / (_samplingInterval / 1000.0);
                     double valueReceivedData = _lastValueReceivedData / (_samplingInterval / 1000.0);
