@@ -44,7 +44,15 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Concurrent
                         // The flag is reset before the handler runs, so a ProcessOne call made
                         // during the handler triggers another round.
                         _shouldBlock = true;
-                        DequeueCompleteHandler?.Invoke(this, new BatchProcessedEventArgs(BatchProcessReason.Normal));
+                        try
+                        {
+                            DequeueCompleteHandler?.Invoke(this, new BatchProcessedEventArgs(BatchProcessReason.Normal));
+                        }
+                        catch (Exception)
+                        {
+                            // A failing round loses only its own batch; the loop goes on with
+                            // later rounds.
+                        }
                     }
                 }
             }
