@@ -415,8 +415,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
             if (idMetadataDtos.Any())
             {
                 currentCounter++;
-                // Only the first row of each run has its metadata id recorded, at this line and
-                // again at the key change; rows that extend a run are not recorded.
+                // The first row has its metadata id recorded here; every later row, including
+                // rows that extend a run, is recorded in the loop below.
                 parameters.Identifiers.AddId(SqLiteTables.Metadata, TelemetryEvent.WasUserMuted, idMetadataDtos[0].MetadataId);
                 currentKey = idMetadataDtos[0].Key;
                 currentValue = idMetadataDtos[0].Value;
@@ -449,6 +449,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
                 else
                 {
                     currentCounter++;
+                    parameters.Identifiers.AddId(SqLiteTables.Metadata, TelemetryEvent.WasUserMuted, currentId.MetadataId);
                 }
             }
 
