@@ -198,9 +198,9 @@ namespace Intel.Alrovel.Windows.Core.Manifest
                 RollbackBinariesGeneration();
                 if (!existingPath && Directory.Exists(outputPath))
                 {
-                    // Directory.Delete without recursion throws if created subdirectories remain,
-                    // since rollback deletes files only, not folders.
-                    Directory.Delete(outputPath);
+                    // Deleted recursively, since rollback deletes files only, not folders, and
+                    // created subdirectories may remain.
+                    Directory.Delete(outputPath, true);
                 }
 
                 // The original exception is kept as InnerException; callers always see
@@ -239,7 +239,7 @@ namespace Intel.Alrovel.Windows.Core.Manifest
                 RollbackBinariesGeneration();
                 if (!existingPath && Directory.Exists(outputPath))
                 {
-                    Directory.Delete(outputPath);
+                    Directory.Delete(outputPath, true);
                 }
 
                 throw new InvalidOperationException(
