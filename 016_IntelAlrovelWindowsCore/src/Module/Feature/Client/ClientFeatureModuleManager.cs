@@ -1087,7 +1087,7 @@ namespace Intel.Alrovel.Windows.Core.Module.Feature.Client
 
         /// <summary>
         /// Each module is unloaded on its own task so one failure does not stop the others. The
-        /// WhenAll result is not awaited, so the Clear below can run before those tasks finish.
+        /// Clear below runs only after all those tasks finish, without blocking the caller.
         /// </summary>
         private void UnloadHtmlPlugins()
         {
@@ -1121,12 +1121,13 @@ namespace Intel.Alrovel.Windows.Core.Module.Feature.Client
                     allTask.Add(t);
                 }
 
-                Task.WhenAll(allTask.ToArray());
-
-                lock (HtmlModules)
+                Task.WhenAll(allTask.ToArray()).ContinueWith(_ =>
                 {
-                    HtmlModules.Clear();
-                }
+                    lock (HtmlModules)
+                    {
+                        HtmlModules.Clear();
+                    }
+                });
             }
             catch (Exception exception)
             {
@@ -1450,6 +1451,8 @@ namespace Intel.Alrovel.Windows.Core.Module.Feature.Client
                 var browser = sender as WebBrowser;
                 if (browser?.Tag is Guid == false)
                     return;
+
+                browser.LoadCompleted -= Browser_LoadCompleted;
 
                 Guid moduleId = (Guid)browser.Tag;
                 var htmlModules = HtmlModules.CloneCollectionWithLock();
