@@ -152,10 +152,8 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Command.CommandReceiver
             {
                 lock (PeerToPeerManager.Instance.SessionContext.Users)
                 {
-                    while (PeerToPeerManager.Instance.SessionContext.Users.Count > 0)
+                    foreach (var user in PeerToPeerManager.Instance.SessionContext.Users.Where(x => x != null).ToList())
                     {
-                        var user = PeerToPeerManager.Instance.SessionContext.Users.First(x => x != null);
-
                         var requestDropUser = new DropUserRequest(CommandSerializer)
                         {
                             ReasonId = DropUserRequestReason.EndSession,
