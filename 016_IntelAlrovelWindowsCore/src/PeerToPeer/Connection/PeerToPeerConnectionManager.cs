@@ -655,7 +655,6 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Connection
                 }
 
                 ClientConnections.Add(userConnectionEventArgs.UserConnection);
-                UserConnected?.Invoke(this, userConnectionEventArgs.UserConnection.UserInfo);
             }
 
             NewUserConnected(userConnectionEventArgs.UserConnection);
@@ -837,7 +836,7 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Connection
                 }
 
 
-                foreach (var userInfo in HubCoreRuntimeContext.Instance.SessionContext.Users)
+                foreach (var userInfo in HubCoreRuntimeContext.Instance.SessionContext.Users.ToList())
                 {
                     if (userInfo.Id != userId &&
                         ClientCoreRuntimeContext.Instance.SessionContext?.MyUserInfo?.Id != userInfo.Id)
@@ -1158,7 +1157,9 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Connection
         private void SendBroadcastMessageOutside(Message message)
         {
             if (message.TargetId != TargetBroadcastMessageId) return;
-            foreach (var item in ClientConnections) item.SendMessage(message);
+            IUserConnection[] clientConnections;
+            lock (ClientConnections) clientConnections = ClientConnections.ToArray();
+            foreach (var item in clientConnections) item.SendMessage(message);
 
             foreach (var item in HubConnections) item.SendMessage(message);
         }
