@@ -228,7 +228,10 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
                         {
                             sharigClient.CurrentStreamer.Stop();
                             PeerToPeerManager.Instance.ModuleManager.RemovePresentation(sharigClient.CurrentStreamer.SimulatedDisplayViewId);
-                            _sharingClients.Remove(sharigClient);
+                            lock (_sharingClients)
+                            {
+                                _sharingClients.Remove(sharigClient);
+                            }
                         }
                         break;
                     case ModuleMessageConstants.ScreenSharingModuleMessagesIdentifier.ScreenSharingChangeClientCapabilitiesRequest:
@@ -282,6 +285,14 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
                             var sharingClient =
                                 _sharingClients.FirstOrDefault(x => x.UniqueClientId == user.Id && user.ModeratorRole == ModerationRole.Moderator);
                             sharingClient?.CurrentStreamer.Stop();
+                            if (sharingClient != null)
+                            {
+                                _peerToPeerModuleManager.RemovePresentation(sharingClient.CurrentStreamer.SimulatedDisplayViewId);
+                                lock (_sharingClients)
+                                {
+                                    _sharingClients.Remove(sharingClient);
+                                }
+                            }
                         }
                     }
                 }
@@ -359,7 +370,10 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
                     {
                         _runtimeContext.LogManager.LogMessage(LogLevel.Debug, GetType().Name, string.Format("At StopAllClients, stopping: {0}", item));
                         item?.CurrentStreamer?.Stop();
+                        if (item?.CurrentStreamer != null)
+                            _peerToPeerModuleManager.RemovePresentation(item.CurrentStreamer.SimulatedDisplayViewId);
                     }
+                    _sharingClients.Clear();
                 }
                 _allClientsAreBeenStopped = false;
             }
@@ -400,8 +414,18 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
                                         command2.TargetId = clients.UniqueClientId;
                                         PeerToPeerManager.Instance.MessageRouter.TryEnqueueMessage(command2);
                                         clients.CurrentStreamer.Stop();
+                                        PeerToPeerManager.Instance.ModuleManager.RemovePresentation(clients.CurrentStreamer.SimulatedDisplayViewId);
+                                        UserInfo previousUser = PeerToPeerManager.Instance.SessionContext.Users.FirstOrDefault(x => x.Id == clients.UniqueClientId);
+                                        if (previousUser != null)
+                                        {
+                                            previousUser.IsPresenting = false;
+                                            ((ICoreSessionContext)PeerToPeerManager.Instance.SessionContext).UpdateUser(previousUser);
+                                        }
                                     }
-                                    _sharingClients.Clear();
+                                    lock (_sharingClients)
+                                    {
+                                        _sharingClients.Clear();
+                                    }
                                 }
                             }
                         }
@@ -412,7 +436,10 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Module.ScreenSharingModule
             ScreenSharingStartResponse resultCommand = new ScreenSharingStartResponse(Serializer);
             if (sharingClient != null && LookForSharingClient(sharingClient.UniqueClientId) == null)
             {
-                _sharingClients.Add(sharingClient);
+                lock (_sharingClients)
+                {
+                    _sharingClients.Add(sharingClient);
+                }
                 resultCommand.SessionId = sharingClient.UniqueClientId;
                 resultCommand.Success = true;
             }
