@@ -24,11 +24,13 @@ namespace Intel.Alrovel.Windows.Core.Uri
 
         private async void Listen(object app)
         {
+            var connected = false;
             try
             {
                 _namedPipeServerStream =
                     new NamedPipeServerStream(string.Format("LauncherPipeStream{0}", app), PipeDirection.In);
                 await _namedPipeServerStream.WaitForConnectionAsync();
+                connected = true;
 
                 var args = ReadString();
                 _loggingManager?.LogMessage(LogLevel.Info, GetType().Name,
@@ -44,6 +46,12 @@ namespace Intel.Alrovel.Windows.Core.Uri
                 _loggingManager?.LogException(GetType().Name,
                     "Unable to start NamedPipeServerStream (listener), so URLs will not be received from Launcher",
                     ex);
+                _namedPipeServerStream?.Dispose();
+                _listener = null;
+                if (connected)
+                {
+                    Start((string) app);
+                }
             }
         }
 
