@@ -250,14 +250,13 @@ namespace Intel.Alrovel.Windows.Core.Utils
         }
 
         /// <summary>
-        /// Only a null result is checked here, so a non-null result whose Property is null is not
-        /// caught by the first test.
+        /// A null result, or a result whose Property is null, falls back to the default value.
         /// </summary>
         public static long GetModuleConfigurationLongPropertyValue(IHubModuleRuntimeContext context, Guid moduleId, string propertyName, long? min = null, long? max = null)
         {
             var value = context.ConfigurationManager.GetModuleProperty(moduleId, propertyName);
 
-            if (value == null
+            if (value?.Property == null
                 || !long.TryParse(value.Property.Value, out long _value)
                 || (min != null && _value < min)
                 || (max != null && _value > max))
@@ -272,7 +271,7 @@ namespace Intel.Alrovel.Windows.Core.Utils
         {
             var value = HubCoreRuntimeContext.Instance.ConfigurationManager.GetModuleProperty(moduleId, propertyName);
 
-            if (value == null
+            if (value?.Property == null
                 || !long.TryParse(value.Property.Value, out long _value)
                 || (min != null && _value < min)
                 || (max != null && _value > max))
@@ -314,12 +313,12 @@ namespace Intel.Alrovel.Windows.Core.Utils
 
         /// <summary>
         /// The returned pair always carries the key. Its Value is the stored value after a round
-        /// trip through T, or defaultValue.ToString() otherwise. defaultValue.ToString() runs
-        /// first, so a null defaultValue for a reference type throws before any lookup.
+        /// trip through T, or defaultValue.ToString() otherwise. A null defaultValue gives a null
+        /// Value when no stored value is used.
         /// </summary>
         public static KeyValuePair GetClientCorePropertyInContext<T>(string key, T defaultValue = default(T))
         {
-            var result = new KeyValuePair() { Key = key, Value = defaultValue.ToString() };
+            var result = new KeyValuePair() { Key = key, Value = defaultValue?.ToString() };
             if (ClientCoreRuntimeContext.Instance == null)
             {
                 return result;
