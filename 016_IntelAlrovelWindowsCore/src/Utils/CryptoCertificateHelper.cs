@@ -86,7 +86,7 @@ namespace Intel.Alrovel.Windows.Core.Utils
 
                     // create new CspParameters with PROV_RSA_FULL=1 
                     // ('Microsoft Strong Cryptographic Provider' works as well).
-                    System.Security.Cryptography.CspParameters cspParameters = new CspParameters(1, "Microsoft Strong Cryptographic Provider", new Guid().ToString(), new CryptoKeySecurity(), null);
+                    System.Security.Cryptography.CspParameters cspParameters = new CspParameters(1, "Microsoft Strong Cryptographic Provider", Guid.NewGuid().ToString(), new CryptoKeySecurity(), null);
 
                     // create a new RSA crypto service provider since the cert 
                     // uses an RSA public key
