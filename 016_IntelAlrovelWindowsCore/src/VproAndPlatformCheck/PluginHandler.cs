@@ -67,7 +67,12 @@ namespace Intel.Alrovel.Windows.Core.VproAndPlatformCheck
 
         public void ValidateSku(IVproAndPlatformCheckPlugin plugin)
         {
-            plugin.IsValidSku(manager);
+            // A false result fails like the platform check plugin's own, which throws
+            // SmBiosDataMissingException when no platform matches.
+            if (!plugin.IsValidSku(manager))
+            {
+                throw new SmBiosDataMissingException("The plugin reported an unsupported SKU.");
+            }
         }
 
         public _Assembly LoadFile(string dllPath)
