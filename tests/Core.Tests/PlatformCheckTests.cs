@@ -122,5 +122,20 @@ namespace Core.Tests
             Assert.False(IsValidSku(TableFile("LENOVO", "10S4S0B400", "Intel(R) Core(TM) i5-8500T CPU @ 2.10GHz"), check));
             Assert.Contains("Platform is blacklisted", check.Log);
         }
+
+        [Fact]
+        public void ABoardTableWithoutTheStringDoesNotHideALaterBoardTableThatMatches()
+        {
+            var board = new SmBiosElement { Name = "Board", TableNumber = 2, Offset = 5, ExpectedValue = "CB-100", CompareType = ComparisonType.Exact };
+            var listed = new Platform { Name = "CB-100", CpuGeneration = CpuGeneration.Generation8OrGreater, SmBiosElements = new List<SmBiosElement> { board } };
+            // The first board table has no product string: its string number is 0.
+            var table = Structure(2, 0x0F, new int[0])
+                .Concat(Structure(2, 0x0F, new[] { 4, 5 }, "Contoso", "CB-100"))
+                .Concat(Structure(127, 4, new int[0]));
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, table.ToArray());
+            var check = new MasterPlatformCheck(null, new CachedLists { Cached = new PlatformSet { WhiteListPlatforms = { listed } } });
+            Assert.True(IsValidSku(path, check));
+        }
     }
 }
