@@ -112,8 +112,6 @@ namespace Core.Tests
             var manifest = new PackagedCore().CoreManifest;
             manifest.HubFiles.Windows[0].FileBytes = new byte[] { 1 };
             manifest.ClientFiles.Windows[0].FileBytes = new byte[] { 2 };
-            // The rollback removes files, not folders (a folder left behind makes it throw IOException).
-            manifest.ClientFiles.Windows[0].TargetPath = "Newtonsoft.Json.dll";
             manifest.ModuleManifests[0].Files.Windows[0].FileBytes = new byte[] { 3 };
             manifest.ModuleManifests[0].Files.Windows[0].TargetPath = "..\\..\\..\\escaped.dll";
             var package = new BsonManifestSerializer().SerializeAlrovelCoreManifest(manifest);
@@ -125,6 +123,13 @@ namespace Core.Tests
             // A module package without an entry point is not unpacked at all.
             manifest.ModuleManifests[0].EntryPoint = null;
             var module = new BsonManifestSerializer().SerializeModuleManifest(manifest.ModuleManifests[0]);
+            Assert.Throws<InvalidOperationException>(() => _manager.GenerateBinariesFromModuleManifest(new MemoryStream(module), _output));
+            Assert.False(Directory.Exists(_output));
+
+            // A module package that fails after writing into a subfolder leaves no folder behind either.
+            manifest.ModuleManifests[0].EntryPoint = "Packaged.dll";
+            manifest.ModuleManifests[0].Files.Windows.Insert(0, new ManifestFile { FileBytes = new byte[] { 4 }, TargetPath = "bin\\first.dll" });
+            module = new BsonManifestSerializer().SerializeModuleManifest(manifest.ModuleManifests[0]);
             Assert.Throws<InvalidOperationException>(() => _manager.GenerateBinariesFromModuleManifest(new MemoryStream(module), _output));
             Assert.False(Directory.Exists(_output));
         }
