@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Pipes;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Threading.Tasks;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Windows.Core.Uri;
 using Xunit;
@@ -50,6 +52,30 @@ namespace Core.Tests
             Assert.Equal("123456", app.AlrovelUri.GetParameterValue(UriHandlerParametersConst.UriParameterPin));
             Assert.Equal("My School", app.AlrovelUri.GetParameterValue(UriHandlerParametersConst.UriParameterOrgName));
             Assert.Empty(log.Exceptions);
+        }
+
+        [Fact]
+        public void AHandOffThatBreaksOffDoesNotStopTheNextOne()
+        {
+            var log = new ListLog();
+            var app = new App(log);
+            var received = new ManualResetEventSlim();
+            app.PipeStreamListener.ArgsReceived += (sender, args) => received.Set();
+            var appName = "CoreTests" + Guid.NewGuid().ToString("N");
+            app.PipeStreamListener.Start(appName);
+
+            // A launcher that connects and goes away before writing.
+            using (var pipe = new NamedPipeClientStream(".", "LauncherPipeStream" + appName, PipeDirection.Out))
+                pipe.Connect();
+            // Under Mono a hand-off that comes while the pipe is opened again can be lost, so the
+            // launcher tries until one arrives.
+            Task.Run(() =>
+            {
+                while (!received.IsSet)
+                    new PipeStreamSender(log).Send(Schemes.Last() + "://host/" + UriHandlerCommandsConst.Connect + "?PIN=1", appName);
+            });
+
+            Assert.True(received.Wait(TimeSpan.FromSeconds(20)));
         }
 
         [Fact]
