@@ -5,9 +5,11 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
 using Intel.Alrovel.Common.Kpi;
 using Intel.Alrovel.Common.Logging;
 using Intel.Alrovel.Common.Telemetry;
+using Intel.Alrovel.Utilities.Helper;
 using Intel.Alrovel.Utilities.Wrappers;
 using Intel.Alrovel.Windows.Core.Connection.Ranger;
 using Intel.Alrovel.Windows.Core.Context.Client;
@@ -15,6 +17,7 @@ using Intel.Alrovel.Windows.Core.Kpi;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry;
 using Intel.Alrovel.Windows.Core.LoggingAndTelemetry.Telemetry;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem;
+using Intel.Alrovel.Windows.Core.LoggingSubsystem.Concurrent;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Logging;
 using Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry;
 using Microsoft.Win32;
@@ -148,6 +151,29 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void LogWorkerGoesOnWithLaterEntriesAfterAFailedWrite()
+        {
+            var failed = new ManualResetEventSlim();
+            var written = new ManualResetEventSlim();
+            var worker = new BatchProcessorWorker();
+            var batches = new BatchProcessor<string>(1, 1000, entries =>
+            {
+                if (entries.Contains("locked")) { failed.Set(); throw new IOException("file in use"); }
+                written.Set();
+            }, worker, new DateTimeHelper());
+            var stop = new CancellationTokenSource();
+            var thread = new Thread(() => worker.Dequeue(stop.Token));
+            thread.Start();
+
+            batches.Enqueue("locked");
+            Assert.True(failed.Wait(5000));
+            batches.Enqueue("later");
+            Assert.True(written.Wait(5000));
+            stop.Cancel();
+            thread.Join();
+        }
+
+        [Fact]
         public void SessionTelemetryIsStoredThenSentAndMarkedUploadedWhenTheServerAccepts()
         {
             var adapter = new Adapter();
@@ -171,6 +197,23 @@ namespace Core.Tests
             Assert.Equal(new[] { "Step", "Open" }, new[] { (string)pluginDefined["Metadata"][0]["Key"], (string)pluginDefined["Metadata"][0]["Value"] });
             Assert.All(Rows(store, "Telemetry WHERE EventId = @EventId", "Status", new KeyValuePair<string, object>("@EventId", (int)TelemetryEvent.PluginDefined)), r => Assert.Equal("2", r[0]));
             Assert.All(Rows(store, "Metadata", "Status"), r => Assert.Equal("2", r[0]));
+        }
+
+        [Fact]
+        public void TelemetryStoredBeforeTheOrganizationIsKnownIsStillSummed()
+        {
+            var store = Store(new NullCoreRuntimeContextAdapter());
+            var repository = new TelemetryEntityRepositoryForSqlite(store);
+            var session = Guid.NewGuid();
+            var start = DateTime.UtcNow;
+            var step = new List<Metadata> { new Metadata { Key = "Step", Value = "Open" } };
+            repository.Write(new TelemetryEntity(session, Guid.Empty, TelemetryEvent.PluginDefined, start, start, ModuleId, Guid.Empty, step));
+            repository.Write(new TelemetryEntity(session, Guid.Empty, TelemetryEvent.SessionLock, start, start.AddSeconds(5), ModuleId, Guid.Empty, new List<Metadata>()));
+            var window = new SendParameters { Start = new DateTimeOffset(start.AddMinutes(-1)).ToUnixTimeMilliseconds(),
+                End = new DateTimeOffset(start.AddMinutes(1)).ToUnixTimeMilliseconds(), Session = session, Identifiers = new Identifiers() };
+
+            Assert.Equal("Open", store.RetrievePluginDefinedSummation(ref window).Metadata.Single().Value);
+            Assert.Equal(1, store.RetrieveLockSummation(ref window).Metadata.Single(m => m.Key == "Count").Value);
         }
 
         [Fact]
