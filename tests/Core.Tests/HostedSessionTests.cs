@@ -55,7 +55,7 @@ namespace Core.Tests
     public class HostedSessionTests : IDisposable
     {
         /// <summary>The managers a program hands in; each call goes to the handler, or gives the return type's default.</summary>
-        private class Given<T> : RealProxy
+        internal class Given<T> : RealProxy
         {
             private readonly Func<IMethodCallMessage, object> _handler;
             private Given(Func<IMethodCallMessage, object> handler) : base(typeof(T)) { _handler = handler; }
