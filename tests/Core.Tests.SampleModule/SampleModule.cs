@@ -7,8 +7,16 @@ using Intel.Alrovel.Server.Manifest;
 
 namespace Core.Tests.SampleModule
 {
+    /// <summary>An abstract module base, listed before the module; a loader passes it over.</summary>
+    public abstract class SampleModuleBase : ModuleBase
+    {
+        protected SampleModuleBase(IModuleRuntimeContext runtimeContext) : base(runtimeContext)
+        {
+        }
+    }
+
     /// <summary>Logs its Load and Unload; needs a core of version 2.0 or later.</summary>
-    public class SampleModule : ModuleBase
+    public class SampleModule : SampleModuleBase
     {
         public static readonly Guid Id = new Guid("5A3B1E43-0C1D-4A6E-9E7C-6F1D2B8A9C01");
 

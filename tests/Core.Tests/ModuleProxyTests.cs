@@ -29,7 +29,7 @@ namespace Core.Tests
         public void LocalProxyLeavesOutAModuleNeedingANewerCore()
         {
             var log = new ModuleLog();
-            // The sample module needs 2.0.
+            // The sample module needs 2.0; its abstract base, listed first, is passed over.
             var host = new ModulesRuntimeContext { LogManager = log, MinimumAlrovelVersion = new Version(1, 9) };
             var manager = new ConnectionModuleManager(host, new ModuleProxyFactory(ModuleProxyImplementation.Local, null));
             // Beside the test assembly (not its shadow copy), as a module sits in its folder.
