@@ -95,6 +95,7 @@ namespace Server.Tests
             var (total, page) = new Paginator<DevicePin>().Paginate("org", many, currentPage: 3);
             Assert.Equal(45, total);
             Assert.Equal(new[] { "d40", "d41", "d42", "d43", "d44" }, page.Select(p => p.DeviceId));
+            Assert.Empty(new Paginator<DevicePin>().Paginate("org", many, currentPage: 4).Item2);   // past the last page
         }
     }
 

@@ -65,6 +65,9 @@ namespace Server.Tests
             var (_, found) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/find/ann@", token);
             var (roleChanged, _) = await _server.Send(HttpMethod.Put, $"1.0/{Org}/user-roles-bulk/{ModeratorRole}", token, new[] { new { Id = id } });
             var (_, user) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
+            // A reset mail for a user's address is answered as one for an unknown address.
+            var (resetStatus, reset) = await _server.Send(HttpMethod.Post, "1.0/users/reset-password", null, new { email = "ann@alrovel.local" });
+            var (_, unknown) = await _server.Send(HttpMethod.Post, "1.0/users/reset-password", null, new { email = "nobody@alrovel.local" });
             var (deleted, _) = await _server.Send(HttpMethod.Delete, $"1.0/{Org}/users/{id}", token);
             var (_, gone) = await _server.Send(HttpMethod.Get, $"1.0/{Org}/users/{id}", token);
 
@@ -72,6 +75,8 @@ namespace Server.Tests
             Assert.Equal("ann@alrovel.local", (string)found["Data"].Single()["Email"]);
             Assert.Equal(HttpStatusCode.OK, roleChanged);
             Assert.Equal("Moderator", (string)user["Data"]["RoleName"]);
+            Assert.Equal(HttpStatusCode.OK, resetStatus);
+            Assert.Equal(reset.ToString(), unknown.ToString());
             Assert.Equal(HttpStatusCode.OK, deleted);
             Assert.False((bool)gone["Success"]);
         }
