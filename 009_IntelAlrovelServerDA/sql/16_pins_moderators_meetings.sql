@@ -1,4 +1,4 @@
--- PINs, moderators, meetings, notifications, the health check and default modules (step 16): the procedures that
+-- PINs, moderators, meetings, notifications, the health check and default modules: the procedures that
 -- MySqlDataAccess calls for them, with the parameter names it sends. A device holds at most one PIN: one that an
 -- administrator reserved stays until it is reset, any other until pin_expire_datetime_utc. A PIN row's
 -- pin_expiration_time is the PIN's remaining lifetime in seconds (0 for a reserved PIN). Default modules are the

@@ -1,4 +1,4 @@
--- What the routes that the hub's launcher calls need beyond the files before (step 17). The hub shows its short
+-- What the routes that the hub's launcher calls need beyond the files before. The hub shows its short
 -- code until an administrator enters it (POST hub-pairing-tokens registers the hub under the code with a long token);
 -- the hub's poll with the code then pairs it under its FQDN and friendly name and collects the long token.
 DELIMITER //

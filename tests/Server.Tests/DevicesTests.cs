@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Server.Tests
 {
-    /// <summary>Step 13 through the running host: pairing (J12-J14), the device runtime (J15) and the device inventory (J7).</summary>
+    /// <summary>Through the running host: pairing, the device runtime and the device inventory.</summary>
     [Collection("server")]
     public class DevicesTests
     {

@@ -10,8 +10,7 @@ using Xunit;
 
 namespace Server.Tests
 {
-    /// <summary>Step 14 through the running host: organizations (J4), roles and permissions (J5), the directory (J6)
-    /// and subscriptions (J19).</summary>
+    /// <summary>Through the running host: organizations, roles and permissions, the directory and subscriptions.</summary>
     [Collection("server")]
     public class OrgsRolesDirectorySubscriptionsTests
     {

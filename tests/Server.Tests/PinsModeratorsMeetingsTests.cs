@@ -16,8 +16,7 @@ using Xunit;
 
 namespace Server.Tests
 {
-    /// <summary>Step 16 through the running host: PINs (J16), moderators (J17), meetings (J18), the log view (J20) and default
-    /// manifests (J21).</summary>
+    /// <summary>Through the running host: PINs, moderators, meetings, the log view and default manifests.</summary>
     [Collection("server")]
     public class PinsModeratorsMeetingsTests
     {

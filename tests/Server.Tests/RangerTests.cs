@@ -29,7 +29,7 @@ using Xunit;
 namespace Server.Tests
 {
     /// <summary>
-    /// Step 17: the hub's and the client's connection to the server (016 WindowsRangerService over RangerHelper, with
+    /// The hub's and the client's connection to the server (016 WindowsRangerService over RangerHelper, with
     /// SslCertificateValidator checking the host's certificate, which the fixture makes Mono trust) against the host.
     /// </summary>
     [Collection("server")]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Server.Tests
 {
-    /// <summary>Step 11: the server starts under its host and routes versioned calls.</summary>
+    /// <summary>The server starts under its host and routes versioned calls.</summary>
     [Collection("server")]
     public class ServerStartTests
     {

@@ -29,7 +29,7 @@ using Xunit;
 namespace Server.Tests
 {
     /// <summary>
-    /// Step 20: the hub's moderation and meeting managers (016) against the host, through WindowsRangerService, with the
+    /// The hub's moderation and meeting managers (016) against the host, through WindowsRangerService, with the
     /// hub's organization and token in the registry as its launcher leaves them.
     /// </summary>
     [Collection("server")]

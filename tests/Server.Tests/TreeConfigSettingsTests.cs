@@ -10,9 +10,8 @@ using Xunit;
 namespace Server.Tests
 {
    /// <summary>
-   /// Step 15 through the running host: the tree of nodes and property overrides (J8), configuration lists (J9),
-   /// server and global properties, data types and the server configuration that devices read (J10), device
-   /// metadata (J11).
+   /// Through the running host: the tree of nodes and property overrides, configuration lists, server and global
+   /// properties, data types and the server configuration that devices read, device metadata.
    /// </summary>
    [Collection("server")]
    public class TreeConfigSettingsTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Server.Tests
 {
-    /// <summary>Step 12 through the running host: sign-in (J1), own profile (J2) and user administration (J3).</summary>
+    /// <summary>Through the running host: sign-in, own profile and user administration.</summary>
     [Collection("server")]
     public class UsersTests
     {
