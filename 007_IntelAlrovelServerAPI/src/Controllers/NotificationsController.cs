@@ -3,6 +3,7 @@ using Intel.Alrovel.Server.BL.AuthFilters;
 using Intel.Alrovel.Server.BL.Helpers;
 using Intel.Alrovel.Server.BL.Providers;
 using Intel.Alrovel.Server.BL.Utils;
+using Intel.Alrovel.Server.DA;
 using Intel.Alrovel.Server.LogManager;
 using Intel.Alrovel.Server.Model;
 using Microsoft.Web.Http;
@@ -10,7 +11,6 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using DataAccessInterface = Intel.Alrovel.Server.DA.IData;
 
 namespace Intel.Alrovel.Server.API.Controllers
 {
@@ -21,7 +21,7 @@ namespace Intel.Alrovel.Server.API.Controllers
     [ApiVersion("1.0")]
     public class NotificationsController : ApiController
     {
-        private readonly DataAccessInterface _dataAccess;
+        private readonly IData _dataAccess;
         private readonly ILog _logger;
         private readonly LoggedInEntityService _loggedInEntity;
 
@@ -29,9 +29,7 @@ namespace Intel.Alrovel.Server.API.Controllers
         {
             _logger = OnPremLog.Instance;
             _dataAccess = DataAccessProvider.GetDataAccess();
-            // The provider result is held through the narrower IData interface. The cast back to
-            // IDataAccess is needed because LoggedInEntityService takes the full interface.
-            _loggedInEntity = new LoggedInEntityService((Intel.Alrovel.Server.DA.IDataAccess)_dataAccess);
+            _loggedInEntity = new LoggedInEntityService(_dataAccess);
         }
 
         [HttpGet]

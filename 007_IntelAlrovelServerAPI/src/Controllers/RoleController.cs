@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using System.Net.Http;
-using iot = Intel.Alrovel.Server.Model;
 using System.Web.Http.Results;
 
 namespace Intel.Alrovel.Server.API.Controllers
@@ -461,7 +460,7 @@ namespace Intel.Alrovel.Server.API.Controllers
             {
                 // The permission list is requested for the current culture string, so what comes
                 // back depends on the caller's culture.
-                PaginatedData<iot::Permission> permissions = _roleServices.GetExistingPermissionList(orgId, HelperMethods.GetCurrentCultureString(),sort, ascend, query, page, limit);
+                PaginatedData<Permission> permissions = _roleServices.GetExistingPermissionList(orgId, HelperMethods.GetCurrentCultureString(),sort, ascend, query, page, limit);
                 return ResponseHelper.CreateSuccessfulResponse(Request, permissions);
             }
             catch (ApiException apiEx)

@@ -41,9 +41,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                 // under the "redisInstances" app setting.
                 _data = new CacheDataAccess(ConfigurationManager.AppSettings["redisInstances"], _dataAccess, RedisConnection.Instance, new DateTimeWrapper());
                 _subscriptionService = new SubscriptionService(_dataAccess);
-                // The cast requires the data access object to also implement IData; otherwise the
-                // InvalidCastException is caught and logged below.
-                _loggedinEntity = new LoggedInEntityService(((IData)_dataAccess).GetDbDataAccess());
+                _loggedinEntity = new LoggedInEntityService(_dataAccess.GetDbDataAccess());
             }
             catch (Exception ex)
             {

@@ -51,9 +51,7 @@ namespace Intel.Alrovel.Server.API.Controllers
         {
             _logger = OnPremLog.Instance;
             _dataAccess = DataAccessProvider.GetDataAccess();
-            // The logged-in entity service needs IDataAccess, so the IData from the provider is
-            // cast here. The cast throws at construction if the provider returns some other type.
-            _loggedinEntity = new LoggedInEntityService((IDataAccess)_dataAccess);
+            _loggedinEntity = new LoggedInEntityService(_dataAccess);
             _request = new ResponseHelperWrapper();
         }
 
@@ -477,7 +475,7 @@ namespace Intel.Alrovel.Server.API.Controllers
             TreeChildrenService treeChildrenService = new TreeChildrenService(_dataAccess);
             // The devices service is built from the database-level data access behind _dataAccess,
             // not from _dataAccess itself. It is not used anywhere else in this method.
-            DevicesService deviceService = new DevicesService((IData)_dataAccess.GetDbDataAccess());
+            DevicesService deviceService = new DevicesService(_dataAccess.GetDbDataAccess());
             List<MessageModel> result = new List<MessageModel>();
             ResourceManager localization = Localization.ResourceManager;
             try
