@@ -48,14 +48,13 @@ namespace Intel.Alrovel.Server.API.Controllers
             try
             {
                 // A new service is created for each request over the shared data access object.
-                // The variable is named userService, but it holds a DataTypeService.
-                var userService = new DataTypeService(_dataAccess);
+                var dataTypeService = new DataTypeService(_dataAccess);
 
                 // The result is returned as it comes from the service. No filtering or paging is
                 // done here.
-                var devices = userService.GetDataTypes(orgId);
+                var dataTypes = dataTypeService.GetDataTypes(orgId);
 
-                return ResponseHelper.CreateSuccessfulResponse(Request, devices);
+                return ResponseHelper.CreateSuccessfulResponse(Request, dataTypes);
             }
             catch (ApiException ex)
             {

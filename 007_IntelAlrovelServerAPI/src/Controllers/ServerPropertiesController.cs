@@ -49,11 +49,11 @@ namespace Intel.Alrovel.Server.API.Controllers
             var logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.OrganizationToken);
             try
             {
-                var deviceService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
+                var serverPropertiesService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
 
                 // Sort, order, search text, page and limit are all optional and are passed to the
                 // service as received, including null.
-                var serverProperties = deviceService.GetServerProperties(orgId, sort, ascend, query, page, limit);
+                var serverProperties = serverPropertiesService.GetServerProperties(orgId, sort, ascend, query, page, limit);
 
                 return ResponseHelper.CreateSuccessfulResponse(Request, serverProperties);
             }
@@ -87,13 +87,13 @@ namespace Intel.Alrovel.Server.API.Controllers
             var logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.OrganizationToken);
             try
             {
-                var deviceService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
+                var serverPropertiesService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
 
                 // The result is returned as given by the service. Any not-found case reaches the
                 // client only if the service throws it.
-                var fido = deviceService.GetServerPropertyByKey(orgId, serverPropertyKey);
+                var serverProperty = serverPropertiesService.GetServerPropertyByKey(orgId, serverPropertyKey);
 
-                return ResponseHelper.CreateSuccessfulResponse(Request, fido);
+                return ResponseHelper.CreateSuccessfulResponse(Request, serverProperty);
             }
             catch (ApiException ex)
             {
@@ -127,11 +127,11 @@ namespace Intel.Alrovel.Server.API.Controllers
             var logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, _loggedinEntity.GetLoggedInUserName(Request, RequestContext), AuthLevel.OrganizationToken);
             try
             {
-                var deviceService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
+                var serverPropertiesService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
 
                 // Success is reported only if UpdateServerProperty returns without throwing, since
                 // the method itself returns no result.
-                deviceService.UpdateServerProperty(orgId, serverPropertyUpdate);
+                serverPropertiesService.UpdateServerProperty(orgId, serverPropertyUpdate);
 
                 return ResponseHelper.CreateResponseWithMessage(Request, ApiError.OK, true);
             }
@@ -170,7 +170,7 @@ namespace Intel.Alrovel.Server.API.Controllers
             {
                 var errors = new List<MessageModel>();
                 var resourceManager = Localization.ResourceManager;
-                var dataService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
+                var serverPropertiesService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
 
                 // Each item is updated on its own. An item that fails does not stop the rest or
                 // undo the items already applied. If the body is null, this loop throws and the
@@ -179,7 +179,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                 {
                     try
                     {
-                        dataService.UpdateServerProperty(orgId, update);
+                        serverPropertiesService.UpdateServerProperty(orgId, update);
                     }
                     catch (ApiException ex)
                     {
@@ -190,7 +190,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                         if (ex.Error != ApiError.ServerPropertyNotFound)
                         {
                             // get Server Property name
-                            propData = dataService.GetServerPropertyByKey(orgId, update.Key);
+                            propData = serverPropertiesService.GetServerPropertyByKey(orgId, update.Key);
                         }
 
                         // Each error records the key sent by the client and the localized text for
@@ -256,9 +256,9 @@ namespace Intel.Alrovel.Server.API.Controllers
             var logEntry = _logger.SetEntry(SecureIdentifier.CreateSecureGuid().ToString(), orgId, string.Empty, AuthLevel.Admin);
             try
             {
-                var deviceService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
+                var serverPropertiesService = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess));
 
-                var serverProperties = deviceService.GetSetupServerProperties(orgId);
+                var serverProperties = serverPropertiesService.GetSetupServerProperties(orgId);
 
                 return ResponseHelper.CreateSuccessfulResponse(Request, serverProperties);
             }
