@@ -89,12 +89,12 @@ namespace Intel.Alrovel.Server.DA
                     break;
                 case "minute":
                 case "mi":
-                    diff = (datetimeExpr2 - datetimeExpr1) / (double)(60 * 1000d);
+                    diff = (datetimeExpr2 - datetimeExpr1) / (60 * 1000d);
                     break;
                 case "second":
                 case "ss":
                 case "s":
-                    diff = (datetimeExpr2 - datetimeExpr1) / (double)1000d;
+                    diff = (datetimeExpr2 - datetimeExpr1) / 1000d;
                     break;
                 case "millisecond":
                 case "ms":

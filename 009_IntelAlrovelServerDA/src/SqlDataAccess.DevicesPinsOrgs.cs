@@ -44,13 +44,13 @@ namespace Intel.Alrovel.Server.DA
                 }
             };
 
-            var hello = ExecuteScalarStoredProcedure(storedProcedure);
+            var deviceId = ExecuteScalarStoredProcedure(storedProcedure);
 
             // The scalar result is parsed through its string form, so the procedure must return
             // either a uniqueidentifier or a GUID-formatted string. Any other value makes the Guid
             // constructor throw FormatException. A null result fails at ToString before any
             // parsing is attempted.
-            Guid guid = new Guid(hello.ToString());
+            Guid guid = new Guid(deviceId.ToString());
 
             return guid;
         }
