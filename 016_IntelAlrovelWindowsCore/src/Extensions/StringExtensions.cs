@@ -55,27 +55,26 @@ namespace Intel.Alrovel.Windows.Core.Extensions
         /// Returns a substring from the right side of the current string.
         /// </summary>
         /// <param name = "baseString">The string that is being lengthened.</param>
-        /// <param name = "charsToRemove">The number of characters to get from the right side.</param>
+        /// <param name = "charsToKeep">The number of characters to get from the right side.</param>
         /// <returns></returns>
         /// <exception cref = "ArgumentNullException">Thrown when the argument baseString is null.</exception>
         /// <exception cref = "ArgumentOutOfRangeException">
-        /// Thrown when the argument charsToRemove is negative.
+        /// Thrown when the argument charsToKeep is negative.
         /// </exception>
-        public static string Right(this string baseString, int charsToRemove)
+        public static string Right(this string baseString, int charsToKeep)
         {
             if (baseString == null)
             {
                 throw new ArgumentNullException(nameof(baseString));
             }
 
-            if (charsToRemove < 0)
+            if (charsToKeep < 0)
             {
-                throw new ArgumentOutOfRangeException(nameof(charsToRemove), charsToRemove, "Invalid length");
+                throw new ArgumentOutOfRangeException(nameof(charsToKeep), charsToKeep, "Invalid length");
             }
 
-            // Despite its name, charsToRemove is the number of characters kept from the right; a
-            // count at or over the length returns the whole string.
-            return charsToRemove < baseString.Length ? baseString.Substring(baseString.Length - charsToRemove) : baseString;
+            // A count at or over the length returns the whole string.
+            return charsToKeep < baseString.Length ? baseString.Substring(baseString.Length - charsToKeep) : baseString;
         }
 
         public static bool IsValidEmailFormat(this string emailAddress)

@@ -1048,12 +1048,11 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
         /// <summary>
         /// Gets the last session end.
         /// </summary>
-        /// <param name="end">The end.</param>
+        /// <param name="start">The window start.</param>
         /// <returns></returns>
-        private long GetLastSessionEnd(long end)
+        private long GetLastSessionEnd(long start)
         {
-            // Always looks at PeerConnection rows, whatever event the caller is summing. The
-            // argument is the window start, even though it is named end.
+            // Always looks at PeerConnection rows, whatever event the caller is summing.
             const string selectLastSessionEndStatement = @"SELECT EndTimestamp 
   FROM Telemetry
  WHERE EndTimestamp < @EndTimestamp 
@@ -1061,7 +1060,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingAndTelemetry
  ORDER BY EndTimestamp DESC LIMIT 1";
             var sqliteParameters = new List<KeyValuePair<string, object>>()
             {
-                new KeyValuePair<string, object>("@EndTimestamp", end),
+                new KeyValuePair<string, object>("@EndTimestamp", start),
                 new KeyValuePair<string, object>("@EventId", (int)TelemetryEvent.PeerConnection)
             };
             try

@@ -19,9 +19,9 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer.Command.CommandReceiver
             var commandRequest = CommandSerializer.Deserialize<ModuleConfigurationRequest>(messageReceived.Data);
             var commandResponse = new ModuleConfigurationResponse(CommandSerializer);
 
-            var pp2ModuleManager = PeerToPeerManager.Instance.ModuleManager as PeerToPeerModuleManager;
+            var peerToPeerModuleManager = PeerToPeerManager.Instance.ModuleManager as PeerToPeerModuleManager;
 
-            if (pp2ModuleManager != null) commandResponse.Modules = pp2ModuleManager.ModulesInformation;
+            if (peerToPeerModuleManager != null) commandResponse.Modules = peerToPeerModuleManager.ModulesInformation;
 
             Message configurationResponse = commandResponse.ToMessage();
             configurationResponse.TargetId = messageReceived.SourceId;
