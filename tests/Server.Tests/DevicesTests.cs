@@ -36,6 +36,7 @@ namespace Server.Tests
         {
             var (_, requested) = await Send(HttpMethod.Post, "client-pairing-tokens", new { email, machineName = machine });
             var mail = Directory.GetFiles(Path.Combine(_server.MailDir, "new")).Select(File.ReadAllText).Single(m => m.Contains(email));
+            Assert.Contains("href=\"https://localhost?orgId=", mail);      // the org's AdminPortalPath, not the address the request came to
             return ((string)requested["Data"]["authorizationToken"], Regex.Match(mail, @"authCode=(\d+)").Groups[1].Value);
         }
 

@@ -107,9 +107,8 @@ namespace Intel.Alrovel.Server.API.Controllers
             try
             {
                 ClientPairingTokensService clientPairingTokenService = new ClientPairingTokensService(_dataAccess, new FormValidationService(_dataAccess));
-                // The admin portal link is built from the scheme and authority of the incoming
-                // request, so it follows whatever host name the client used.
-                string portalUrl = string.Format("{0}://{1}/intelunite/admin", Request.RequestUri.Scheme, Request.RequestUri.Authority);
+                // The admin portal link is the org's AdminPortalPath server property, not the host name the caller sent.
+                string portalUrl = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess)).GetServerProperty(orgId, "AdminPortalPath");
                 // The SMTP client is created with no arguments, so its settings come from
                 // application configuration.
                 var client = new SmtpClient();

@@ -181,7 +181,7 @@ namespace Intel.Alrovel.Server.API.Controllers
                 }
                 HttpRuntime.Cache["LimitModerationRequest_" + request.Email] = requests;
 
-                var linkUrl = string.Format("{0}://{1}/intelunite/admin", Request.RequestUri.Scheme, Request.RequestUri.Authority);
+                var linkUrl = new ServerPropertiesService(_dataAccess, new TelemetryHelper(_dataAccess)).GetServerProperty(orgId, "AdminPortalPath");
                 var manager = new ModeratorsService(_dataAccess, _validationService);
                 manager.RequestModeratorAccess(orgId, request, linkUrl);
 

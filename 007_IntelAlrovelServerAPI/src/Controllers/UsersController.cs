@@ -547,8 +547,9 @@ namespace Intel.Alrovel.Server.API.Controllers
                     return ResponseHelper.CreateResponseWithMessage(Request, ApiError.RequestSuccessful, true);
 
                 var adminPortalPath = await _serverPropertiesService.GetServerPropertyAsync(orgId, "AdminPortalPath");
+                // An anonymous caller chooses the request's host name, so the mailed link never comes from it.
                 if (string.IsNullOrWhiteSpace(adminPortalPath))
-                    adminPortalPath = $"{Request.RequestUri.Scheme}://{Request.RequestUri.Authority}/intelunite/admin";
+                    throw new ApiException(ApiError.ServerPropertyNotFound);
                 var token = await _authService.GeneratePasswordResetTokenAsync(user.Id);
                 var passwordResetUrl = Uri.EscapeUriString($"{adminPortalPath}/reset-password/{user.Id}") + $"?token={Uri.EscapeDataString(token)}";
 
