@@ -552,7 +552,16 @@ namespace Intel.Alrovel.Server.DA
 
         public User GetUser(string email)
         {
-            return new User();
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_get_by_email",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("email", email)
+                }
+            };
+            var users = ExecuteStoredProcedure<User>(sp);
+            return users.Count > 0 ? users[0] : null;
         }
 
         public PaginatedData<User> GetUsersList(string orgId, string language, string orderByColumn = null, bool? ascend = null, string query = null, int? currentPage = null, int? pageSize = null)
@@ -614,12 +623,36 @@ namespace Intel.Alrovel.Server.DA
 
         public bool UpdateUser(User user)
         {
-            return true;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_update",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("user_id", user.Id),
+                    new SqlParameter("user_name", user.UserName),
+                    new SqlParameter("email", user.Email),
+                    new SqlParameter("email_confirmed", user.EmailConfirmed),
+                    new SqlParameter("phone_number", user.PhoneNumber),
+                    new SqlParameter("phone_number_confirmed", user.PhoneNumberConfirmed),
+                    new SqlParameter("lock_status", user.LockStatus),
+                    new SqlParameter("need_reset", user.NeedReset),
+                    new SqlParameter("password", user.Password)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp) > 0;
         }
 
         public bool RemoveUser(Guid id)
         {
-            return true;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_delete",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("user_id", id)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp) > 0;
         }
 
         public List<User> RemoveUserBulk(string orgId, List<User> users)
@@ -650,22 +683,57 @@ namespace Intel.Alrovel.Server.DA
 
         public bool UpdateUserRole(Guid userId, Guid roleId)
         {
-            return true;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_role_update",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("user_id", userId),
+                    new SqlParameter("role_id", roleId)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp) > 0;
         }
 
         public bool ModifyResetFlag(Guid userId, bool resetflag)
         {
-            return true;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_modify_reset_flag",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("user_id", userId),
+                    new SqlParameter("need_reset", resetflag)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp) > 0;
         }
 
         public int GetMinutesLockedFromUser(string email)
         {
-            return 0;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_get_minutes_locked",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("email", email)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp);
         }
 
         public bool ValidatePermission(string email, string permission)
         {
-            return true;
+            var sp = new StoredProcedure
+            {
+                Name = "usp_user_validate_permission",
+                Parameters = new List<System.Data.IDbDataParameter>
+                {
+                    new SqlParameter("email", email),
+                    new SqlParameter("permission_key", permission)
+                }
+            };
+            return (int)ExecuteScalarStoredProcedure(sp) > 0;
         }
 
         public int ValidatePermissionExists(string name)
