@@ -214,6 +214,10 @@ namespace Core.Tests
 
             Assert.Equal("Open", store.RetrievePluginDefinedSummation(ref window).Metadata.Single().Value);
             Assert.Equal(1, store.RetrieveLockSummation(ref window).Metadata.Single(m => m.Key == "Count").Value);
+            // Of what was stored then, only the session marker is a session.
+            var begins = new TelemetryEntity(session, TelemetryEvent.SessionBegins, start, start.AddSeconds(9), Guid.Empty);
+            var locked = new TelemetryEntity(session, TelemetryEvent.SessionLock, start, start.AddSeconds(5), Guid.Empty);
+            Assert.Equal(new[] { begins.EndTimeStamp }, new EventTypeSplitter(new Adapter()).GetSessions(new[] { begins, locked }, DeviceType.Client).Select(x => x.End));
         }
 
         [Fact]

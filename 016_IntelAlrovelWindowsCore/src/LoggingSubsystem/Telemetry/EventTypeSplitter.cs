@@ -138,14 +138,13 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Telemetry
         /// </returns>
         public List<Session> GetSessions(IEnumerable<TelemetryEntity> entities, DeviceType deviceType)
         {
-            // An entity with an empty OrgId becomes a session whatever its event type; otherwise
-            // it must be SessionBegins for the current organisation. The organisation id is
-            // fetched once per entity.
+            // A session is a SessionBegins entity of the current organisation, or one stored before
+            // the organisation was known (empty OrgId). The organisation id is fetched once per entity.
             var sessions = entities
                 .Where(x =>
-                    (x.TelemetryEvent == TelemetryEvent.SessionBegins &&
-                     x.OrgId == _coreRuntimeContextAdapter.GetOrganizationId()) ||
-                    x.OrgId == Guid.Empty)
+                    x.TelemetryEvent == TelemetryEvent.SessionBegins &&
+                    (x.OrgId == _coreRuntimeContextAdapter.GetOrganizationId() ||
+                    x.OrgId == Guid.Empty))
                 .Select(x => new Session
                 {
                     SessionId = x.SessionId,
