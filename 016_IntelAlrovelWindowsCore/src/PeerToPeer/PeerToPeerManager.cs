@@ -195,14 +195,12 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer
 
             try
             {
-                // A second call is rejected. The flag is set on the next line, so later failures
-                // still count as initialized.
+                // A second call is rejected. The flag is set only once all the wiring below is done.
                 if (IsPeerToPeerSlowInitialized)
                 {
                     throw new InvalidOperationException(GetType().Name + " has already been SlowInitialize.");
                 }
 
-                IsPeerToPeerSlowInitialized = true;
                 CommandSerializer = commandSerializer;
                 LogManager = logManager;
                 DisplayManager = displayManager;
@@ -246,7 +244,6 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer
                 
                 HubCoreRuntimeContext.Instance.MessageRouter.MessageAvailable += hubConnectionManager.OnMessageAvailable;
                 // This requires the client runtime context's ConnectionManager to be set already.
-                // If it is null, an exception is thrown after the initialized flag is set.
                 hubConnectionManager.PeerToPeerHubReady += ClientCoreRuntimeContext.Instance.ConnectionManager.OnPeerToPeerHubReady;
                 ConnectionManager.StartSession += HubCoreRuntimeContext.Instance.TelemetryManager.StartSession;
                 ConnectionManager.EndSession += HubCoreRuntimeContext.Instance.MeetingManager.OnEndSession;
@@ -266,13 +263,13 @@ namespace Intel.Alrovel.Windows.Core.PeerToPeer
                 var myHubInfo = HubSessionContext.CreateMyHubInfo();
                 SessionContext.UpdateMyHubInfo(myHubInfo);
                 SessionContext.Hubs.Add(myHubInfo);
+                IsPeerToPeerSlowInitialized = true;
             }
             catch (Exception ex)
             {
                 logManager.LogException("PeerToPeerManager", "Error at SlowInitialize.", ex);
-                // The reset only happens for a failure before the flag is set. With the guard
-                // above, that is only the re-entry rejection, which would drop a working
-                // singleton.
+                // A failed wiring drops the half-built singleton, so the next call starts on a new
+                // one; the re-entry rejection keeps the working one.
                 if (!IsPeerToPeerSlowInitialized)
                 {
                     _instance = null;
