@@ -105,7 +105,7 @@ namespace Server.Tests
 
             var (_, added) = await Send(HttpMethod.Post, "moderators", new { Email = "mia@mods.local", Name = "Mia" }, admin);
             var (_, again) = await Send(HttpMethod.Post, "moderators", new { Email = "mia@mods.local", Name = "Mia" }, admin);
-            var (_, bulk) = await Send(HttpMethod.Post, "moderators-bulk", Csv("Email,Name,Action\nned@mods.local,Ned,1\nmia@mods.local,Mia,0\n"), admin);
+            var (_, bulk) = await Send(HttpMethod.Post, "moderators-bulk", Csv("Email,Name,Action\nned@mods.local,\"Flanders, Ned\",1\nmia@mods.local,Mia,0\n"), admin);
             var (_, listed) = await Send(HttpMethod.Get, "moderators-list?query=mods.local", null, admin);
 
             Assert.True((bool)added["Success"]);
@@ -113,6 +113,7 @@ namespace Server.Tests
             Assert.Equal(1001, (int)again["Code"]);                             // ModeratorAlready
             Assert.True((bool)bulk["Success"]);
             Assert.Equal(new[] { "ned@mods.local" }, listed["Data"]["Records"].Select(r => (string)r["Email"]));
+            Assert.Equal(new[] { "Flanders, Ned" }, listed["Data"]["Records"].Select(r => (string)r["Name"]));
         }
 
         [Fact]

@@ -71,25 +71,32 @@ namespace Intel.Alrovel.Server.BL.Utils
                var test = device as IDictionary<string, object>;
                for (var i = 0; i < test.Count - 1; i++)
                {
-                  // Values are written as is, without quoting, so a value containing a comma
-                  // shifts later columns when read back.
-                  row += string.Format("{0},", test.Values.ElementAt(i));
+                  row += string.Format("{0},", Quote(test.Values.ElementAt(i)));
                }
 
-               row = row + test.Values.ElementAt(test.Count - 1) + Environment.NewLine;
+               row = row + Quote(test.Values.ElementAt(test.Count - 1)) + Environment.NewLine;
             }
             else
             {
                var props = typeof(T).GetProperties();
                for (var i = 0; i < props.Length - 1; i++)
                {
-                  row += string.Format("{0},", props[i].GetValue(device));
+                  row += string.Format("{0},", Quote(props[i].GetValue(device)));
                }
-               row = row + props[props.Length - 1].GetValue(device) + Environment.NewLine;
+               row = row + Quote(props[props.Length - 1].GetValue(device)) + Environment.NewLine;
             }
 
          }
          return row;
+      }
+
+      /// <summary>
+      /// A value holding a comma, a quote or a line break is written in quotes, its quotes doubled.
+      /// </summary>
+      private static string Quote(object value)
+      {
+         var text = Convert.ToString(value);
+         return text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
       }
 
 
@@ -123,8 +130,8 @@ namespace Intel.Alrovel.Server.BL.Utils
             return null;
          }
 
-         return data
-            .Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None)
+         // Rows end at line breaks outside a quoted value (one that starts a field).
+         return Regex.Matches(data, "(?:(?<=(?:^|[,\r\n])[ \t]*)\"(?:[^\"]|\"\")*\"|[^\"\r\n]|\")+").Cast<Match>().Select(match => match.Value)
             .Skip(1)
             .Where(row =>
             {
@@ -154,13 +161,14 @@ namespace Intel.Alrovel.Server.BL.Utils
                   return default(T);
                }
 
-               var values = row.Split(',').Select(p => p.Trim()).ToArray();
+               // Values are split at commas outside a quoted value.
+               var values = Regex.Matches(row, "(?<=^|,)[ \t]*(?:\"(?:[^\"]|\"\")*\"[^,]*|[^,]*)").Cast<Match>().Select(m => m.Value.Trim()).ToArray();
                var item = Activator.CreateInstance<T>();
                var properties = item.GetType().GetProperties();
                for (var i = 0; i < properties.Length && i < values.Length; i++)
                {
                   var prop = properties[i];
-                  // Quotes are stripped, but commas inside quotes were already split on above.
+                  // Quotes are stripped.
                   var value = values[i].Replace("\"", "");
                   // Blank values leave value-type properties at their default, since converting an
                   // empty string would throw.
