@@ -110,6 +110,8 @@ namespace Core.Tests
             {
                 pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Error, "Disk", "disk full");
                 pipeline.ModuleLoggingManager.LogMessage(ModuleId, LogLevel.Debug, "Disk", "checked");
+                // Written while logging is quiet, not only when the pipeline stops.
+                Assert.True(SpinWait.SpinUntil(() => Rows(store, "Logging", "Message").Count == 2, 5000));
             }
 
             var rows = Rows(store, "Logging ORDER BY Severity", "Severity, Source, Message, Module, Status");

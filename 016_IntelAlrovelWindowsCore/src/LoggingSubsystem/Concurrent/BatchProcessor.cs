@@ -31,6 +31,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Concurrent
 
         private readonly IDateTimeHelper _dateTimeHelper;
 
+        private readonly System.Threading.Timer _idleTimer;
+
         public BatchProcessor(int batchSize, int timeout, Action<IEnumerable<T>> callback, IBatchProcessorWorker batchProcessorThread, IDateTimeHelper dateTimeHelper)
         {
             _dateTimeHelper = dateTimeHelper ?? throw new ArgumentNullException(nameof(dateTimeHelper));
@@ -60,6 +62,8 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Concurrent
             // Starting the clock here means the first timeout is measured from construction, not
             // from the first enqueue.
             _lastTimeQueueProcessed = _dateTimeHelper.Now;
+            // An idle queue is checked every timeout as well, so the last items are handed on without another enqueue.
+            _idleTimer = new System.Threading.Timer(_ => { if (!_queue.IsEmpty) CheckLimit(); }, null, Math.Max(timeout, 1), Math.Max(timeout, 1));
         }
 
         private void OnDequeueCompleteHandler(object sender, BatchProcessedEventArgs e)
@@ -110,8 +114,7 @@ namespace Intel.Alrovel.Windows.Core.LoggingSubsystem.Concurrent
 
         private void CheckLimit()
         {
-            // The timeout is only evaluated on enqueue or after a batch, so an idle queue relies
-            // on the worker raising Timeout itself.
+            // The timeout is evaluated on enqueue, after a batch and on the idle timer's tick.
             _batchSizeReached = _queue.Count >= _batchSize;
             DateTime dateTimeMinusTimoutInCurrentCulture = _dateTimeHelper.Now.Subtract(_timeoutTimeSpan);
             _timeoutReached = _lastTimeQueueProcessed < dateTimeMinusTimoutInCurrentCulture;
